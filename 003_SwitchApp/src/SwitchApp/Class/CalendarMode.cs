@@ -1,0 +1,10 @@
+namespace SwitchApp.Class
+{
+    public enum CalendarMode
+    {
+        None,
+        Daily,
+        WeekWeekend,
+        SpecialDays
+    }
+}

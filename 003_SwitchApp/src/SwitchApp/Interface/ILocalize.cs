@@ -1,0 +1,11 @@
+using System.Globalization;
+
+namespace SwitchApp.Interface
+{
+	public interface ILocalize
+	{
+		CultureInfo GetCurrentCultureInfo();
+
+		void SetLocale(CultureInfo ci);
+	}
+}

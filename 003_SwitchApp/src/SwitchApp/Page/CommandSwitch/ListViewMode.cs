@@ -1,0 +1,9 @@
+namespace SwitchApp.Page.CommandSwitch
+{
+    internal enum ListViewMode
+    {
+        Daily,
+        WeekWeekend,
+        SpecialDays
+    }
+}

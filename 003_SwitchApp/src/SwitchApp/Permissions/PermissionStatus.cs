@@ -1,0 +1,11 @@
+namespace SwitchApp.Permissions
+{
+    public enum PermissionStatus
+    {
+        Denied,
+        Disabled,
+        Granted,
+        Restricted,
+        Unknown
+    }
+}
