@@ -1,6 +1,5 @@
 using System.ComponentModel;
 
-using Acr.UserDialogs;
 
 namespace SwitchApp.ViewModel
 {

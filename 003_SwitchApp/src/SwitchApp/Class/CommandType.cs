@@ -1,0 +1,10 @@
+namespace SwitchApp.Class
+{
+    public enum CommandType
+    {
+        NONE,
+        NOTHING,
+        DELETE,
+        SAVE
+    }
+}
