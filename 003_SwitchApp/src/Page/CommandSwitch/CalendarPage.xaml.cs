@@ -17,6 +17,7 @@ using Syncfusion.SfCalendar.XForms;
 using XFShapeView;
 using Xamarin.Forms;
 using static SwitchApp.Service.SessionService;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.CommandSwitch
 {

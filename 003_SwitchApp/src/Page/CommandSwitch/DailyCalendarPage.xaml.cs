@@ -9,7 +9,6 @@ using SwitchApp.Constant;
 using SwitchApp.Control;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
-using SwitchApp.Page.Popup;
 using SwitchApp.Service;
 using SwitchApp.Tools;
 using SwitchApp.Tools.Style;
@@ -25,6 +24,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Messier16.Forms.Controls;
 using XFShapeView;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.CommandSwitch
 {
@@ -394,7 +394,7 @@ namespace SwitchApp.Page.CommandSwitch
             }
         }
 
-        async Task btnValidate_Clicked(object sender, EventArgs e)
+        async void btnValidate_Clicked(object sender, EventArgs e)
         {
             SessionService.GetInstance().IsLoadingNeeded = true;
 

@@ -7,7 +7,6 @@ using Acr.UserDialogs;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Extensions;
 using SwitchApp.Bluetooth;
-using SwitchApp.Bluetooth.Commmands;
 using SwitchApp.Bluetooth.Events;
 using SwitchApp.Class;
 using SwitchApp.Devices;
@@ -20,7 +19,7 @@ using Syncfusion.ListView.XForms;
 using System.Xml.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using RefreshService = SwitchApp.Service.RefreshService;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.CommandSwitch
 {

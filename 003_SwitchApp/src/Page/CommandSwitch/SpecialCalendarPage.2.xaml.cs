@@ -4,20 +4,24 @@ using Syncfusion.SfCalendar.XForms;
 using SwitchApp.Tools.Style;
 using SwitchApp.ViewModel;
 using Rg.Plugins.Popup.Services;
-using SwitchApp.Services;
 using Acr.UserDialogs;
-using SwitchApp.Model;
-using SwitchApp.Helpers;
 using Newtonsoft.Json;
 using XFShapeView;
-using SwitchApp.Helpers.Element;
 using SwitchApp.Control;
 
 namespace SwitchApp.Page.CommandSwitch
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SpecialCalendarPage : ContentPage
 	{
+		private SfCalendar calendar;
+		private StackLayout sl1, sl2, stackLayoutIOS1, stackLayoutIOS2;
+		private Grid Grid01, Grid02;
+		private ShapeView svCircleStart01, svCircleEnd01, svCircleStart02, svCircleEnd02;
+		private Label btSt01, btEn01, btSt02, btEn02;
+		private CustomTimePicker pcSt01, pcEn01, pcSt02, pcEn02;
+		private RangeSliderCustomRender rangeSlider1, rangeSlider2;
+		private Button btnDelete, btnValidate;
+
 		private static string Translate(string key)
 		{
 			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);

@@ -5,12 +5,9 @@ using Rg.Plugins.Popup.Services;
 
 using System.Threading;
 
-using SwitchApp.CustomControls;
 
-using SwitchApp.Manager;
 
 using SwitchApp.Service;
-using SwitchApp.Tools.Utils;
 using SwitchApp.Interface;
 using SwitchApp.Localization;
 

@@ -4,7 +4,6 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations.Base;
 
 using Rg.Plugins.Popup.Services;
-using SwitchApp.Pcls.Task.Tools;
 using SwitchApp.Localization;
 using SwitchApp.Tools.Style;
 using Xamarin.Forms;

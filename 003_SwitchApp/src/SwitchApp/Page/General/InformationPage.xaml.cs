@@ -3,7 +3,6 @@ using SwitchApp.Localization;
 using SwitchApp.Service;
 using SwitchApp.Page.CommandSwitch;
 using SwitchApp.Page.ManageGroup;
-using SwitchApp.Page.Mistery;
 using SwitchApp.Page.ManageAssociation;
 using SwitchApp.Page.ManageIllumination;
 using SwitchApp.Tools.Style;

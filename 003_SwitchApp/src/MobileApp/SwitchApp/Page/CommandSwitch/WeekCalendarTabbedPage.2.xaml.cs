@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.CommandSwitch
 {
@@ -24,6 +25,28 @@ namespace SwitchApp.Page.CommandSwitch
     /// </summary>
     public partial class WeekCalendarTabbedPage : ContentPage
     {
+        private GroupDevice currentGroup;
+        private ScheduleInfo m_scheduleInfo;
+        private Mutex m_mutex = new Mutex();
+        private bool m_isCommandReturn;
+        private int m_timeCount;
+        private float m_lastRangeSlider1Start, m_lastRangeSlider1End, m_lastRangeSlider2Start, m_lastRangeSlider2End;
+        private float m_lastRangeSlider3Start, m_lastRangeSlider3End, m_lastRangeSlider4Start, m_lastRangeSlider4End;
+        private System.Collections.ObjectModel.ObservableCollection<Items> customCollection;
+
+        public WeekCalendarTabbedPage(GroupDevice group, ScheduleInfo scheduleInfo)
+        {
+            InitializeComponent();
+            currentGroup = group;
+            m_scheduleInfo = scheduleInfo;
+            SetControlsProperties();
+            SetRangeSliders();
+            rangeSlider1.RangeChanging += RangeSlider1_RangeChanging;
+            rangeSlider2.RangeChanging += RangeSlider2_RangeChanging;
+            rangeSlider3.RangeChanging += RangeSlider3_RangeChanging;
+            rangeSlider4.RangeChanging += RangeSlider4_RangeChanging;
+        }
+
         private void SetRangeSliders()
         {
             btSt01.Text = "";
@@ -253,7 +276,7 @@ namespace SwitchApp.Page.CommandSwitch
             btEn04.Text = "";
         }
 
-        private async Task onBtnValidate_Clicked2(object sender, EventArgs e)
+        private async void onBtnValidate_Clicked2(object sender, EventArgs e)
         {
             Dictionary<int, TimeSpan[]> deviceDay;
             Dictionary<DateTime, TimeSpan[]> specialsDays;

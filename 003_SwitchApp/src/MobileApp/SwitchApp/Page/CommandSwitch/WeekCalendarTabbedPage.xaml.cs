@@ -1,16 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using SwitchApp.Localization;
-using SwitchApp.Model;
-using SwitchApp.Page.Device;
-using SwitchApp.Service.Command.WeeklyCommand;
-using SwitchApp.Service.Command.YearlyCommand;
-using SwitchApp.Service.ONE.Command;
 using SwitchApp.Tools;
 using SwitchApp.Tools.Style;
 using Syncfusion.SfPicker.XForms;
 using Syncfusion.SfRangeSlider.XForms;
-using Syncfusion.SfTabView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

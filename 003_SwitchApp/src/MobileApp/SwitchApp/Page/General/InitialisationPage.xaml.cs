@@ -10,6 +10,7 @@ using SwitchApp.Service;
 using SwitchApp.Tools.Style;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.General
 {

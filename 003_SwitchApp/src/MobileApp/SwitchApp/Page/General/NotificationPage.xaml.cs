@@ -1,7 +1,8 @@
 using Rg.Plugins.Popup.Pages;
 using SwitchApp.Class;
 using SwitchApp.Devices;
-using SwitchApp.Service.NavigationService;
+using SwitchApp.Service;
+using static SwitchApp.Service.NavigationService;
 using SwitchApp.Tools.Style;
 using System;
 using Xamarin.Forms;

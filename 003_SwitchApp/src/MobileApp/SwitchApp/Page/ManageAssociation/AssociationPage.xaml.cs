@@ -7,8 +7,6 @@ using SwitchApp.Class;
 using SwitchApp.Constant;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
-using SwitchApp.Page.Popup.Lightning.Color;
-using SwitchApp.Page.Popup.Lightning.Dim;
 using SwitchApp.Service;
 using SwitchApp.Tools.Style;
 using System;
@@ -16,6 +14,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.ManageAssociation
 {
@@ -224,7 +223,7 @@ namespace SwitchApp.Page.ManageAssociation
                     BluetoothService.GetInstance().SetDeviceWorkPeriodOk += onSetDeviceWorkPeriodOk;
                     await Task.Delay(1000);
 
-                    if (BluetoothService.GetInstance().SetDeviceWorkPeriod(deviceToConfigure))
+                    if (BluetoothService.GetInstance().SetDeviceWorkPeriod(deviceToConfigure, null))
                     {
                         UserDialogs.Instance.ShowLoading(LocalizedStrings.IlluminationPage_PeriodResettingInProgress);
                         this.loading = true;

@@ -185,6 +185,25 @@ namespace SwitchApp.Page.ManageGroup
             });
 		}
 
+        async void btnAdd_Clicked(object sender, EventArgs e)
+        {
+            if (CurrentState == State.RenameState)
+            {
+                this.currentGroupItem.Name = this.tbGroupName.Text;
+                this.tbGroupName.IsVisible = false;
+                CurrentState = State.AddState;
+                await PCLStorageSample();
+                return;
+            }
+            bool isDemo = SessionService.GetInstance().Type == SessionService.SessionType.Demo;
+            GroupDevice group = isDemo ? new GroupDevice(++this.maxId, string.Format(LocalizedStrings.General_GroupNameTemplate, this.maxId))
+                                       : Bluetooth.BluetoothService.GetInstance().CreateGroupDevice();
+            if (group == null)
+                UserDialogs.Instance.ShowError(LocalizedStrings.GroupPage_CreateError, 2000);
+            else if (isDemo)
+                this.Groups.Add(new GroupItem(group));
+        }
+
         protected override void OnAppearing()
         {
             if (SessionService.GetInstance().Type != SessionService.SessionType.Demo)

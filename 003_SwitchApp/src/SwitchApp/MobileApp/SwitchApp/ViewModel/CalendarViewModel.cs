@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using SwitchApp.Bluetooth;
 using SwitchApp.Devices;
 using SwitchApp.Tools.Style;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.ViewModel
 {

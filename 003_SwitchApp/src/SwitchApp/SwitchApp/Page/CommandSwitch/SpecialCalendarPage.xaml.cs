@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using XFShapeView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.CommandSwitch
 {
@@ -160,7 +161,7 @@ namespace SwitchApp.Page.CommandSwitch
         /// Delete all schedules.
         /// </summary>
         /// <returns></returns>
-        private async Task btnDelete_Clicked(object sender, EventArgs e)
+        private async void btnDelete_Clicked(object sender, EventArgs e)
         {
             // Demo mode / no device is connected
             if (SessionService.GetInstance().Type == SessionService.SessionType.Demo)
@@ -229,7 +230,7 @@ namespace SwitchApp.Page.CommandSwitch
         /// <param name="sender"></param>
         /// <param name="e"></param>
         /// <returns></returns>
-        private async Task btnValidate_Clicked(object sender, EventArgs e)
+        private async void btnValidate_Clicked(object sender, EventArgs e)
         {
             // Demo mode
             if (SessionService.GetInstance().Type == SessionService.SessionType.Demo)

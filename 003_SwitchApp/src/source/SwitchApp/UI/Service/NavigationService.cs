@@ -135,6 +135,7 @@ namespace SwitchApp.Service
                 case NavigablePage.Lightning:
                     SessionService.GetInstance().IsLoadingNeeded = true;
                     page = new LightingPage((GroupDevice)arguments[0]); break;
+                case NavigablePage.Week:
                 case NavigablePage.Cal:
                     page = new CalendarPage((GroupDevice)arguments[0]); break;
                 case NavigablePage.Parameter:
@@ -183,7 +184,7 @@ namespace SwitchApp.Service
                 }
                 if (item.TargetType == typeof(InitialisationPage)) SessionService.GetInstance().ScanInitMode = false;
                 if (item.TargetType == typeof(InitialisationPage)) NavigateTo(NavigablePage.Initialisation);
-
+                else
                 resetMainNavigation(item.TargetType);
 
                 ((Page.Menu.MenuPage)mainPage.Master).LvMasterPageItems.SelectedItem = null;

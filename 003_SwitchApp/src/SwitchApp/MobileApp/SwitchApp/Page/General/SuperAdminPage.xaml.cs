@@ -14,15 +14,12 @@ using SwitchApp.Devices;
 using SwitchApp.Bluetooth.Events;
 using SwitchApp.ViewModel;
 using SwitchApp.CSR;
-using SwitchApp.Global;
-using SwitchApp.Tools.Avatar;
 using SwitchApp.Tools.Style;
 using Messier16.Forms.Controls;
-using SwitchApp.Content;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using SwitchApp.Content.Progression;
 using System.Resources;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.General
 {

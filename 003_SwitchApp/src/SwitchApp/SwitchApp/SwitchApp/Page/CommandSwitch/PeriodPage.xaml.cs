@@ -6,7 +6,6 @@ using SwitchApp.Bluetooth;
 using SwitchApp.Bluetooth.Events;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
-using SwitchApp.Model;
 using SwitchApp.Page.General;
 using SwitchApp.Service;
 using Syncfusion.SfPicker.XForms;
@@ -18,6 +17,7 @@ using System.Xml.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SwitchApp.Tools.Style;
+using Device = Xamarin.Forms.Device;
 
 namespace SwitchApp.Page.CommandSwitch
 {
