@@ -92,6 +92,8 @@ namespace Xamarin.Forms
 
         internal void SetValue(BindableProperty property, object value, bool toSource)
         {
+            if (value != null && !property.ReturnType.IsInstanceOfType(value))
+                value = XamlLoader.Convert(value, property.ReturnType);
             var old = GetValue(property);
             values[property] = value;
             if (Equals(old, value))
