@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms: animations. A timer steps each animation on the main thread until its length has passed;
 // at the end of a cycle the last step runs, then repeat(), then finished(value, cancelled); it restarts while repeat() says so.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
 
@@ -20,12 +21,36 @@ namespace Xamarin.Forms
 
     public static class AnimationExtensions
     {
+        static readonly Dictionary<(IAnimatable, string), Action> running = new Dictionary<(IAnimatable, string), Action>();
+
+        // A new animation of the same name on the same element aborts the running one (finished(1, true)).
         public static void Animate(this IAnimatable self, string name, Animation animation, uint rate = 16, uint length = 250,
             Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
         {
-            Run(rate, length, easing, animation.Step, () =>
+            var key = (self, name);
+            bool stopped = false;
+            Action abort = null;
+            abort = () =>
             {
+                stopped = true;
+                finished?.Invoke(1, true);
+            };
+            Action previous;
+            lock (running)
+            {
+                running.TryGetValue(key, out previous);
+                running[key] = abort;
+            }
+            previous?.Invoke();
+            Run(rate, length, easing, v => { if (!stopped) animation.Step(v); }, () =>
+            {
+                if (stopped)
+                    return false;
                 bool again = repeat != null && repeat();
+                if (!again)
+                    lock (running)
+                        if (running.TryGetValue(key, out var current) && current == abort)
+                            running.Remove(key);
                 finished?.Invoke(1, false);
                 return again;
             });
