@@ -26,9 +26,7 @@ namespace Android.Content
 
 	public sealed class ComponentName : Java.Lang.Object
 	{
-		internal ComponentName(Type cls) { ClassName = cls.FullName; }
-
-		public string ClassName { get; }
+		internal ComponentName() { }
 	}
 
 	public class Intent : Java.Lang.Object
@@ -58,7 +56,7 @@ namespace Android.Content
 			{
 				if (!boundServices.TryGetValue(service.Component, out IBinder binder))
 					boundServices[service.Component] = binder = ((Service)Activator.CreateInstance(service.Component)).OnBind(service);
-				conn.OnServiceConnected(new ComponentName(service.Component), binder);
+				conn.OnServiceConnected(new ComponentName(), binder);
 			}, 0);
 			return true;
 		}
@@ -141,15 +139,12 @@ namespace Android.App
 
 		public ScreenOrientation RequestedOrientation { get; set; }
 
-		public bool IsFinishing { get; private set; }
-
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 
 		internal void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
 
 		public void Finish()
 		{
-			IsFinishing = true;
 			Console.WriteLine("[Android] " + GetType().Name + " finishes");
 		}
 

@@ -55,7 +55,7 @@ namespace Com.Csr.Mesh
 		Handler handler;
 		BluetoothAdapter.ILeScanCallback leScanCallback;
 		string network;
-		int ttl, lastRequest, nextDeviceId = 0x8001;
+		int lastRequest, nextDeviceId = 0x8001;
 		bool discovery, disconnecting, completePending;
 		BluetoothGatt link;
 		SimulatedSwitch bridge;
@@ -81,11 +81,6 @@ namespace Com.Csr.Mesh
 			{
 				case "onBind(Landroid/content/Intent;)Landroid/os/IBinder;":
 					return binder.Handle;
-				case "setTTL(I)V":
-					ttl = args[0].I;
-					return null;
-				case "getTTL()I":
-					return ttl;
 				case "setHandler(Landroid/os/Handler;)V":
 					handler = JNIEnv.Java<Handler>(args[0].L);
 					return null;
@@ -98,7 +93,8 @@ namespace Com.Csr.Mesh
 				case "setDeviceDiscoveryFilterEnabled(Z)V":
 					discovery = args[0].Z;
 					return null;
-				case "setMeshListeningMode(ZZ)V":  // the simulated mesh is always heard through the bridge
+				case "setTTL(I)V":
+				case "setMeshListeningMode(ZZ)V":  // neither changes anything in the simulated mesh
 					return null;
 				case "setNextDeviceId(I)V":
 					nextDeviceId = args[0].I;

@@ -52,11 +52,9 @@ namespace Android.OS
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 		readonly List<Entry> queue = new List<Entry>();
 
-		Looper() { Thread = Thread.CurrentThread; }
+		Looper() { }
 
 		public static Looper MainLooper { get; private set; }
-
-		public Thread Thread { get; }
 
 		public static Looper MyLooper() => current;
 
