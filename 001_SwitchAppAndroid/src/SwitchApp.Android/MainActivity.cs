@@ -7,12 +7,10 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Android.Util;
 using Com.Csr.Mesh;
 using Android.Bluetooth;
 using SwitchApp.CSR;
-using Android.Bluetooth.Le;
 using SwitchApp.Bluetooth;
 using SwitchApp.Devices;
 using System.Text;
@@ -25,6 +23,7 @@ using SwitchApp.Droid.Permissions;
 using SwitchApp.Permissions;
 using Messier16.Forms.Android.Controls;
 using Acr.UserDialogs;
+using BluetoothAdapter = Android.Bluetooth.BluetoothAdapter;
 
 namespace SwitchApp.Droid
 {

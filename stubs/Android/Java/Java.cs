@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Android's Java.Lang / Java.Util bindings: Java.Lang.Object (every instance has a
-// unique non-zero Handle, mapped back to it by JNIEnv), IRunnable, Exception, and java.util.UUID.
+// unique non-zero Handle, mapped back to it by JNIEnv), IRunnable, Exception, java.util.UUID and java.util.Locale
+// (the phone's language is the process's culture).
 using System;
 using Android.Runtime;
 
@@ -56,5 +57,16 @@ namespace Java.Util
 		public static UUID FromString(string name) => new UUID(Guid.Parse(name).ToString());
 
 		public override string ToString() => text;
+	}
+
+	public sealed class Locale : Java.Lang.Object
+	{
+		readonly string name;
+
+		Locale(string name) { this.name = name; }
+
+		public static Locale Default => new Locale(System.Globalization.CultureInfo.CurrentCulture.Name.Replace('-', '_'));
+
+		public override string ToString() => name;
 	}
 }

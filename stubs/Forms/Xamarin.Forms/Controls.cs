@@ -95,6 +95,8 @@ namespace Xamarin.Forms
         // User entry point when set by a caller: raises TextChanged.
         public string Text { get { return (string)GetValue(TextProperty); } set { Device.RunOnMainThread(() => SetValue(TextProperty, value)); } }
 
+        public string Placeholder { get; set; }
+
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
 
@@ -147,6 +149,9 @@ namespace Xamarin.Forms
         public SeparatorVisibility SeparatorVisibility { get; set; }
         public Color SeparatorColor { get; set; }
 
+        // Nothing is drawn: the rows' template is kept, no cell is made.
+        public DataTemplate ItemTemplate { get; set; }
+
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
     }
 
@@ -198,6 +203,14 @@ namespace Xamarin.Forms
         {
             Device.RunOnMainThread(() => PanUpdated?.Invoke(view, new PanUpdatedEventArgs(statusType, totalX, totalY)));
         }
+    }
+
+    public class TextCell : Element
+    {
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(TextCell));
+
+        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
+        public Color TextColor { get; set; }
     }
 
     public class DataTemplate

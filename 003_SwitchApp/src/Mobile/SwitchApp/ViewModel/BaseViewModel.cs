@@ -1,5 +1,6 @@
 using System.ComponentModel;
 
+using Acr.UserDialogs;
 
 namespace SwitchApp.ViewModel
 {
