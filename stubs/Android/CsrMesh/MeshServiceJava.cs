@@ -144,6 +144,7 @@ namespace Com.Csr.Mesh
 				{
 					bridge = SimulatedMesh.Switches.First(s => s.Device == gatt.Device);
 					Post(LeConnected, Extras(("DEVICEADDRESS", bridge.Address)), 0);
+					appearances.Change(300, AppearanceMillis);  // the bridge hears the unassociated switches at once
 					return;
 				}
 				gatt.Close();

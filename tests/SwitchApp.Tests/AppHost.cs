@@ -1,0 +1,131 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Com.Csr.Mesh;
+using Rg.Plugins.Popup.Services;
+using SwitchApp.Droid;
+using SwitchApp.Page.CommandSwitch;
+using SwitchApp.Page.General;
+using SwitchApp.Service;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+using Xunit;
+using ZXing;
+using ZXing.Common;
+using ZXing.Net.Mobile.Forms;
+
+namespace SwitchApp.Tests
+{
+	// The tests that run the app share it: one app per test process, started as the launcher starts it.
+	[CollectionDefinition("app")]
+	public class AppCollection : ICollectionFixture<AppHost>
+	{
+	}
+
+	public class AppHost
+	{
+		public static readonly string Storage = Path.Combine(Path.GetTempPath(), "switchapp-tests-" + Environment.ProcessId);
+
+		public AppHost()
+		{
+			Directory.CreateDirectory(Storage);
+			// The first-launch notice was seen before (its own test asks for it again).
+			File.WriteAllText(Path.Combine(Storage, "launch.xml"), "");
+			Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", Storage);
+			ActivityThread.Launch<MainActivity>();
+			WaitPage<SelectionPage>();
+		}
+
+		// Back to the selection page, as the app's own navigation does it.
+		public static SelectionPage ToSelection()
+		{
+			OnMain(() => NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Selection));
+			return WaitPage<SelectionPage>();
+		}
+
+		// The user taps a choice of the selection page: 0 saved profile, 1 another access point, 2 demo.
+		public static void Choose(int choice)
+		{
+			SelectionPage selection = WaitPage<SelectionPage>();
+			OnMain(() =>
+			{
+				var list = (SfListView)selection.Content;
+				list.SendTapped(list.ItemsSource.Cast<object>().ElementAt(choice));
+			});
+		}
+
+		public static OnOffPage StartDemo()
+		{
+			ToSelection();
+			Choose(2);
+			return WaitPage<OnOffPage>();
+		}
+
+		// The camera of the QR code page sees a code.
+		public static void Scan(string code)
+		{
+			ScanQrCodePage page = WaitPage<ScanQrCodePage>();
+			var frame = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 240, Height = 240 } }.Write(code);
+			ZXingScannerView scanner = Wait(() => page.FindByName<StackLayout>("slScanner").Children.OfType<ZXingScannerView>().FirstOrDefault());
+			scanner.SendFrame(frame.Pixels, frame.Width, frame.Height);
+		}
+
+		// New switches, then the user connects with an admin QR code: initialisation associates the lamps.
+		public static OnOffPage StartBluetooth(int lamps = 3)
+		{
+			SimulatedMesh.Build(lamps, 1);
+			ToSelection();
+			Choose(1);
+			Scan("12345678-A4;admin");
+			return WaitPage<OnOffPage>(180);
+		}
+
+		// The page on screen: the top popup, else the innermost page of the main page.
+		public static Xamarin.Forms.Page Shown
+		{
+			get
+			{
+				Xamarin.Forms.Page page = PopupNavigation.PopupStack.LastOrDefault();
+				if (page != null)
+					return page;
+				for (page = Application.Current?.MainPage; page != null;)
+				{
+					var next = (page as MasterDetailPage)?.Detail ?? (page as NavigationPage)?.CurrentPage;
+					if (next == null)
+						return page;
+					page = next;
+				}
+				return null;
+			}
+		}
+
+		public static T WaitPage<T>(int seconds = 60) where T : Xamarin.Forms.Page
+		{
+			return Wait(() => Shown as T, seconds, "page " + typeof(T).Name);
+		}
+
+		// Polls the probe (on the main thread) until it gives a value.
+		public static T Wait<T>(Func<T> probe, int seconds = 30, string what = null)
+		{
+			var watch = Stopwatch.StartNew();
+			while (true)
+			{
+				T value = default(T);
+				Device.RunOnMainThread(() => value = probe());
+				if (!Equals(value, default(T)))
+					return value;
+				if (watch.Elapsed.TotalSeconds > seconds)
+					throw new TimeoutException("waited for " + (what ?? "a condition"));
+				Thread.Sleep(50);
+			}
+		}
+
+		public static void OnMain(Action action)
+		{
+			Device.RunOnMainThread(action);
+		}
+	}
+}
