@@ -6,6 +6,7 @@ using System.Threading;
 using Android.App;
 using Com.Csr.Mesh;
 using Rg.Plugins.Popup.Services;
+using SwitchApp.Bluetooth;
 using SwitchApp.Droid;
 using SwitchApp.Page.CommandSwitch;
 using SwitchApp.Page.General;
@@ -39,10 +40,15 @@ namespace SwitchApp.Tests
 			WaitPage<SelectionPage>();
 		}
 
-		// Back to the selection page, as the app's own navigation does it.
+		// Back to the selection page, as the app's own navigation does it (popups left open are closed).
 		public static SelectionPage ToSelection()
 		{
-			OnMain(() => NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Selection));
+			OnMain(() =>
+			{
+				while (PopupNavigation.PopupStack.Count > 0)
+					PopupNavigation.PopAsync(false);
+				NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Selection);
+			});
 			return WaitPage<SelectionPage>();
 		}
 
@@ -81,6 +87,20 @@ namespace SwitchApp.Tests
 			Choose(1);
 			Scan("12345678-A4;admin");
 			return WaitPage<OnOffPage>(180);
+		}
+
+		// The main page over a network of that many associated lamps: the current one if it is such, else a new one.
+		public static OnOffPage Bluetooth(int lamps = 3)
+		{
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			bool ready = false;
+			OnMain(() => ready = SessionService.GetInstance().Type == SessionService.SessionType.Regular && !bluetooth.IsSuperAdmin
+				&& bluetooth.IsInitializationComplete && SimulatedMesh.Switches.Count == lamps
+				&& bluetooth.GetIlluminations().Count(l => l.IsAssociated) == lamps && PopupNavigation.PopupStack.Count == 0);
+			if (!ready)
+				return StartBluetooth(lamps);
+			OnMain(() => NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Main));
+			return WaitPage<OnOffPage>();
 		}
 
 		// The page on screen: the top popup, else the innermost page of the main page.
