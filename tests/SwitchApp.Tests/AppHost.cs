@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using Android.App;
 using Com.Csr.Mesh;
@@ -36,6 +38,7 @@ namespace SwitchApp.Tests
 			// The first-launch notice was seen before (its own test asks for it again).
 			File.WriteAllText(Path.Combine(Storage, "launch.xml"), "");
 			Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", Storage);
+			Console.SetOut(new ConsoleLog(Console.Out));
 			ActivityThread.Launch<MainActivity>();
 			WaitPage<SelectionPage>();
 		}
@@ -146,6 +149,29 @@ namespace SwitchApp.Tests
 		public static void OnMain(Action action)
 		{
 			Device.RunOnMainThread(action);
+		}
+
+		// The console lines of the run (pages shown, dialogs, toasts), in order.
+		public static readonly ConcurrentQueue<string> Lines = new ConcurrentQueue<string>();
+
+		sealed class ConsoleLog : TextWriter
+		{
+			readonly TextWriter console;
+
+			public ConsoleLog(TextWriter console)
+			{
+				this.console = console;
+			}
+
+			public override Encoding Encoding => console.Encoding;
+
+			public override void Write(char value) => console.Write(value);
+
+			public override void WriteLine(string value)
+			{
+				Lines.Enqueue(value);
+				console.WriteLine(value);
+			}
 		}
 	}
 }

@@ -9,6 +9,7 @@ using ZXing.Net.Mobile.Forms;
 
 namespace SwitchApp.Tests
 {
+	[Collection("app")]  // it moves the storage folder: not while the app runs a test
 	public class ScannerAndStorageTests
 	{
 		[Fact]
@@ -30,6 +31,7 @@ namespace SwitchApp.Tests
 		public async Task GroupsXmlWrittenToLocalStorageIsReadBackThenDeleted()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "switchapp-storage-" + Guid.NewGuid().ToString("N"));
+			string appFolder = Environment.GetEnvironmentVariable("SWITCHAPP_STORAGE");
 			Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", folder);
 			try
 			{
@@ -45,7 +47,7 @@ namespace SwitchApp.Tests
 			}
 			finally
 			{
-				Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", null);
+				Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", appFolder);
 				Directory.Delete(folder, true);
 			}
 		}

@@ -89,6 +89,7 @@ namespace SwitchApp.Page.General
             //Click dans l'advertisement page avant la fin de l'association
             BluetoothService.GetInstance().SingleDeviceAssociated -= onDeviceAssociated;
             BluetoothService.GetInstance().AssociationProgress -= onAssociationProgress;
+            BluetoothService.GetInstance().MeshServiceConnected -= onMeshServiceConnected;
             GroupDevice all = new GroupDevice(0, "");
             BluetoothService.GetInstance().SynchronizeGroupSystemTime(all);
         }

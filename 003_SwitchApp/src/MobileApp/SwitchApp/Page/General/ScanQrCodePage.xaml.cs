@@ -88,6 +88,7 @@ namespace SwitchApp.Page.General
                     //Initialiser les variables de rôle
                     SessionService.GetInstance().IsAdmin = false;
                     BluetoothService.GetInstance().IsSuperAdmin = false;
+                    SessionService.GetInstance().IsSuperAdmin = false;
 
                     //Pour vérifier que le qrcode est admin ou superadmin
                     if (resultQRCode.Contains(";"))
