@@ -35,7 +35,7 @@ namespace SwitchApp.Droid
         public void SetNextDeviceId(int deviceId) { Activity.SetNextDeviceId(deviceId); }
         public void SetDiscoverDevices(Boolean isDiscoverable) { Activity.SetDiscoverDevices(isDiscoverable); }
         public void SetDeviceSystemTime(int deviceId) { Activity.SetDeviceSystemTime(deviceId); }
-        public void CloseApplication() { Activity.Dispose(); Activity.Finish(); }
+        public void CloseApplication() { Activity.DisconnectDevice(); }
         public void RefreshAllLightState() { Activity.RefreshAllLightState(); }
         public void RestartBluetooth() { Activity.RestartBluetooth(); }
         public void StopScan() { Activity.StopScan(); }

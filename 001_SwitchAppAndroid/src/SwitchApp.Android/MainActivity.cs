@@ -786,6 +786,7 @@ namespace SwitchApp.Droid
                                 }
                                 else
                                 {
+                                    if (_currentGroupDevice != null)
                                     m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                 }
                             }
@@ -794,6 +795,7 @@ namespace SwitchApp.Droid
                                 this.m_meshHandler.RemoveCallbacks(this.m_sendNextPacket);
                                 if (_datePeriodGroups.First() != null)
                                 {
+                                    if (_currentGroupDevice != null)
                                     m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, false);
                                 }
                             }
@@ -1461,6 +1463,7 @@ namespace SwitchApp.Droid
                     if (timeCount >= 100)
                         break;
                     await Task.Delay(100);
+                    timeCount++;
                 }
                 _isServicesDiscovered = false;
 
@@ -1498,6 +1501,7 @@ namespace SwitchApp.Droid
                 if (timeCount >= 100)
                     break;
                 await Task.Delay(100);
+                timeCount++;
             }
             _isDisconnected = false;
             selectedCharacteristic = null;

@@ -121,13 +121,23 @@ namespace Android.Bluetooth
 
 	public sealed class BluetoothDevice : Java.Lang.Object
 	{
+		readonly Peripheral remote;
+
 		internal BluetoothDevice(Peripheral remote, string address)
 		{
-			Remote = remote;
+			this.remote = remote;
 			Address = address;
 		}
 
-		internal Peripheral Remote { get; }
+		// A device is known by its address: whatever peripheral now holds it (switches rebuilt with SimulatedMesh.Build).
+		internal Peripheral Remote
+		{
+			get
+			{
+				lock (Peripheral.Air)
+					return Peripheral.Air.FirstOrDefault(p => p.Device.Address == Address) ?? remote;
+			}
+		}
 
 		public string Address { get; }
 

@@ -118,6 +118,9 @@ namespace Com.Csr.Mesh
 
 		public bool IsOn { get; internal set; } = true;
 
+		// The switch's clock, running since it was last set.
+		public DateTime Clock => clock + (DateTime.UtcNow - clockSetAt);
+
 		// Power loss drops the GATT links (e.g. the bridge link); the switch then neither advertises nor answers.
 		public bool Powered
 		{
@@ -216,7 +219,7 @@ namespace Com.Csr.Mesh
 				case 0x16:
 					return Status(SetClock(p));
 				case 0x18:
-					DateTime now = clock + (DateTime.UtcNow - clockSetAt);
+					DateTime now = Clock;
 					return new[] { (byte)(now.Year >> 8), (byte)now.Year, (byte)now.Month, (byte)now.Day, (byte)(((int)now.DayOfWeek + 6) % 7), (byte)now.Hour, (byte)now.Minute, (byte)now.Second };
 				case 0x1c:
 				case 0x1e:

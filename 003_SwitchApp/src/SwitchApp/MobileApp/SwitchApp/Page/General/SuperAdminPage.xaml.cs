@@ -372,6 +372,7 @@ namespace SwitchApp.Page.General
             }
             m_nameChangeEnded = false;
             devicesRenamedList.Add(device_rename);
+            m_devicesToRenameList.Remove(device_rename);
 
             m_bluetoothDevicesList.Remove(device_rename);
             lvDevice.SelectedItems.Remove(device_rename);

@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Com.Csr.Mesh;
+using Messier16.Forms.Controls;
+using SwitchApp.Bluetooth;
+using SwitchApp.Bluetooth.Events;
+using SwitchApp.Devices;
+using SwitchApp.Page.CommandSwitch;
+using SwitchApp.Page.General;
+using SwitchApp.Service;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SwitchApp.Tests
+{
+	// Jobs over the simulated mesh: the super-admin reset of a bridge, the clock set on leaving the initialisation,
+	// the move to another bridge; and the protocol rules they rest on.
+	[Collection("app")]
+	public class MeshJobsTests
+	{
+		[Fact]
+		public void TheSuperAdminResetsABridgeThenAssociatesRenamesAndReleasesIt()
+		{
+			AppHost.StartBluetooth(3);
+			SimulatedSwitch bridge = SimulatedMesh.Switches[0];
+			string lampName = bridge.Name;
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			// The bridge had been given another name.
+			AppHost.OnMain(() => bluetooth.ChangeDeviceName(bluetooth.GetIlluminations().First(l => l.MacAddress == bridge.Address), "SALON"));
+			AppHost.Wait(() => bluetooth.GetDevices().Any(d => d.Name == bridge.Name && d.Name.StartsWith("SALON")));
+			try
+			{
+				AppHost.ToSelection();
+				AppHost.Choose(1);
+				AppHost.Scan("12345678-A4;superadmin");
+				SuperAdminPage page = AppHost.WaitPage<SuperAdminPage>();
+				var list = page.FindByName<SfListView>("lvDevice");
+				SingleDeviceItem row = AppHost.Wait(() => list.ItemsSource?.Cast<SingleDeviceItem>().FirstOrDefault(i => i.Device.Name == bridge.Name));
+				AppHost.OnMain(() => list.SendTapped(row));
+				list.RowOf(row).FindByName<Checkbox>("cbDevice").Checked = true;
+				Button reset = page.FindByName<Button>("btnReset");
+				reset.SendClicked();
+				AppHost.Wait(() => reset.IsEnabled, 300);
+
+				// Reset over GATT, associated again, renamed LAMP_ + the end of its MAC, then released with the others.
+				Assert.Equal(lampName, bridge.Name);
+				Assert.All(SimulatedMesh.Switches, s => Assert.Equal(0, s.DeviceId));
+				Thread.Sleep(6500);  // the release is sent a second time 6 s later
+			}
+			finally
+			{
+				AppHost.OnMain(() => SessionService.GetInstance().IsSuperAdmin = bluetooth.IsSuperAdmin = false);
+			}
+		}
+
+		[Fact]
+		public void LeavingTheInitialisationSetsTheSwitchesClocks()
+		{
+			AppHost.StartBluetooth(3);
+
+			Assert.All(SimulatedMesh.Switches, s => Assert.InRange(AppHost.Wait(() => s.Clock.Year > 2000 ? s.Clock : (DateTime?)null).Value,
+				DateTime.Now.AddSeconds(-5), DateTime.Now.AddSeconds(5)));
+		}
+
+		[Fact]
+		public void WhenItsBridgeIsLostTheAppMovesToTheNextAndGoesOnSwitching()
+		{
+			SimulatedMesh.Build(3, 2);
+			AppHost.ToSelection();
+			AppHost.Choose(1);
+			AppHost.Scan("12345678-A4;admin");
+			OnOffPage onOff = AppHost.WaitPage<OnOffPage>(180);
+			SimulatedSwitch lost = SimulatedMesh.Switches[0];
+			using (var transcript = new Transcript())
+			{
+				try
+				{
+					lost.Powered = false;
+					AppHost.Wait(() => transcript.Shows("[success] Connexion au bluetooth complete"));
+					Assert.True(transcript.Shows("[loading] Connexion au bluetooth perdu"));
+
+					var foreground = onOff.FindByName<StackLayout>("slForeground");
+					AppHost.OnMain(() => foreground.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(foreground));
+					Assert.True(AppHost.Wait(() => SimulatedMesh.Switches.Skip(1).All(s => !s.IsOn)));
+				}
+				finally
+				{
+					lost.Powered = true;
+				}
+			}
+		}
+
+		// The schedule sent again when a lamp did not answer is 20 bytes long: three packets, which the lamp puts together.
+		[Fact]
+		public void AScheduleResentInThreePacketsReachesTheLampWhole()
+		{
+			AppHost.Bluetooth(3);
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
+			var read = new List<byte[]>();
+			EventHandler<DateTimingGroupEventArgs> found = (sender, e) => read.Add(e.DateTiming.GetByteDateTimingGroup());
+			bluetooth.DateTimingGroupFoundEvent += found;
+			try
+			{
+				lamp.Powered = false;
+				AppHost.OnMain(() => bluetooth.SetDeviceWorkTimeSchedulerMode(new GroupDevice(lamp.DeviceId, ""), new TimeSpan(8, 0, 0), new TimeSpan(12, 30, 0)));
+				Thread.Sleep(1000);
+				lamp.Powered = true;
+				Thread.Sleep(6500);  // sent again 6 s after the first send
+
+				AppHost.OnMain(() => bluetooth.GetWorkTime(new GroupDevice(lamp.DeviceId, "")));
+				Assert.Equal(new byte[] { 0, 127, 8, 0, 12, 30, 0, 0, 0, 0 }, AppHost.Wait(() => read.FirstOrDefault()).Take(10));
+			}
+			finally
+			{
+				bluetooth.DateTimingGroupFoundEvent -= found;
+				lamp.Powered = true;
+			}
+		}
+
+		// Every lamp of a group answers each step of a command sent to the group: the late answers must not crash the app.
+		[Fact]
+		public void TwoPeriodsWrittenToAllLampsReachThemWithoutCrashingTheApp()
+		{
+			AppHost.Bluetooth(3);
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			var all = new GroupDevice(10, "");
+			var read = new List<DatePeriodGroup>();
+			EventHandler<DatePeriodGroupEventArgs> found = (sender, e) => read.Add(e.DatePeriod);
+			using (var transcript = new Transcript())
+			{
+				AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(all, new List<DatePeriodGroup>
+				{
+					new DatePeriodGroup { StartDay = 1, StartMonth = 3, EndDay = 30, EndMonth = 6 },
+					new DatePeriodGroup { StartDay = 1, StartMonth = 9, EndDay = 31, EndMonth = 10 },
+				}));
+				Thread.Sleep(5000);  // the second period goes 3 s after the first is answered
+				bluetooth.DatePeriodGroupFoundEvent += found;
+				try
+				{
+					AppHost.OnMain(() => bluetooth.GetWorkPeriod(all));
+					AppHost.Wait(() => read.Count == 2);
+				}
+				finally
+				{
+					bluetooth.DatePeriodGroupFoundEvent -= found;
+				}
+
+				Assert.Equal(new[] { "1/3-30/6", "1/9-31/10" }, read.Select(p => p.StartDay + "/" + p.StartMonth + "-" + p.EndDay + "/" + p.EndMonth));
+				Assert.False(transcript.Shows("FATAL EXCEPTION"));
+			}
+		}
+
+		// What the console shows while the transcript is open (it still reaches the console).
+		sealed class Transcript : TextWriter
+		{
+			readonly TextWriter console = Console.Out;
+			readonly StringBuilder text = new StringBuilder();
+
+			public Transcript() { Console.SetOut(this); }
+
+			public override Encoding Encoding => console.Encoding;
+
+			public override void Write(char value)
+			{
+				lock (text)
+					text.Append(value);
+				console.Write(value);
+			}
+
+			public bool Shows(string line)
+			{
+				lock (text)
+					return text.ToString().Contains(line);
+			}
+
+			protected override void Dispose(bool disposing) => Console.SetOut(console);
+		}
+	}
+}
