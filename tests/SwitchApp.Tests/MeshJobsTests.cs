@@ -54,7 +54,10 @@ namespace SwitchApp.Tests
 			}
 			finally
 			{
+				// As after a restart of the app: no super-admin flag, the periodic scan on again.
 				AppHost.OnMain(() => SessionService.GetInstance().IsSuperAdmin = bluetooth.IsSuperAdmin = false);
+				AppHost.ToSelection();
+				AppHost.OnMain(() => BluetoothManager.BluetoothAdapter.StartScan());
 			}
 		}
 
