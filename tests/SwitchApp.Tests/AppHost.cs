@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using Android.App;
 using Com.Csr.Mesh;
@@ -89,18 +90,27 @@ namespace SwitchApp.Tests
 			return WaitPage<OnOffPage>(180);
 		}
 
-		// The main page over a network of that many associated lamps: the current one if it is such, else a new one.
+		// The main page, as the admin, over a network of that many associated lamps: the current one if it is such (left for
+		// the demo or not), else a new one.
 		public static OnOffPage Bluetooth(int lamps = 3)
 		{
 			BluetoothService bluetooth = BluetoothService.GetInstance();
-			bool ready = false;
-			OnMain(() => ready = SessionService.GetInstance().Type == SessionService.SessionType.Regular && !bluetooth.IsSuperAdmin
+			bool ready = false, demo = false;
+			OnMain(() => ready = SessionService.GetInstance().Type != SessionService.SessionType.NotSet && SessionService.GetInstance().IsAdmin && !bluetooth.IsSuperAdmin
 				&& bluetooth.IsInitializationComplete && SimulatedMesh.Switches.Count == lamps
 				&& bluetooth.GetIlluminations().Count(l => l.IsAssociated) == lamps && PopupNavigation.PopupStack.Count == 0);
+			OnMain(() => demo = SessionService.GetInstance().Type == SessionService.SessionType.Demo);
 			if (!ready)
 				return StartBluetooth(lamps);
-			OnMain(() => NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Main));
-			return WaitPage<OnOffPage>();
+			if (!demo)
+			{
+				OnMain(() => NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Main));
+				return WaitPage<OnOffPage>();
+			}
+			// Back from the demo as a person does: the saved (admin) profile.
+			ToSelection();
+			Choose(0);
+			return Initialised();
 		}
 
 		// The page on screen: the top popup, else the innermost page of the main page.
@@ -146,6 +156,51 @@ namespace SwitchApp.Tests
 		public static void OnMain(Action action)
 		{
 			Device.RunOnMainThread(action);
+		}
+
+		// The main page after an initialisation page, once that page's lamp animation has ended its round (when it
+		// stops it looks at the session type: a demo started meanwhile would be sent to the main page again).
+		public static OnOffPage Initialised()
+		{
+			OnOffPage page = WaitPage<OnOffPage>(60);
+			Thread.Sleep(1500);
+			return page;
+		}
+
+		// What the console showed (pages, dialogs, toasts) since the last Listen().
+		public static string Said
+		{
+			get { lock (said) return said.ToString(); }
+		}
+
+		public static void Listen()
+		{
+			lock (said)
+			{
+				if (!listening)
+					Console.SetOut(new Tee(Console.Out));
+				listening = true;
+				said.Clear();
+			}
+		}
+
+		static readonly StringBuilder said = new StringBuilder();
+		static bool listening;
+
+		sealed class Tee : TextWriter
+		{
+			readonly TextWriter to;
+
+			public Tee(TextWriter to) { this.to = to; }
+
+			public override Encoding Encoding => to.Encoding;
+
+			public override void Write(char value)
+			{
+				lock (said)
+					said.Append(value);
+				to.Write(value);
+			}
 		}
 	}
 }

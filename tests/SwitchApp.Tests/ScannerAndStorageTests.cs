@@ -9,6 +9,8 @@ using ZXing.Net.Mobile.Forms;
 
 namespace SwitchApp.Tests
 {
+	// In the app's collection: the app's own storage setting is borrowed for a moment, then given back.
+	[Collection("app")]
 	public class ScannerAndStorageTests
 	{
 		[Fact]
@@ -30,6 +32,7 @@ namespace SwitchApp.Tests
 		public async Task GroupsXmlWrittenToLocalStorageIsReadBackThenDeleted()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "switchapp-storage-" + Guid.NewGuid().ToString("N"));
+			string before = Environment.GetEnvironmentVariable("SWITCHAPP_STORAGE");
 			Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", folder);
 			try
 			{
@@ -45,7 +48,7 @@ namespace SwitchApp.Tests
 			}
 			finally
 			{
-				Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", null);
+				Environment.SetEnvironmentVariable("SWITCHAPP_STORAGE", before);
 				Directory.Delete(folder, true);
 			}
 		}

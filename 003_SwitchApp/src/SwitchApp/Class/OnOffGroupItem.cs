@@ -15,7 +15,7 @@ namespace SwitchApp.Class
             this.id = id;
             Name = name ?? device.Name;
             IsSelected = isSelected;
-            IsSwitchedOn = isSwitchedOn;
+            IsSwitchedOn = isSwitchedOn || device != null && device.GetPowered();
             IsAllGroups = isAllGroups;
             IsAddGroup = isAddGroup;
         }

@@ -212,7 +212,7 @@ namespace SwitchApp.Page.CommandSwitch
             else
                 SessionService.GetInstance().SelectedGroup = null;
 
-            lvIlluminations.SelectionMode = lGroup.IsAllGroups ? Syncfusion.ListView.XForms.SelectionMode.Multiple : Syncfusion.ListView.XForms.SelectionMode.None;
+            lvIlluminations.SelectionMode = lGroup.IsAllGroups ? Syncfusion.ListView.XForms.SelectionMode.None : Syncfusion.ListView.XForms.SelectionMode.Multiple;
             lvIlluminations.RefreshView();
 
             refreshScreen();
