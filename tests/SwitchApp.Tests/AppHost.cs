@@ -85,25 +85,52 @@ namespace SwitchApp.Tests
 		// New switches, then the user connects with an admin QR code: initialisation associates the lamps.
 		public static OnOffPage StartBluetooth(int lamps = 3)
 		{
+			Settle();
 			SimulatedMesh.Build(lamps, 1);
 			ToSelection();
 			Choose(1);
 			Scan("12345678-A4;admin");
-			return WaitPage<OnOffPage>(180);
+			return Queried(WaitPage<OnOffPage>(180));
 		}
 
-		// The main page over a network of that many associated lamps: the current one if it is such, else a new one.
+		// The app goes on querying the network for a few seconds after its main page shows (until ten ids in a row
+		// time out): a new initialisation started meanwhile would run beside that query. A person's pause is longer.
+		public static void Settle()
+		{
+			TimeSpan wait = queried.AddSeconds(8) - DateTime.UtcNow;
+			if (wait > TimeSpan.Zero)
+				Thread.Sleep(wait);
+		}
+
+		static OnOffPage Queried(OnOffPage page)
+		{
+			queried = DateTime.UtcNow;
+			return page;
+		}
+
+		static DateTime queried = DateTime.MinValue;
+
+		// The main page, as the admin, over a network of that many associated lamps: the current one if it is such (left for
+		// the demo or not), else a new one.
 		public static OnOffPage Bluetooth(int lamps = 3)
 		{
 			BluetoothService bluetooth = BluetoothService.GetInstance();
-			bool ready = false;
-			OnMain(() => ready = SessionService.GetInstance().Type == SessionService.SessionType.Regular && !bluetooth.IsSuperAdmin
+			bool ready = false, demo = false;
+			OnMain(() => ready = SessionService.GetInstance().Type != SessionService.SessionType.NotSet && SessionService.GetInstance().IsAdmin && !bluetooth.IsSuperAdmin
 				&& bluetooth.IsInitializationComplete && SimulatedMesh.Switches.Count == lamps
 				&& bluetooth.GetIlluminations().Count(l => l.IsAssociated) == lamps && PopupNavigation.PopupStack.Count == 0);
+			OnMain(() => demo = SessionService.GetInstance().Type == SessionService.SessionType.Demo);
 			if (!ready)
 				return StartBluetooth(lamps);
-			OnMain(() => NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Main));
-			return WaitPage<OnOffPage>();
+			if (!demo)
+			{
+				OnMain(() => NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Main));
+				return WaitPage<OnOffPage>();
+			}
+			// Back from the demo as a person does: the saved (admin) profile.
+			ToSelection();
+			Choose(0);
+			return Initialised();
 		}
 
 		// The page on screen: the top popup, else the innermost page of the main page.
@@ -150,6 +177,22 @@ namespace SwitchApp.Tests
 		{
 			Device.RunOnMainThread(action);
 		}
+
+		// The main page after an initialisation page, once that page's lamp animation has ended its round (when it
+		// stops it looks at the session type: a demo started meanwhile would be sent to the main page again).
+		public static OnOffPage Initialised()
+		{
+			OnOffPage page = Queried(WaitPage<OnOffPage>(60));
+			Thread.Sleep(1500);
+			return page;
+		}
+
+		// What the console showed (pages, dialogs, toasts) since the last Listen().
+		public static string Said => string.Join("\n", Lines.Skip(listenedFrom));
+
+		public static void Listen() => listenedFrom = Lines.Count;
+
+		static int listenedFrom;
 
 		// The console lines of the run (pages shown, dialogs, toasts), in order.
 		public static readonly ConcurrentQueue<string> Lines = new ConcurrentQueue<string>();

@@ -159,30 +159,14 @@ namespace SwitchApp.Tests
 			}
 		}
 
-		// What the console shows while the transcript is open (it still reaches the console).
-		sealed class Transcript : TextWriter
+		// What the console shows while the transcript is open.
+		sealed class Transcript : IDisposable
 		{
-			readonly TextWriter console = Console.Out;
-			readonly StringBuilder text = new StringBuilder();
+			readonly int from = AppHost.Lines.Count;
 
-			public Transcript() { Console.SetOut(this); }
+			public bool Shows(string line) => AppHost.Lines.Skip(from).Any(l => l.Contains(line));
 
-			public override Encoding Encoding => console.Encoding;
-
-			public override void Write(char value)
-			{
-				lock (text)
-					text.Append(value);
-				console.Write(value);
-			}
-
-			public bool Shows(string line)
-			{
-				lock (text)
-					return text.ToString().Contains(line);
-			}
-
-			protected override void Dispose(bool disposing) => Console.SetOut(console);
+			public void Dispose() { }
 		}
 	}
 }

@@ -46,6 +46,7 @@ namespace SwitchApp.Tests
 			foreach (bool admin in new[] { false, true })  // the admin profile last: the app is left as it was
 			{
 				File.WriteAllText(ProfileFile, "{\"IsAdmin\":" + admin.ToString().ToLower() + ",\"Network\":\"12345678S\"}");
+				AppHost.Settle();
 				AppHost.ToSelection();
 				AppHost.OnMain(() => SessionService.GetInstance().ScanInitMode = true);  // as at the app's start
 				AppHost.Choose(0);
@@ -53,7 +54,7 @@ namespace SwitchApp.Tests
 
 				Assert.Equal("12345678S", SessionService.GetInstance().Network);
 				Assert.Equal(admin, SessionService.GetInstance().IsAdmin);
-				OnOffPage onOff = AppHost.WaitPage<OnOffPage>();
+				OnOffPage onOff = AppHost.Initialised();
 				Assert.Equal(3, onOff.FindByName<SfListView>("lvIlluminations").ItemsSource.Cast<object>().Count());
 				Assert.Equal(admin ? 6 : 2, MenuTargets().Count);
 			}
