@@ -607,7 +607,7 @@ namespace SwitchApp.Droid
                                     }
                                     else
                                     {
-                                        if (_currentGroupDevice != null)
+                                        if (_currentGroupDevice != null && !_isCmdManaged)
                                         {
                                             m_bluetoothService.SetDeviceWorkTimeFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                             _currentGroupDevice = null;
@@ -745,7 +745,7 @@ namespace SwitchApp.Droid
                                 }
                                 else
                                 {
-                                    if (_currentGroupDevice != null)
+                                    if (_currentGroupDevice != null && !_isCmdManaged)
                                     {
                                         m_bluetoothService.SetDeviceWorkTimeFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                         _currentGroupDevice = null;

@@ -130,6 +130,10 @@ namespace Com.Csr.Mesh
 			}
 		}
 
+		// What it keeps: schedule entries [month][day][h m of four times] and operating periods [start month][day][end month][day].
+		public IReadOnlyList<byte[]> Schedules { get { lock (SimulatedMesh.Gate) return schedules.ToList(); } }
+		public IReadOnlyList<byte[]> Periods { get { lock (SimulatedMesh.Gate) return periods.ToList(); } }
+
 		internal BluetoothDevice Device => radio.Device;
 		internal bool Reachable => powered && inRange;
 		internal string Network { get; private set; }

@@ -396,6 +396,12 @@ namespace SwitchApp.Page.CommandSwitch
 
         async void btnValidate_Clicked(object sender, EventArgs e)
         {
+            if (SessionService.GetInstance().Type == SessionService.SessionType.Demo)
+            {
+                UserDialogs.Instance.ShowSuccess(LocalizedStrings.WeekPage_Success, 2000);
+                NavigationService.GetInstance().NavigateBack();
+                return;
+            }
             SessionService.GetInstance().IsLoadingNeeded = true;
 
             Dictionary<int, TimeSpan[]> dico1 = new Dictionary<int, TimeSpan[]>();

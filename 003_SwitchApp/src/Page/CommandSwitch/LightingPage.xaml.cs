@@ -173,6 +173,8 @@ namespace SwitchApp.Page.CommandSwitch
                 BluetoothService.GetInstance().GetWorkTime(currentGroup);
                 await Task.Delay(3000);
             }
+            else
+                isDisable = false;
         }
 
         private void onScheduleFinished(object sender, GetDeviceWorkTimeFinishedEventArgs e)

@@ -278,6 +278,12 @@ namespace SwitchApp.Page.CommandSwitch
 
         private async void onBtnValidate_Clicked2(object sender, EventArgs e)
         {
+            if (SessionService.GetInstance().Type == SessionService.SessionType.Demo)
+            {
+                UserDialogs.Instance.ShowSuccess(LocalizedStrings.WeekPage_Success, 2000);
+                NavigationService.GetInstance().NavigateBack();
+                return;
+            }
             Dictionary<int, TimeSpan[]> deviceDay;
             Dictionary<DateTime, TimeSpan[]> specialsDays;
             DateTime dt = new DateTime();

@@ -1,0 +1,393 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Acr.UserDialogs;
+using Com.Csr.Mesh;
+using SwitchApp.Bluetooth;
+using SwitchApp.Class;
+using SwitchApp.Devices;
+using SwitchApp.Localization;
+using SwitchApp.Page.CommandSwitch;
+using SwitchApp.Page.General;
+using SwitchApp.Service;
+using Syncfusion.ListView.XForms;
+using Syncfusion.SfCalendar.XForms;
+using Syncfusion.SfPicker.XForms;
+using Syncfusion.SfRangeSlider.XForms;
+using Syncfusion.XForms.TabView;
+using Xamarin.Forms;
+using XFShapeView;
+using Xunit;
+
+namespace SwitchApp.Tests
+{
+	// The schedule jobs: operating period, schedule mode, daily, week/weekend, special days, the combined calendar.
+	[Collection("app")]
+	public class ScheduleJobsTests
+	{
+		static readonly Said said = new Said();
+
+		[Fact]
+		public void DemoPeriodIsValidatedAndTheMainPageComesBack()
+		{
+			OnOffPage onOff = AppHost.StartDemo();
+			PeriodPage period = OpenPeriod(onOff, DemoGroup);
+			SetPeriod(period, new DateTime(2030, 3, 1), new DateTime(2030, 10, 31));
+
+			Assert.Same(onOff, AppHost.WaitPage<OnOffPage>());
+		}
+
+		[Fact]
+		public void DemoModeChoiceNeedsAChoiceThenTheDailyPageValidates()
+		{
+			LightingPage lighting = OpenLighting(AppHost.StartDemo(), DemoGroup);
+			Click(lighting, "btnValidate");
+			Assert.Same(lighting, AppHost.Shown);
+
+			DailyCalendarPage daily = Choose<DailyCalendarPage>(lighting, 0);
+			Slide(daily, "rangeSlider1", -2, 1);
+			Click(daily, "btnValidate");
+
+			Assert.Same(lighting, AppHost.WaitPage<LightingPage>());
+		}
+
+		[Fact]
+		public void DemoWeekPageGoesOnToTheWeekendTabThenValidates()
+		{
+			LightingPage lighting = OpenLighting(AppHost.StartDemo(), DemoGroup);
+			WeekCalendarTabbedPage week = Choose<WeekCalendarTabbedPage>(lighting, 1);
+			ButtonOf(week, LocalizedStrings.WeekPage_ContinueButton).SendClicked();
+			AppHost.OnMain(() => Assert.False(week.IsFirstTabSelected()));
+
+			ButtonOf(week, LocalizedStrings.WeekPage_ValidateButton).SendClicked();
+			Assert.Same(lighting, AppHost.WaitPage<LightingPage>());
+		}
+
+		[Fact]
+		public void DemoSpecialDaysValidateAndDeleteAll()
+		{
+			LightingPage lighting = OpenLighting(AppHost.StartDemo(), DemoGroup);
+			SpecialCalendarPage special = Choose<SpecialCalendarPage>(lighting, 2);
+			Views(special).OfType<SfCalendar>().Single().SendTapped(DateTime.Today.AddDays(20));
+			Views(special).OfType<SfRangeSlider>().First().SendRange(-1, 3);
+			ButtonOf(special, LocalizedStrings.SpecialPage_ValidateButton).SendClicked();
+			AppHost.WaitPage<LightingPage>();
+
+			special = Choose<SpecialCalendarPage>(lighting, 2);
+			ButtonOf(special, LocalizedStrings.SpecialPage_DeleteButton).SendClicked();
+			Assert.Same(lighting, AppHost.WaitPage<LightingPage>());
+		}
+
+		[Fact]
+		public void DemoCalendarPageValidates()
+		{
+			OnOffPage onOff = AppHost.StartDemo();
+			Click(OpenCalendar(onOff, DemoGroup), "btnValidate");
+
+			Assert.Same(onOff, AppHost.WaitPage<OnOffPage>());
+		}
+
+		// No page of the app asks for it: NavigablePage.Parameter shows the page as it is, a greeting.
+		[Fact]
+		public void ParameterPageShowsItsGreeting()
+		{
+			AppHost.StartDemo();
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateWithinMainPage(NavigationService.NavigablePage.Parameter));
+
+			Assert.Contains(Views(AppHost.WaitPage<ParameterPage>()).OfType<Label>(), l => l.Text == "Welcome to Xamarin.Forms!");
+		}
+
+		[Fact]
+		public void PeriodIsWrittenOnTheGroupsLampsReadBackThenReset()
+		{
+			var (first, second) = Groups();
+			DateTime start = new DateTime(DateTime.Today.Year + 1, 3, 1), end = new DateTime(DateTime.Today.Year + 1, 10, 31);
+			PeriodPage period = OpenPeriod(AppHost.Bluetooth(), first);
+			int mark = said.Count;
+			SetPeriod(period, start, end);
+			Loaded(AppHost.WaitPage<LightingPage>(), mark);
+
+			Assert.All(Switches(first), s => Assert.Equal(new byte[] { 3, 1, 10, 31 }, s.Periods.Single()));
+			Assert.All(Switches(second), s => Assert.Empty(s.Periods));
+			period = OpenPeriod(AppHost.Bluetooth(), first);
+			AppHost.OnMain(() => Assert.Equal((start.Month, start.Day, end.Month, end.Day), (Date(period, "StartDatePicker1").Month,
+				Date(period, "StartDatePicker1").Day, Date(period, "EndDatePicker1").Month, Date(period, "EndDatePicker1").Day)));
+
+			mark = said.Count;
+			Click(period, "btnReset");
+			Click(AppHost.WaitPage<ConfirmPopup>(), "btnOk");
+			Loaded(AppHost.WaitPage<LightingPage>(), mark);
+			Assert.All(Switches(first), s => Assert.Empty(s.Periods));
+		}
+
+		[Fact]
+		public void DailyScheduleIsWrittenAndReadBack()
+		{
+			var (first, _) = Groups(first: true);
+			DailyCalendarPage daily = Choose<DailyCalendarPage>(OpenLighting(AppHost.Bluetooth(), first), 0);
+			Pick(daily, "St01", "07", "00");
+			Pick(daily, "En01", "09", "30");
+			Slide(daily, "rangeSlider2", -6, -1);
+			LightingPage lighting = Validate(daily, "btnValidate");
+
+			Assert.All(Switches(first), s => Assert.Equal(new byte[] { 0, 0x7f, 7, 0, 9, 30, 18, 0, 23, 0 }, s.Schedules.Single()));
+			Assert.Equal(0, Selected(lighting));
+			daily = Choose<DailyCalendarPage>(lighting, 0);
+			AppHost.OnMain(() => Assert.Equal("07:00 09:30 18:00 23:00", Times(daily, "btSt01", "btEn01", "btSt02", "btEn02")));
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+		}
+
+		[Fact]
+		public void WeekAndWeekendAreWrittenReadBackAndAnotherModeAsksFirst()
+		{
+			var (_, second) = Groups(second: true);
+			WeekCalendarTabbedPage week = Choose<WeekCalendarTabbedPage>(OpenLighting(AppHost.Bluetooth(), second), 1);
+			Pick(week, "St01", "06", "30");
+			Pick(week, "En01", "08", "00");
+			ButtonOf(week, LocalizedStrings.WeekPage_ContinueButton).SendClicked();
+			Slide(week, "rangeSlider3", -4, 2);
+			LightingPage lighting = Validate(week, null);
+
+			Assert.Equal(new[] { "00-1F-06-1E-08-00-00-00-00-00", "00-60-14-00-02-00-00-00-00-00" }, Switches(second).Single().Schedules.Select(e => BitConverter.ToString(e)));
+			Assert.Equal(1, Selected(lighting));
+			Click(Choose<NotificationPage>(lighting, 0), "btnCancel");
+			Assert.Same(lighting, AppHost.WaitPage<LightingPage>());
+			Click(Choose<NotificationPage>(lighting, 0), "btnValidate");
+			AppHost.WaitPage<DailyCalendarPage>();
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+			week = Choose<WeekCalendarTabbedPage>(AppHost.WaitPage<LightingPage>(), 1);
+			AppHost.OnMain(() => Assert.Equal("06:30 08:00  20:00 02:00", Times(week, "btSt01", "btEn01", "btSt02", "btSt03", "btEn03")));
+		}
+
+		[Fact]
+		public void SpecialDaysAreWrittenReadBackUnchangedThenDeleted()
+		{
+			var (first, _) = Groups(first: true);
+			DateTime day1 = DateTime.Today.AddDays(20), day2 = DateTime.Today.AddDays(45);
+			SpecialCalendarPage special = Choose<SpecialCalendarPage>(OpenLighting(AppHost.Bluetooth(), first), 2);
+			SfCalendar calendar = Views(special).OfType<SfCalendar>().Single();
+			calendar.SendTapped(day1);
+			Views(special).OfType<SfRangeSlider>().First().SendRange(-1, 3);
+			calendar.SendTapped(day2);
+			Pick(Views(special).OfType<SfPicker>().ElementAt(2), "10", "00");
+			Pick(Views(special).OfType<SfPicker>().ElementAt(3), "12", "30");
+			LightingPage lighting = Validate(special, LocalizedStrings.SpecialPage_ValidateButton);
+
+			string[] written = { Entry(day1, 23, 0, 3, 0, 0, 0, 0, 0), Entry(day2, 0, 0, 0, 0, 10, 0, 12, 30) };
+			Assert.All(Switches(first), s => Assert.Equal(written, s.Schedules.Select(e => BitConverter.ToString(e))));
+			Assert.Equal(2, Selected(lighting));
+			special = Choose<SpecialCalendarPage>(lighting, 2);
+			Views(special).OfType<SfCalendar>().Single().SendTapped(day1);
+			AppHost.OnMain(() => Assert.Equal("23:00 03:00  ", string.Join(" ", Views(special).OfType<SfPicker>().Select(p => LabelOf(p).Text))));
+
+			int mark = said.Count;
+			ButtonOf(special, LocalizedStrings.SpecialPage_ValidateButton).SendClicked();
+			Assert.Equal(0, said.Since(mark, "[loading] " + LocalizedStrings.CalendarPage_SettingSchedule));
+			Assert.Same(special, AppHost.Shown);
+
+			ButtonOf(special, LocalizedStrings.SpecialPage_DeleteButton).SendClicked();
+			Click(AppHost.WaitPage<ConfirmPopup>(), "btnOk");
+			AppHost.Wait(() => said.Since(mark, "[success] " + LocalizedStrings.WeekPage_Delete) > 0, 30, "deleted");
+			Loaded(AppHost.WaitPage<LightingPage>(), said.Count);
+			Assert.All(Switches(first), s => Assert.Empty(s.Schedules));
+		}
+
+		[Fact]
+		public void CalendarPageWritesADateFromItsTimePromptsAndReadsItBack()
+		{
+			var (_, second) = Groups(second: true);
+			DateTime day = DateTime.Today.AddDays(10);
+			CalendarPage calendar = OpenCalendar(AppHost.Bluetooth(), g => g.DeviceId == second.DeviceId);
+			int mark = said.Count;
+			Click(calendar, "btnValidate");
+			Assert.Equal(1, said.Since(mark, "[toast] " + LocalizedStrings.CalendarPage_SchedulesWarning));
+
+			calendar.FindByName<SfCalendar>("calendar").SendTapped(day);
+			UserDialogs.Answers.Enqueue(new TimeSpan(8, 0, 0));
+			UserDialogs.Answers.Enqueue(new TimeSpan(11, 0, 0));
+			Tap(Views(FirstRow(calendar)).OfType<ShapeView>().Single());
+			AppHost.Wait(() => RowText(calendar) == "08:00 - 11:00", 10, "the times");
+			Click(calendar, "btnValidate");
+			AppHost.WaitPage<OnOffPage>();
+
+			AppHost.Wait(() => Switches(second).Single().Schedules.Count == 1, 30, "the schedule written");
+			Assert.Equal(Entry(day, 8, 0, 11, 0, 0, 0, 0, 0), BitConverter.ToString(Switches(second).Single().Schedules[0]));
+			calendar = OpenCalendar(AppHost.Bluetooth(), g => g.DeviceId == second.DeviceId);
+			calendar.FindByName<SfCalendar>("calendar").SendTapped(day);
+			AppHost.OnMain(() => Assert.Equal("08:00 - 11:00", RowText(calendar)));
+		}
+
+		static View FirstRow(CalendarPage calendar)
+		{
+			var list = calendar.FindByName<SfListView>("lvSchedules");
+			return list.RowOf(list.ItemsSource.Cast<object>().First());
+		}
+
+		static string RowText(CalendarPage calendar) => string.Join(" ", Views(FirstRow(calendar)).OfType<ShapeView>().SelectMany(Views).OfType<Label>().Select(l => l.Text));
+
+		// The user picks a group of the main page and taps one of its icons (0 calendar, 1 schedule).
+		static void OpenGroup(OnOffPage onOff, Func<GroupDevice, bool> group, int icon)
+		{
+			var groups = onOff.FindByName<SfListView>("lvGroupes");
+			AppHost.OnMain(() => groups.SendTapped(groups.ItemsSource.Cast<OnOffGroupItem>().First(g => g.UnderlyingDevice != null && group(g.UnderlyingDevice))));
+			Tap(onOff.FindByName<StackLayout>("slActions").Children[icon]);
+		}
+
+		static PeriodPage OpenPeriod(OnOffPage onOff, Func<GroupDevice, bool> group)
+		{
+			int mark = said.Count;
+			OpenGroup(onOff, group, 0);
+			return Loaded(AppHost.WaitPage<PeriodPage>(), mark);
+		}
+
+		static PeriodPage OpenPeriod(OnOffPage onOff, GroupDevice group) => OpenPeriod(onOff, g => g.DeviceId == group.DeviceId);
+
+		static LightingPage OpenLighting(OnOffPage onOff, Func<GroupDevice, bool> group)
+		{
+			Click(OpenPeriod(onOff, group), "btnCancel");
+			return Loaded(AppHost.WaitPage<LightingPage>(), said.Count);
+		}
+
+		static LightingPage OpenLighting(OnOffPage onOff, GroupDevice group) => OpenLighting(onOff, g => g.DeviceId == group.DeviceId);
+
+		static CalendarPage OpenCalendar(OnOffPage onOff, Func<GroupDevice, bool> group)
+		{
+			int mark = said.Count;
+			OpenGroup(onOff, group, 1);
+			return Loaded(AppHost.WaitPage<CalendarPage>(), mark);
+		}
+
+		// A demo group whose lamps all have the newest firmware (the calendar icon then opens the period page).
+		static bool DemoGroup(GroupDevice group) => group.DeviceId != DeviceId.OFF_COMMAND_GROUP && group.IsNewestFirmware(new List<SingleDevice>());
+
+		// Waits until the page has loaded what the lamps hold: its loading dialog is hidden (none in demo); the mode page
+		// hides it twice, when the lamps' answers end and when its watchdog stops.
+		static T Loaded<T>(T page, int mark) where T : Xamarin.Forms.Page
+		{
+			if (SessionService.GetInstance().Type != SessionService.SessionType.Demo)
+				AppHost.Wait(() => said.Since(mark, "[loading] hidden") >= (page is LightingPage ? 2 : 1), 60, "the end of loading");
+			return page;
+		}
+
+		static void SetPeriod(PeriodPage period, DateTime start, DateTime end)
+		{
+			AppHost.OnMain(() => period.FindByName<DatePicker>("StartDatePicker1").Date = start);
+			AppHost.OnMain(() => period.FindByName<DatePicker>("EndDatePicker1").Date = end);
+			Click(period, "btnValidate");
+		}
+
+		// The user chooses a mode (0 daily, 1 week, 2 special days) and validates.
+		static T Choose<T>(LightingPage lighting, int mode) where T : Xamarin.Forms.Page
+		{
+			var list = lighting.FindByName<SfListView>("ItemsListView");
+			AppHost.OnMain(() => list.SendTapped(list.ItemsSource.Cast<LightningType>().First(t => t.Id == mode)));
+			Click(lighting, "btnValidate");
+			return AppHost.WaitPage<T>();
+		}
+
+		static int? Selected(LightingPage lighting) => AppHost.Wait(() => (lighting.FindByName<SfListView>("ItemsListView").SelectedItem as LightningType)?.Id);
+
+		// A schedule page's validate: its "Success", then the mode page again, which reads the lamps again.
+		static LightingPage Validate(Xamarin.Forms.Page page, string button)
+		{
+			int mark = said.Count;
+			(button == null ? ButtonOf(page, LocalizedStrings.WeekPage_ValidateButton) : page.FindByName<Button>(button) ?? ButtonOf(page, button)).SendClicked();
+			AppHost.Wait(() => said.Since(mark, "[success]") > 0, 60, "success");
+			return Loaded(AppHost.WaitPage<LightingPage>(), said.Count);
+		}
+
+		static void Pick(Xamarin.Forms.Page page, string time, string hour, string minute) => Pick(page.FindByName<SfPicker>("pc" + time), hour, minute);
+
+		// The user taps a time (the label beside its picker), picks it and presses OK.
+		static void Pick(SfPicker picker, string hour, string minute)
+		{
+			Tap(LabelOf(picker));
+			picker.SendPick(hour, minute);
+			((Grid)picker.FooterView).Children.OfType<Button>().Single(b => b.Text == LocalizedStrings.TimePicker_Ok.ToUpper()).SendClicked();
+		}
+
+		static Label LabelOf(SfPicker picker) => ((Grid)picker.Parent).Children.OfType<Label>().Single();
+
+		static void Slide(Xamarin.Forms.Page page, string slider, double start, double end) => page.FindByName<SfRangeSlider>(slider).SendRange(start, end);
+
+		static DateTime Date(PeriodPage page, string picker) => page.FindByName<DatePicker>(picker).Date;
+
+		static string Times(Xamarin.Forms.Page page, params string[] labels) => string.Join(" ", labels.Select(l => page.FindByName<Label>(l).Text));
+
+		static void Tap(View view) => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+
+		static void Click(Xamarin.Forms.Page page, string name) => page.FindByName<Button>(name).SendClicked();
+
+		static Button ButtonOf(Element page, string text) => Views(page).OfType<Button>().Single(b => b.Text == text || b.Text == text.ToUpper());
+
+		// The views of a page, as the user sees them.
+		static IEnumerable<Element> Views(Element e)
+		{
+			yield return e;
+			IEnumerable<Element> children = e is ContentPage p ? new[] { p.Content } : e is ContentView v ? new[] { v.Content } : e is Layout<View> l ? l.Children
+				: e is SfTabView t ? t.Items : e is SfTabItem i ? new[] { i.Content } : Enumerable.Empty<Element>();
+			foreach (Element child in children.Where(c => c != null))
+				foreach (Element d in Views(child))
+					yield return d;
+		}
+
+		static string Entry(DateTime day, params byte[] times) => BitConverter.ToString(new[] { (byte)day.Month, (byte)day.Day }.Concat(times).ToArray());
+
+		// The main page over three lamps in two groups (two lamps, one lamp); the group(s) asked for have no schedule.
+		static (GroupDevice, GroupDevice) Groups(bool first = false, bool second = false)
+		{
+			AppHost.Bluetooth();
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			List<GroupDevice> groups = bluetooth.GetGroups().Where(g => g.SingleDevices().Count > 0).ToList();
+			if (groups.Count < 2)
+			{
+				List<SingleDevice> lamps = bluetooth.GetIlluminations();
+				AppHost.OnMain(() => bluetooth.UpdateDeviceGroup(lamps.Take(2).ToList(), bluetooth.CreateGroupDevice()));
+				AppHost.OnMain(() => bluetooth.UpdateDeviceGroup(lamps.Skip(2).ToList(), bluetooth.CreateGroupDevice()));
+				AppHost.Wait(() => lamps.All(l => l.Groups.Count == 1), 30, "the lamps in their groups");
+				groups = bluetooth.GetGroups().Where(g => g.SingleDevices().Count > 0).ToList();
+			}
+			foreach (GroupDevice group in groups.Where((g, i) => i == 0 ? first : second))
+			{
+				AppHost.OnMain(() => bluetooth.ResetDeviceWorkTime(group));
+				AppHost.Wait(() => Switches(group).All(s => s.Schedules.Count == 0), 30, "no schedule");
+			}
+			return (groups[0], groups[1]);
+		}
+
+		static IEnumerable<SimulatedSwitch> Switches(GroupDevice group) => SimulatedMesh.Switches.Where(s => group.SingleDevices().Any(l => l.DeviceId == s.DeviceId));
+
+		// What the app writes on the console (pages, dialogs, toasts), kept line by line.
+		sealed class Said : TextWriter
+		{
+			readonly TextWriter screen = Console.Out;
+			readonly List<string> lines = new List<string>();
+
+			public Said()
+			{
+				Console.SetOut(this);
+			}
+
+			public override Encoding Encoding => screen.Encoding;
+
+			public int Count { get { lock (lines) return lines.Count; } }
+
+			public override void Write(char value) => screen.Write(value);
+
+			public override void WriteLine(string value)
+			{
+				lock (lines)
+					lines.Add(value ?? "");
+				screen.WriteLine(value);
+			}
+
+			public int Since(int mark, string start)
+			{
+				lock (lines)
+					return lines.Skip(mark).Count(l => l.StartsWith(start));
+			}
+		}
+	}
+}
