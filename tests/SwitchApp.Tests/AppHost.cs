@@ -90,25 +90,16 @@ namespace SwitchApp.Tests
 			ToSelection();
 			Choose(1);
 			Scan("12345678-A4;admin");
-			return Queried(WaitPage<OnOffPage>(180));
+			return WaitPage<OnOffPage>(180);
 		}
 
 		// The app goes on querying the network for a few seconds after its main page shows (until ten ids in a row
-		// time out): a new initialisation started meanwhile would run beside that query. A person's pause is longer.
+		// time out): a new initialisation started meanwhile would run beside that query. A person's pause is longer:
+		// wait for a quiet network.
 		public static void Settle()
 		{
-			TimeSpan wait = queried.AddSeconds(8) - DateTime.UtcNow;
-			if (wait > TimeSpan.Zero)
-				Thread.Sleep(wait);
+			Wait(() => DateTime.UtcNow - SimulatedMesh.LastRequest > TimeSpan.FromSeconds(2), 90, "a quiet network");
 		}
-
-		static OnOffPage Queried(OnOffPage page)
-		{
-			queried = DateTime.UtcNow;
-			return page;
-		}
-
-		static DateTime queried = DateTime.MinValue;
 
 		// The main page, as the admin, over a network of that many associated lamps: the current one if it is such (left for
 		// the demo or not), else a new one.
@@ -182,7 +173,7 @@ namespace SwitchApp.Tests
 		// stops it looks at the session type: a demo started meanwhile would be sent to the main page again).
 		public static OnOffPage Initialised()
 		{
-			OnOffPage page = Queried(WaitPage<OnOffPage>(60));
+			OnOffPage page = WaitPage<OnOffPage>(60);
 			Thread.Sleep(1500);
 			return page;
 		}

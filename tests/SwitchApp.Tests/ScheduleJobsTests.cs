@@ -359,35 +359,12 @@ namespace SwitchApp.Tests
 
 		static IEnumerable<SimulatedSwitch> Switches(GroupDevice group) => SimulatedMesh.Switches.Where(s => group.SingleDevices().Any(l => l.DeviceId == s.DeviceId));
 
-		// What the app writes on the console (pages, dialogs, toasts), kept line by line.
-		sealed class Said : TextWriter
+		// The console lines (pages, dialogs, toasts) the app showed.
+		sealed class Said
 		{
-			readonly TextWriter screen = Console.Out;
-			readonly List<string> lines = new List<string>();
+			public int Count => AppHost.Lines.Count;
 
-			public Said()
-			{
-				Console.SetOut(this);
-			}
-
-			public override Encoding Encoding => screen.Encoding;
-
-			public int Count { get { lock (lines) return lines.Count; } }
-
-			public override void Write(char value) => screen.Write(value);
-
-			public override void WriteLine(string value)
-			{
-				lock (lines)
-					lines.Add(value ?? "");
-				screen.WriteLine(value);
-			}
-
-			public int Since(int mark, string start)
-			{
-				lock (lines)
-					return lines.Skip(mark).Count(l => l.StartsWith(start));
-			}
+			public int Since(int mark, string start) => AppHost.Lines.Skip(mark).Count(l => l.StartsWith(start));
 		}
 	}
 }

@@ -2509,6 +2509,7 @@ namespace SwitchApp.Droid
             public async void Run()
             {
                 int nbTimeOut = 0;                
+                Thread worker = mActivity._workerThread;
 
                 mActivity.m_bluetoothService.IsInitializationComplete = false;
 
@@ -2520,7 +2521,7 @@ namespace SwitchApp.Droid
                 {
                     foreach (int id in deviceIndexList)
                     {
-                        if (!mActivity._isWorkerThreadStarted)
+                        if (!mActivity._isWorkerThreadStarted || worker != mActivity._workerThread)
                         {
                             return;
                         }

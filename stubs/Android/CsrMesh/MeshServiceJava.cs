@@ -228,6 +228,7 @@ namespace Com.Csr.Mesh
 			lock (SimulatedMesh.Gate)
 			{
 				int request = ++lastRequest, answers = 0;
+				SimulatedMesh.LastRequest = DateTime.UtcNow;
 				var takers = bridge == null ? new List<SimulatedSwitch>() : SimulatedMesh.Switches.Where(s => s.Takes(network, id, model)).ToList();
 				for (int k = 0; k < takers.Count; k++)
 				{

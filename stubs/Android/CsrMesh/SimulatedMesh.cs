@@ -18,6 +18,9 @@ namespace Com.Csr.Mesh
 	{
 		internal static object Gate => Peripheral.Air;
 
+		// When the app last sent a request into the mesh (a test waits for a quiet network).
+		public static DateTime LastRequest { get; internal set; }
+
 		public static IReadOnlyList<SimulatedSwitch> Switches
 		{
 			get
