@@ -11,7 +11,9 @@ using Rg.Plugins.Popup.Services;
 using SwitchApp.Bluetooth;
 using SwitchApp.Droid;
 using SwitchApp.Page.CommandSwitch;
+using SwitchApp.Class;
 using SwitchApp.Page.General;
+using SwitchApp.Page.Menu;
 using SwitchApp.Service;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
@@ -167,6 +169,15 @@ namespace SwitchApp.Tests
 		public static void OnMain(Action action)
 		{
 			Device.RunOnMainThread(action);
+		}
+
+		public static MenuPage MenuPage => (MenuPage)((MasterDetailPage)Application.Current.MainPage).Master;
+
+		// The user opens the menu and picks the item that leads to the target.
+		public static void Menu(Type target)
+		{
+			ListView items = MenuPage.LvMasterPageItems;
+			items.SelectedItem = items.ItemsSource.Cast<MasterPageItem>().First(i => i.TargetType == target);
 		}
 
 		// The main page after an initialisation page, once that page's lamp animation has ended its round (when it

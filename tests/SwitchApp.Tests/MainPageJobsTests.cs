@@ -75,7 +75,7 @@ namespace SwitchApp.Tests
 		public void TheAdminAddsRenamesAndDeletesAGroupInTheDemo()
 		{
 			AdminDemo();
-			Menu(typeof(ListGroupsPage));
+			AppHost.Menu(typeof(ListGroupsPage));
 			ListGroupsPage page = AppHost.WaitPage<ListGroupsPage>();
 			int count = page.Groups.Count;
 
@@ -99,7 +99,7 @@ namespace SwitchApp.Tests
 		public void TheAdminViewsAGroupAndEditsItsLampsInTheDemo()
 		{
 			AdminDemo();
-			Menu(typeof(ListGroupsPage));
+			AppHost.Menu(typeof(ListGroupsPage));
 			ListGroupsPage list = AppHost.WaitPage<ListGroupsPage>();
 			GroupItem group = list.Groups.First();
 			TapIn(Row(list, "lvGroup", group), 0);
@@ -142,7 +142,7 @@ namespace SwitchApp.Tests
 		public void ALampIsSwitchedAndRenamedInTheDemoButNotToAnEmptyName()
 		{
 			AppHost.StartDemo();
-			Menu(typeof(ListIlluminationsPage));
+			AppHost.Menu(typeof(ListIlluminationsPage));
 			ListIlluminationsPage page = AppHost.WaitPage<ListIlluminationsPage>();
 			IlluminationItem lamp = page.Illuminations[0];
 			bool on = lamp.IsOn;
@@ -165,7 +165,7 @@ namespace SwitchApp.Tests
 		public void TheAdminDissociatesAndAssociatesALampInTheDemo()
 		{
 			AdminDemo();
-			Menu(typeof(AssociationPage));
+			AppHost.Menu(typeof(AssociationPage));
 			AssociationPage page = AppHost.WaitPage<AssociationPage>();
 			AssociationItem lamp = page.Associations[0];
 			bool associated = lamp.IsAssociated;
@@ -259,7 +259,7 @@ namespace SwitchApp.Tests
 		public void TheAdminAddsRenamesEditsAndDeletesAGroupOverBluetooth()
 		{
 			AppHost.Bluetooth(3);
-			Menu(typeof(ListGroupsPage));
+			AppHost.Menu(typeof(ListGroupsPage));
 			ListGroupsPage list = AppHost.WaitPage<ListGroupsPage>();
 			int count = list.Groups.Count;
 			list.FindByName<Button>("btnAdd").SendClicked();
@@ -297,7 +297,7 @@ namespace SwitchApp.Tests
 		public void ALampIsSwitchedAndRenamedOverBluetoothButNotToAnEmptyName()
 		{
 			AppHost.Bluetooth(3);
-			Menu(typeof(ListIlluminationsPage));
+			AppHost.Menu(typeof(ListIlluminationsPage));
 			ListIlluminationsPage page = AppHost.WaitPage<ListIlluminationsPage>();
 			IlluminationItem lamp = page.Illuminations[1];
 			SimulatedSwitch lampSwitch = SimulatedMesh.Switches.Single(s => s.DeviceId == lamp.UnderlyingDevice.DeviceId);
@@ -328,7 +328,7 @@ namespace SwitchApp.Tests
 		public void TheAdminDissociatesALampAndAssociatesItAgainOverBluetooth()
 		{
 			AppHost.Bluetooth(3);
-			Menu(typeof(AssociationPage));
+			AppHost.Menu(typeof(AssociationPage));
 			AssociationPage page = AppHost.WaitPage<AssociationPage>();
 			AssociationItem lamp = page.Associations.Last();
 			SimulatedSwitch lampSwitch = SimulatedMesh.Switches.Single(s => s.DeviceId == lamp.UnderlyingDevice.DeviceId);
@@ -351,14 +351,14 @@ namespace SwitchApp.Tests
 		public void TheMenuScanAssociatesTheLampsLeftOut()
 		{
 			AppHost.Bluetooth(3);
-			Menu(typeof(AssociationPage));
+			AppHost.Menu(typeof(AssociationPage));
 			AssociationPage page = AppHost.WaitPage<AssociationPage>();
 			AssociationItem lamp = page.Associations.First();
 			SimulatedSwitch lampSwitch = SimulatedMesh.Switches.Single(s => s.DeviceId == lamp.UnderlyingDevice.DeviceId);
 			TapIn(Row(page, "lvDevice", lamp), 0);
 			AppHost.Wait(() => !lamp.UnderlyingDevice.IsAssociated, 60);
 
-			Menu(typeof(InitialisationPage));
+			AppHost.Menu(typeof(InitialisationPage));
 
 			AppHost.WaitPage<InitialisationPage>();
 			OnOffPage onOff = AppHost.Initialised();
@@ -372,12 +372,12 @@ namespace SwitchApp.Tests
 		{
 			AppHost.Bluetooth(3);
 			AppHost.Listen();
-			Menu(typeof(LogicService));
+			AppHost.Menu(typeof(LogicService));
 			AppHost.Wait(() => AppHost.Said.Contains("[confirm] " + LocalizedStrings.General_ConfirmRemoveAll + " -> " + LocalizedStrings.General_popupCancel));
 			Assert.All(SimulatedMesh.Switches, s => Assert.NotEqual(0, s.DeviceId));
 
 			UserDialogs.Answers.Enqueue(true);
-			Menu(typeof(LogicService));
+			AppHost.Menu(typeof(LogicService));
 
 			AppHost.Wait(() => AppHost.Said.Contains("[success] " + LocalizedStrings.Menu_DetachSuccess), 120);
 			Assert.All(SimulatedMesh.Switches, s => Assert.Equal(0, s.DeviceId));
@@ -391,15 +391,6 @@ namespace SwitchApp.Tests
 		{
 			AppHost.Bluetooth(3);
 			AppHost.StartDemo();
-		}
-
-		static void Menu(Type target)
-		{
-			AppHost.OnMain(() =>
-			{
-				var menu = (MenuPage)((MasterDetailPage)Application.Current.MainPage).Master;
-				menu.LvMasterPageItems.SelectedItem = menu.LvMasterPageItems.ItemsSource.Cast<MasterPageItem>().First(m => m.TargetType == target);
-			});
 		}
 
 		static OnOffGroupItem[] Groups(OnOffPage page) => page.FindByName<SfListView>("lvGroupes").ItemsSource.Cast<OnOffGroupItem>().ToArray();

@@ -155,41 +155,15 @@ namespace SwitchApp.Tests
 		}
 
 		[Fact]
-		public void TheMenuScanAssociatesTheNewLamps()
-		{
-			SimulatedMesh.Build(3, 1);
-			SimulatedSwitch later = SimulatedMesh.Switches[2];
-			later.Powered = false;
-			Connect(AdminCode);
-			Assert.Equal(0, later.DeviceId);
-
-			later.Powered = true;
-			AppHost.Wait(() => BluetoothService.GetInstance().GetIlluminations().Count == 3);
-			Select(typeof(InitialisationPage));
-			AppHost.WaitPage<InitialisationPage>();
-			AppHost.WaitPage<OnOffPage>();
-
-			Assert.NotEqual(0, later.DeviceId);
-			Assert.Equal(3, BluetoothService.GetInstance().GetIlluminations().Count(l => l.IsAssociated));
-		}
-
-		[Fact]
 		public void EachMenuItemOpensItsPage()
 		{
 			AppHost.Bluetooth();
 			foreach (Type target in MenuTargets().Where(t => t != typeof(InitialisationPage) && t != typeof(LogicService)))
 			{
-				Select(target);
+				AppHost.Menu(target);
 				AppHost.Wait(() => AppHost.Shown.GetType() == target);
 			}
 
-			// Detaching all lamps asks first: declined, nothing changes.
-			Xamarin.Forms.Page shown = AppHost.Shown;
-			int before = AppHost.Lines.Count;
-			Select(typeof(LogicService));
-			WaitLine("[confirm] " + LocalizedStrings.General_ConfirmRemoveAll + " -> " + LocalizedStrings.General_popupCancel, before);
-			Assert.Same(shown, AppHost.Shown);
-			Assert.All(SimulatedMesh.Switches, s => Assert.NotEqual(0, s.DeviceId));
 		}
 
 		[Fact]
@@ -198,7 +172,7 @@ namespace SwitchApp.Tests
 			AppHost.StartDemo();
 			Assert.Equal("help_01_en.png", Help());  // the phone here has no language: English
 
-			Select(typeof(ListIlluminationsPage));
+			AppHost.Menu(typeof(ListIlluminationsPage));
 			AppHost.WaitPage<ListIlluminationsPage>();
 			Assert.Equal("help_03_en.png", Help());
 		}
@@ -233,20 +207,11 @@ namespace SwitchApp.Tests
 		// A console line (dialog, toast) written after the first `before` lines.
 		static void WaitLine(string line, int before) => AppHost.Wait(() => AppHost.Lines.Skip(before).Contains(line));
 
-		static MenuPage Menu => (MenuPage)((MasterDetailPage)Application.Current.MainPage).Master;
-
 		static List<Type> MenuTargets()
 		{
 			List<Type> targets = null;
-			AppHost.OnMain(() => targets = Menu.LvMasterPageItems.ItemsSource.Cast<MasterPageItem>().Select(i => i.TargetType).ToList());
+			AppHost.OnMain(() => targets = AppHost.MenuPage.LvMasterPageItems.ItemsSource.Cast<MasterPageItem>().Select(i => i.TargetType).ToList());
 			return targets;
-		}
-
-		// The user opens the menu and picks the item that leads to the target.
-		static void Select(Type target)
-		{
-			ListView items = Menu.LvMasterPageItems;
-			items.SelectedItem = items.ItemsSource.Cast<MasterPageItem>().First(i => i.TargetType == target);
 		}
 
 		// The user taps the info button: the help image of the shown screen, then back (the button is back too).

@@ -128,8 +128,6 @@ namespace Android.OS
 
 		public void RemoveCallbacksAndMessages(Java.Lang.Object token) => looper.Remove(this, k => token == null || k == token);
 
-		public bool SendMessage(Message msg) => SendMessageDelayed(msg, 0);
-
 		public bool SendMessageDelayed(Message msg, long delayMillis) => looper.Enqueue(this, msg, () => HandleMessage(msg), delayMillis);
 	}
 
