@@ -103,14 +103,23 @@ namespace SwitchApp.Tests
 		public void PeriodIsWrittenOnTheGroupsLampsReadBackThenReset()
 		{
 			var (first, second) = Groups();
-			DateTime start = new DateTime(DateTime.Today.Year + 1, 3, 1), end = new DateTime(DateTime.Today.Year + 1, 10, 31);
+			DateTime start = new DateTime(DateTime.Today.Year + 1, 6, 30), end = new DateTime(DateTime.Today.Year + 1, 6, 1);
 			PeriodPage period = OpenPeriod(AppHost.Bluetooth(), first);
 			int mark = said.Count;
-			SetPeriod(period, start, end);
+			SetPeriod(period, new DateTime(start.Year, 3, 1), new DateTime(start.Year, 10, 31));
 			Loaded(AppHost.WaitPage<LightingPage>(), mark);
 
 			Assert.All(Switches(first), s => Assert.Equal(new byte[] { 3, 1, 10, 31 }, s.Periods.Single()));
 			Assert.All(Switches(second), s => Assert.Empty(s.Periods));
+
+			// Corrected from the mode page: the same page validated again sends that period once, then the mode page reads.
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+			Assert.Same(period, AppHost.WaitPage<PeriodPage>());
+			mark = said.Count;
+			SetPeriod(period, start, end);
+			Loaded(AppHost.WaitPage<LightingPage>(), mark);
+			Assert.All(Switches(first), s => Assert.Equal(new byte[] { 6, 30, 6, 1 }, s.Periods.Single()));
+			Assert.Equal(0, said.Since(mark, "[error]"));
 			period = OpenPeriod(AppHost.Bluetooth(), first);
 			AppHost.OnMain(() => Assert.Equal((start.Month, start.Day, end.Month, end.Day), (Date(period, "StartDatePicker1").Month,
 				Date(period, "StartDatePicker1").Day, Date(period, "EndDatePicker1").Month, Date(period, "EndDatePicker1").Day)));
@@ -195,7 +204,7 @@ namespace SwitchApp.Tests
 		}
 
 		[Fact]
-		public void CalendarPageWritesADateFromItsTimePromptsAndReadsItBack()
+		public void CalendarPageWritesADateAndWeekRangesFromItsTimePromptsAndReadsTheDateBack()
 		{
 			var (_, second) = Groups(second: true);
 			DateTime day = DateTime.Today.AddDays(10);
@@ -205,18 +214,32 @@ namespace SwitchApp.Tests
 			Assert.Equal(1, said.Since(mark, "[toast] " + LocalizedStrings.CalendarPage_SchedulesWarning));
 
 			calendar.FindByName<SfCalendar>("calendar").SendTapped(day);
-			UserDialogs.Answers.Enqueue(new TimeSpan(8, 0, 0));
-			UserDialogs.Answers.Enqueue(new TimeSpan(11, 0, 0));
-			Tap(Views(FirstRow(calendar)).OfType<ShapeView>().Single());
-			AppHost.Wait(() => RowText(calendar) == "08:00 - 11:00", 10, "the times");
+			SetRange(calendar, new TimeSpan(8, 0, 0), new TimeSpan(11, 0, 0));
+			// Week days, then the weekend (ticked by their labels): each range holds the days ticked for it.
+			foreach (string weekDay in new[] { "svMonday", "svTuesday", "svWednesday", "svThursday", "svFriday" })
+				Tap((View)calendar.FindByName<ShapeView>(weekDay).Content);
+			SetRange(calendar, new TimeSpan(5, 0, 0), new TimeSpan(7, 0, 0));
+			Tap((View)calendar.FindByName<ShapeView>("svSaturday").Content);
+			Tap((View)calendar.FindByName<ShapeView>("svSunday").Content);
+			SetRange(calendar, new TimeSpan(9, 0, 0), new TimeSpan(10, 0, 0));
 			Click(calendar, "btnValidate");
 			AppHost.WaitPage<OnOffPage>();
 
-			AppHost.Wait(() => Switches(second).Single().Schedules.Count == 1, 30, "the schedule written");
-			Assert.Equal(Entry(day, 8, 0, 11, 0, 0, 0, 0, 0), BitConverter.ToString(Switches(second).Single().Schedules[0]));
+			AppHost.Wait(() => Switches(second).Single().Schedules.Count == 3, 30, "the schedules written");
+			string[] written = { Entry(day, 8, 0, 11, 0, 0, 0, 0, 0), "00-1F-05-00-07-00-00-00-00-00", "00-60-09-00-0A-00-00-00-00-00" };
+			Assert.Equal(written.OrderBy(e => e), Switches(second).Single().Schedules.Select(e => BitConverter.ToString(e)).OrderBy(e => e));
 			calendar = OpenCalendar(AppHost.Bluetooth(), g => g.DeviceId == second.DeviceId);
 			calendar.FindByName<SfCalendar>("calendar").SendTapped(day);
 			AppHost.OnMain(() => Assert.Equal("08:00 - 11:00", RowText(calendar)));
+		}
+
+		// The user sets the first range with its two time dialogs.
+		static void SetRange(CalendarPage calendar, TimeSpan begin, TimeSpan end)
+		{
+			UserDialogs.Answers.Enqueue(begin);
+			UserDialogs.Answers.Enqueue(end);
+			Tap(Views(FirstRow(calendar)).OfType<ShapeView>().Single());
+			AppHost.Wait(() => RowText(calendar) == begin.ToString(@"hh\:mm") + " - " + end.ToString(@"hh\:mm"), 10, "the times");
 		}
 
 		static View FirstRow(CalendarPage calendar)

@@ -1025,6 +1025,7 @@ namespace SwitchApp.Page.CommandSwitch
                                 styleCalendarCells();
                                 ClearShapes();
                                 currentSelectedDay = DAYINTVALUE.NONE;
+                                currentWeekSelected = 0;
                             }
                         };
 

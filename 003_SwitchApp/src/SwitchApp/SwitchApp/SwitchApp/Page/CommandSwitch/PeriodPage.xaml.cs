@@ -117,6 +117,7 @@ namespace SwitchApp.Page.CommandSwitch
                     dataPeriod1.EndMonth = EndDatePicker1.Date.Month;
 
 
+                dataPeriods.Clear();
                 dataPeriods.Add(dataPeriod1);
 
                 if (BluetoothService.GetInstance().SetDeviceWorkPeriod(currentGroup, dataPeriods))
