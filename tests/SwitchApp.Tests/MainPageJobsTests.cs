@@ -233,13 +233,34 @@ namespace SwitchApp.Tests
 			SimulatedSwitch lampSwitch = SimulatedMesh.Switches.Single(s => s.DeviceId == lamp.Id);
 			AppHost.Listen();
 
-			// Joins the first group: the group's command reaches that lamp only.
+			// "All lamps", shown on arrival: a tap on a lamp changes neither its tick nor the switch.
+			AppHost.Settle();
+			DateTime tapped = DateTime.UtcNow;
+			page.FindByName<SfListView>("lvIlluminations").SendTapped(lamp);
+			System.Threading.Thread.Sleep(1000);
+			Assert.True(lamp.IsSelected);
+			Assert.True(SimulatedMesh.LastRequest < tapped);
+
+			// "All lamps" shows whether a lamp is on: switched until the lamp is on.
+			while (!lamp.UnderlyingDevice.GetPowered())
+			{
+				string shown = Text(page, "lblOnff");
+				Toggle(page);
+				AppHost.Wait(() => Text(page, "lblOnff") != shown);
+			}
+			AppHost.Wait(() => lampSwitch.IsOn);
+
+			// Joins the first group: the group then shows the lamp on, and its command reaches that lamp only.
 			Select(page, Groups(page).First(g => g.Id == first));
 			page.FindByName<SfListView>("lvIlluminations").SendTapped(lamp);
 			AppHost.Wait(() => lamp.UnderlyingDevice.BelongToGroup(first));
+			Select(page, Groups(page).First(g => g.IsAllGroups));
+			Select(page, Groups(page).First(g => g.Id == first));
+			Assert.Equal(LocalizedStrings.OnOffPage_On, Text(page, "lblOnff"));
 			var states = SimulatedMesh.Switches.ToDictionary(s => s, s => s.IsOn);
 			Swipe(page);
-			AppHost.Wait(() => lampSwitch.IsOn != states[lampSwitch]);
+			AppHost.Wait(() => !lampSwitch.IsOn);
+			Assert.Equal(LocalizedStrings.OnOffPage_Off, Text(page, "lblOnff"));
 			Assert.All(states.Keys.Where(s => s != lampSwitch), s => Assert.Equal(states[s], s.IsOn));
 
 			// Not in the second one while it is in the first.

@@ -169,6 +169,14 @@ namespace SwitchApp.ViewModel
             }
             currentGroup = newSelection;
             currentGroup.IsSelected = true;
+            if (SessionService.GetInstance().Type != SessionService.SessionType.Demo)
+            {
+                if (currentGroup.IsAllGroups)
+                {
+                    currentGroup.UnderlyingDevice.PowerState = Bluetooth.BluetoothService.GetInstance().IsAllGroupPowered() ? Devices.Device.PowerMode.On : Devices.Device.PowerMode.Off;
+                }
+                currentGroup.IsSwitchedOn = currentGroup.UnderlyingDevice.GetPowered();
+            }
 
             foreach (OnOffIlluminationItem illumination in IlluminationItems)
             {
@@ -202,7 +210,7 @@ namespace SwitchApp.ViewModel
             }
             else
             {
-                currentGroup.IsSwitchedOn = !currentGroup.IsSwitchedOn;
+                currentGroup.IsSwitchedOn = currentGroup.UnderlyingDevice.GetPowered();
             }
             return true;
         }

@@ -45,7 +45,7 @@ namespace SwitchApp.Page.CommandSwitch
             base.OnAppearing();
             this.m_isCalendarTapped = false;
             BindingContext = new OnOffViewModel();
-            lvIlluminations.SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Multiple;
+            lvIlluminations.SelectionMode = (BindingContext as OnOffViewModel).GetCurrentGroup().IsAllGroups ? Syncfusion.ListView.XForms.SelectionMode.None : Syncfusion.ListView.XForms.SelectionMode.Multiple;
 
             BluetoothService.GetInstance().SingleDeviceDiscovered += onSingleDeviceDiscovered;
             BluetoothService.GetInstance().GroupDeviceDiscovered += onGroupDeviceDiscovered;
