@@ -1005,7 +1005,7 @@ namespace SwitchApp.Bluetooth
 
 			_myDeviceMutex.WaitOne();
 			_mySingleDeviceMutex.WaitOne();
-			if (isIOS)
+			if (isIOS && name.Length >= 4)
 			{
 				BluetoothDevice device = GetDevices().Find(d => d.Name == name);
 				string macAddressPart = name.Substring(name.Length - 4, 2) + ":" + name.Substring(name.Length - 2, 2);
@@ -1013,7 +1013,7 @@ namespace SwitchApp.Bluetooth
 
 				foreach (var item in _singleDevices)
 				{
-					if (item.MacAddress.Length >= 17 && item.MacAddress.Substring(12, 5).Equals(macAddressPart))
+					if (item.MacAddress != null && item.MacAddress.Length >= 17 && item.MacAddress.Substring(12, 5).Equals(macAddressPart))
 					{
 						singleDevice = item;
 						break;

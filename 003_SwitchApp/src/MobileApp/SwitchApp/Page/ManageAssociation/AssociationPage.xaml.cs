@@ -61,7 +61,7 @@ namespace SwitchApp.Page.ManageAssociation
 
             //Update all firmware version
             Task.Factory.StartNew(async () => {
-                foreach (var associationItem in Associations)
+                foreach (var associationItem in Associations.ToList())
                 {
                     if (associationItem.UnderlyingDevice.DeviceId > 0)
                     {
@@ -184,7 +184,7 @@ namespace SwitchApp.Page.ManageAssociation
                                 await Task.Delay(500);
                                 timeout++;
                             } while (this.loading && timeout < maxTimeOutCount);
-                            if (timeout >= maxTimeOutCount)
+                            if (timeout >= maxTimeOutCount && loading == true)
                             {
                                 renameSuccess = false;
                             }
@@ -196,6 +196,7 @@ namespace SwitchApp.Page.ManageAssociation
                             }
                             else
                             {
+                                BluetoothService.GetInstance().SingleDeviceNameChanged -= onSingleDeviceNameChanged;
                                 UserDialogs.Instance.ShowError(LocalizedStrings.IlluminationPage_RenameError, 2000);
                                 return;
                             }
@@ -204,6 +205,7 @@ namespace SwitchApp.Page.ManageAssociation
                         }
                         else
                         {
+                            BluetoothService.GetInstance().SingleDeviceNameChanged -= onSingleDeviceNameChanged;
                             UserDialogs.Instance.ShowError(LocalizedStrings.IlluminationPage_RenameError, 2000);
                             return;
                         }
@@ -211,6 +213,7 @@ namespace SwitchApp.Page.ManageAssociation
                 }
                 catch (Exception exception)
                 {
+                    BluetoothService.GetInstance().SingleDeviceNameChanged -= onSingleDeviceNameChanged;
                     UserDialogs.Instance.ShowError(LocalizedStrings.IlluminationPage_RenameError, 2000);
                     return;
                 }
@@ -247,12 +250,14 @@ namespace SwitchApp.Page.ManageAssociation
                         }
                         else
                         {
+                            BluetoothService.GetInstance().SetDeviceWorkPeriodOk -= onSetDeviceWorkPeriodOk;
                             UserDialogs.Instance.ShowError(LocalizedStrings.WeekPage_Error, 2000);
                             return;
                         }
                     }
                     else
                     {
+                        BluetoothService.GetInstance().SetDeviceWorkPeriodOk -= onSetDeviceWorkPeriodOk;
                         UserDialogs.Instance.ShowError(LocalizedStrings.WeekPage_Error, 2000);
                         return;
                     }

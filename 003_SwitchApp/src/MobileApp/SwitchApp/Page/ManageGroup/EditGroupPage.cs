@@ -177,6 +177,7 @@ namespace SwitchApp.Page.ManageGroup
                                                                                 this.groupDevice))
                 {
                     UserDialogs.Instance.ShowError("An Error ocurred: this group returned an error!", 2000);
+                    return;
                 }
             }
 

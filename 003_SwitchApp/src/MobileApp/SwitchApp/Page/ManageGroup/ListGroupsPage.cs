@@ -90,7 +90,7 @@ namespace SwitchApp.Page.ManageGroup
                 catch (Exception)
                 {
                     f.DeleteAsync();
-                    return;
+                    fileXml = new XElement("xmlItems");
                 }
 
                 _groupName = fileXml

@@ -62,7 +62,7 @@ namespace SwitchApp.Page.ManageIllumination
                 catch(Exception ex)
                 {
                     fileNameSave.DeleteAsync();
-                    return;
+                    xmlData = new XElement("xmlItems");
                 }
                 _groupName = xmlData.Descendants("xmlItem").ToDictionary(x => (string)x.Attribute("name"),
                    x => (string)x.Attribute("value"));
@@ -129,7 +129,7 @@ namespace SwitchApp.Page.ManageIllumination
                         await Task.Delay(500);
                         timeout++;
                     } while (loading && timeout < maxTimeOutCount);
-                    if (timeout >= maxTimeOutCount)
+                    if (timeout >= maxTimeOutCount && loading == true)
                     {
                         renameSuccess = false;
                     }
@@ -184,7 +184,7 @@ namespace SwitchApp.Page.ManageIllumination
                 }
                 else
                 {
-                    lblMac.Text = currentIllumination.Name.Substring(currentIllumination.Name.Length - 4, 4);
+                    lblMac.Text = currentIllumination.Name.Length >= 4 ? currentIllumination.Name.Substring(currentIllumination.Name.Length - 4, 4) : string.Empty;
                 }
             }
             else

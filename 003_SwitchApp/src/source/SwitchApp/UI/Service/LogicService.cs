@@ -40,8 +40,9 @@ namespace SwitchApp.Service
                             await Task.Delay(500);
                         } while (!goToNext && delaySpan <= 6000);
 
-                        if (delaySpan >= 6000)
+                        if (delaySpan >= 6000 && !goToNext)
                         {
+                            BluetoothService.GetInstance().SingleDeviceNameChanged -= onSingleDeviceNameChanged;
                             UserDialogs.Instance.ShowError(LocalizedStrings.General_TryAgainLater, 2000);
                             NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Main);
                             return;

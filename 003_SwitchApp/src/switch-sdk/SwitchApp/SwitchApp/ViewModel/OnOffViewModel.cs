@@ -123,7 +123,7 @@ namespace SwitchApp.ViewModel
                 catch (Exception e)
                 {
                     file.DeleteAsync();
-                    return;
+                    doc = new XElement("xmlItems");
                 }
 
                 _groupName = (from x in doc.Descendants("xmlItem") select x).ToDictionary(x => (string)x.Attribute("name"), x => (string)x.Attribute("value"));
@@ -140,7 +140,7 @@ namespace SwitchApp.ViewModel
 
         public void OnGroupDeviceDiscovered(GroupDevice group)
         {
-            GroupItems.Insert(GroupItems.Count - 1, OnOffItemFactory.GetStandardGroupItem(group));
+            GroupItems.Insert(SessionService.GetInstance().IsAdmin ? GroupItems.Count - 1 : GroupItems.Count, OnOffItemFactory.GetStandardGroupItem(group));
         }
 
         public void OnSingleDeviceDiscovered(SingleDevice device)
@@ -152,7 +152,7 @@ namespace SwitchApp.ViewModel
                 return;
             }
 
-            IlluminationItems.Insert(IlluminationItems.Count >= 1 ? IlluminationItems.Count - 1 : 0, OnOffItemFactory.GetStandardIlluminationItem(device, currentGroup));
+            IlluminationItems.Add(OnOffItemFactory.GetStandardIlluminationItem(device, currentGroup));
         }
 
         public void SetCurrentGroup(OnOffGroupItem newSelection)
