@@ -80,6 +80,48 @@ namespace SwitchApp.Tests
 			Assert.Same(lighting, AppHost.WaitPage<LightingPage>());
 		}
 
+		// A groups file that does not read is dropped and the page is built whole: its time pickers answer.
+		[Fact]
+		public void DemoSpecialDaysPageIsWholeOverAnUnreadableGroupsFile()
+		{
+			LightingPage lighting = OpenLighting(AppHost.StartDemo(), DemoGroup);
+			string groups = Path.Combine(AppHost.Storage, "groups.xml");
+			File.WriteAllText(groups, "<xmlItems><xmlItem name=");
+			SpecialCalendarPage special = Choose<SpecialCalendarPage>(lighting, 2);
+			SfPicker start = Views(special).OfType<SfPicker>().First();
+			Pick(start, "08", "00");
+
+			AppHost.Wait(() => LabelOf(start).Text == "08:00", 10, "the time");
+			AppHost.Wait(() => !File.Exists(groups), 10, "the file dropped");
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+		}
+
+		// A period is deleted before any date is chosen, and beside a half-set one; the calendar answers again after the help page.
+		[Fact]
+		public void DemoSpecialDaysPeriodsAreDeletedAndTheCalendarAnswersAfterHelp()
+		{
+			SpecialCalendarPage special = Choose<SpecialCalendarPage>(OpenLighting(AppHost.StartDemo(), DemoGroup), 2);
+			Image delete1 = Views(special).OfType<Image>().First(i => i.Source.ToString() == "switch_bt_croix_supp.png");
+			SfCalendar calendar = Views(special).OfType<SfCalendar>().Single();
+			SfRangeSlider slider = Views(special).OfType<SfRangeSlider>().First();
+			DateTime day = DateTime.Today.AddDays(20);
+			Tap(delete1);
+			calendar.SendTapped(day);
+			slider.SendRange(-1, 3);
+			Pick(Views(special).OfType<SfPicker>().ElementAt(3), "12", "00");
+			Tap(delete1);
+			AppHost.OnMain(() => Assert.Equal("   12:00", string.Join(" ", Views(special).OfType<SfPicker>().Select(p => LabelOf(p).Text))));
+
+			slider.SendRange(-2, 4);
+			((MasterDetailPage)Application.Current.MainPage).ToolbarItems[1].SendClicked();
+			AppHost.WaitPage<InformationPage>();
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+			Assert.Same(special, AppHost.WaitPage<SpecialCalendarPage>());
+			calendar.SendTapped(day);
+			AppHost.OnMain(() => Assert.Equal("22:00 04:00  ", string.Join(" ", Views(special).OfType<SfPicker>().Select(p => LabelOf(p).Text))));
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+		}
+
 		[Fact]
 		public void DemoCalendarPageValidates()
 		{
@@ -201,6 +243,35 @@ namespace SwitchApp.Tests
 			AppHost.Wait(() => said.Since(mark, "[success] " + LocalizedStrings.WeekPage_Delete) > 0, 30, "deleted");
 			Loaded(AppHost.WaitPage<LightingPage>(), said.Count);
 			Assert.All(Switches(first), s => Assert.Empty(s.Schedules));
+		}
+
+		// Days the lamps kept from a leap year (February 29) and a start at 22:30: the special days page shows them, the week
+		// schedule keeps them.
+		[Fact]
+		public void LeapDayAndHalfPastTimesOfSpecialDaysAreShownAndKeptByTheWeekSchedule()
+		{
+			var (first, _) = Groups(first: true);
+			DateTime day = DateTime.Today.AddDays(20);
+			var kept = new Dictionary<DateTime, TimeSpan[]> { { new DateTime(2028, 2, 29), new[] { new TimeSpan(8, 0, 0), new TimeSpan(9, 0, 0), TimeSpan.Zero, TimeSpan.Zero } },
+				{ day, new[] { new TimeSpan(22, 30, 0), new TimeSpan(2, 0, 0), TimeSpan.Zero, TimeSpan.Zero } } };
+			AppHost.Settle();
+			AppHost.OnMain(() => BluetoothService.GetInstance().SetDeviceWorkTimeAllModes(first, kept, new Dictionary<int, TimeSpan[]>()));
+			AppHost.Wait(() => Switches(first).All(s => s.Schedules.Count == 2), 30, "the special days");
+			LightingPage lighting = OpenLighting(AppHost.Bluetooth(), first);
+			SpecialCalendarPage special = Choose<SpecialCalendarPage>(lighting, 2);
+			Views(special).OfType<SfCalendar>().Single().SendTapped(day);
+			SfRangeSlider slider = Views(special).OfType<SfRangeSlider>().First();
+			AppHost.OnMain(() => Assert.Equal((-1.5, 2.0), (slider.RangeStart, slider.RangeEnd)));
+
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+			Click(Choose<NotificationPage>(AppHost.WaitPage<LightingPage>(), 1), "btnValidate");
+			WeekCalendarTabbedPage week = AppHost.WaitPage<WeekCalendarTabbedPage>();
+			Pick(week, "St01", "06", "00");
+			Pick(week, "En01", "08", "00");
+			ButtonOf(week, LocalizedStrings.WeekPage_ContinueButton).SendClicked();
+			Validate(week, null);
+			string[] written = { "00-1F-06-00-08-00-00-00-00-00", "02-1D-08-00-09-00-00-00-00-00", Entry(day, 22, 30, 2, 0, 0, 0, 0, 0) };
+			Assert.All(Switches(first), s => Assert.Equal(written, s.Schedules.Select(e => BitConverter.ToString(e))));
 		}
 
 		[Fact]

@@ -10,6 +10,7 @@ using SwitchApp.Bluetooth;
 using SwitchApp.Class;
 using SwitchApp.Localization;
 using SwitchApp.Service;
+using SwitchApp.Tools;
 using SwitchApp.Tools.Style;
 using Syncfusion.SfCalendar.XForms;
 using Syncfusion.SfRangeSlider.XForms;
@@ -89,7 +90,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception e)
                     {
                         file.DeleteAsync();
-                        return;
+                        xmlItems = new XElement("xmlItems");
                     }
 
                     Dictionary<string, string> dico = xmlItems.Descendants("xmlItem")
@@ -121,6 +122,15 @@ namespace SwitchApp.Page.CommandSwitch
         protected override void OnAppearing()
         {
             base.OnAppearing();
+
+            calendar.OnMonthCellLoaded -= onMonthCellLoaded;
+            calendar.MonthChanged -= onMonthChanged;
+            calendar.OnViewModeChanged -= onViewModeChanged;
+            calendar.OnCalendarTapped -= CalendarOnOnCalendarTapped;
+            calendar.OnMonthCellLoaded += onMonthCellLoaded;
+            calendar.MonthChanged += onMonthChanged;
+            calendar.OnViewModeChanged += onViewModeChanged;
+            calendar.OnCalendarTapped += CalendarOnOnCalendarTapped;
 
             btSt01.Text = "";
             btEn01.Text = "";
@@ -159,11 +169,7 @@ namespace SwitchApp.Page.CommandSwitch
                 string start2 = dtg.getDate_timing_two_start();
                 string end2 = dtg.getDate_timing_two_end();
 
-                DateTime dt = new DateTime(DateTime.Today.Year, dtg.getDate_calendar_month(), dtg.getDate_calendar_date());
-                if (dt.DayOfYear < DateTime.Today.DayOfYear)
-                {
-                    dt = dt.AddYears(1);
-                }
+                DateTime dt = Utils.GetNextDate(dtg.getDate_calendar_month(), dtg.getDate_calendar_date());
 
                 if (!programmedSchedules.ContainsKey(dt.Date))
                 {
@@ -333,7 +339,7 @@ namespace SwitchApp.Page.CommandSwitch
 
             if (hourStart > 16)
             {
-                start = 24 - hourStart + ((minStart == 30) ? Convert.ToDouble(0.5) : 0);
+                start = 24 - hourStart - ((minStart == 30) ? Convert.ToDouble(0.5) : 0);
                 start *= -1;
             }
             else
@@ -343,7 +349,7 @@ namespace SwitchApp.Page.CommandSwitch
 
             if (hourEnd > 16)
             {
-                end = 24 - hourEnd + ((minEnd == 30) ? Convert.ToDouble(0.5) : 0);
+                end = 24 - hourEnd - ((minEnd == 30) ? Convert.ToDouble(0.5) : 0);
                 end *= -1;
             }
             else

@@ -201,7 +201,7 @@ namespace SwitchApp.Tools
             }
             else
             {
-                DateTime dateTime = new DateTime(DateTime.Today.Year, dateTimingGroup.getDate_calendar_month(), dateTimingGroup.getDate_calendar_date());
+                DateTime dateTime = GetNextDate(dateTimingGroup.getDate_calendar_month(), dateTimingGroup.getDate_calendar_date());
                 if (dateTime.DayOfYear < DateTime.Today.DayOfYear)
                 {
                     dateTime.AddYears(1);
@@ -209,6 +209,19 @@ namespace SwitchApp.Tools
 
                 return new TimeSpan[] { new TimeSpan(Convert.ToInt32(dateTimingOneStart.Split(':')[0]), Convert.ToInt32(dateTimingOneStart.Split(':')[1]), 0), new TimeSpan(Convert.ToInt32(dateTimingOneEnd.Split(':')[0]), Convert.ToInt32(dateTimingOneEnd.Split(':')[1]), 0), new TimeSpan(Convert.ToInt32(dateTimingTwoStart.Split(':')[0]), Convert.ToInt32(dateTimingTwoStart.Split(':')[1]), 0), new TimeSpan(Convert.ToInt32(dateTimingTwoEnd.Split(':')[0]), Convert.ToInt32(dateTimingTwoEnd.Split(':')[1]), 0) };
             }
+        }
+
+        /// <summary>
+        /// Next date (today or later) of a day kept without its year: February 29 waits for a leap year
+        /// </summary>
+        public static DateTime GetNextDate(int month, int day)
+        {
+            int year = DateTime.Today.Year;
+            while ((month == 2 && day == 29 && !DateTime.IsLeapYear(year)) || new DateTime(year, month, day) < DateTime.Today)
+            {
+                year++;
+            }
+            return new DateTime(year, month, day);
         }
 
         /// <summary>
@@ -579,7 +592,7 @@ namespace SwitchApp.Tools
                     }
                     else // special days...
                     {
-                        var date = new DateTime(DateTime.Now.Year, Convert.ToInt32(schedule.DateTiming.getDate_calendar_month()), Convert.ToInt32(schedule.DateTiming.getDate_calendar_date()));
+                        var date = GetNextDate(Convert.ToInt32(schedule.DateTiming.getDate_calendar_month()), Convert.ToInt32(schedule.DateTiming.getDate_calendar_date()));
                         var dateTimingOneStart = schedule.DateTiming.getDate_timing_one_start();
                         var dateTimingOneEnd = schedule.DateTiming.getDate_timing_one_end();
                         var dateTimingTwoStart = schedule.DateTiming.getDate_timing_two_start();

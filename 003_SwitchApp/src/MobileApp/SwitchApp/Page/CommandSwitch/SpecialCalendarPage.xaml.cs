@@ -459,6 +459,10 @@ namespace SwitchApp.Page.CommandSwitch
 
         private void RemoveScheduleIfClean(int index, string strStart, string strEnd)
         {
+            if (!currentProgrammedDateSelected.HasValue)
+            {
+                return;
+            }
             DateTime date = currentProgrammedDateSelected.Value;
             if (programmedSchedules.ContainsKey(date))
             {
@@ -474,7 +478,7 @@ namespace SwitchApp.Page.CommandSwitch
 
         private void RemoveOrSetTimeSpan(Dictionary<DateTime, TimeSpan[]> schedules, DateTime date, string strStart, string strEnd, int index)
         {
-            if(strStart == "" && strEnd == "")
+            if(strStart == "" || strEnd == "")
             {
                 schedules.Remove(date);
             }

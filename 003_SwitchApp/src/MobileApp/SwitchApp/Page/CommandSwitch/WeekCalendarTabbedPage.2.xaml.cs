@@ -307,9 +307,7 @@ namespace SwitchApp.Page.CommandSwitch
             foreach (DateTimingGroup elements in m_scheduleInfo.SpecialDaysDateTimingGroups)
             {
                 TimeSpan[] specialTimeSpans = Utils.GetTimeSpan(elements);
-                dt = new DateTime(DateTime.Today.Year, elements.getDate_calendar_month(), elements.getDate_calendar_date());
-                if (dt.DayOfYear < DateTime.Today.DayOfYear)
-                    dt = dt.AddYears(1);
+                dt = Utils.GetNextDate(elements.getDate_calendar_month(), elements.getDate_calendar_date());
                 if (!specialsDays.ContainsKey(dt.Date))
                 {
                     specialsDays.Add(dt.Date, specialTimeSpans);
