@@ -111,6 +111,17 @@ namespace SwitchApp.Tests
 				Utils.IntervalDefinition("", "", "14:00", "18:30"));
 			Assert.Null(Utils.IntervalDefinition("", "", "", ""));
 		}
+
+		[Fact]
+		public void ReceivedSchedulesAreKeptByTheirTransform()
+		{
+			var daily = new DateTimingGroup(new byte[] { 0, 1, 0, 0x7f, 8, 0, 12, 30, 0, 0, 0, 0 });
+			var special = new DateTimingGroup(new byte[] { 1, 0, 12, 24, 7, 5, 9, 0, 0, 0, 0, 0 });
+			var schedules = Utils.TransformToSchedule(new List<DateTimingGroupEventArgs> { new DateTimingGroupEventArgs(daily), new DateTimingGroupEventArgs(special) });
+
+			Assert.Equal(new byte[] { 0, 0x7f, 8, 0, 12, 30, 0, 0, 0, 0 }, schedules.WeekDateTimingGroups.Single().GetByteDateTimingGroup()[..10]);
+			Assert.Equal(new byte[] { 12, 24, 7, 5, 9, 0, 0, 0, 0, 0 }, schedules.SpecialDaysDateTimingGroups.Single().GetByteDateTimingGroup()[..10]);
+		}
 	}
 
 	// The rules that read the app's own flags or reach the switches run with the app.

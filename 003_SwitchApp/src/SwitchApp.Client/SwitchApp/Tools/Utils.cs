@@ -385,12 +385,12 @@ namespace SwitchApp.Tools
             var oldValue = e.OldValue != null ? ((Collection<object>)e.OldValue).ToList() : new List<object>();
             if (e.OldValue != null && e.NewValue != null && oldValue.Count > 0 && newValue.Count > 0)
             {
-                if (oldValue[0] != newValue[0])
+                if (!Equals(oldValue[0], newValue[0]))
                 {
                     result = true;
                 }
 
-                if (oldValue[1] != newValue[1])
+                if (!Equals(oldValue[1], newValue[1]))
                 {
                     result = true;
                 }
@@ -604,6 +604,15 @@ namespace SwitchApp.Tools
                 catch (Exception)
                 {
                 }
+            }
+            // Kept as the switches give them: [id, group, month, date, then hour and minute of each time]
+            foreach (KeyValuePair<int, TimeSpan[]> week in weekDateTimingGroup)
+            {
+                scheduleInfo.WeekDateTimingGroups.Add(new DateTimingGroup(new byte[] { 0, 0, 0, (byte)week.Key }.Concat(week.Value.SelectMany(t => new[] { (byte)t.Hours, (byte)t.Minutes })).ToArray()));
+            }
+            foreach (KeyValuePair<DateTime, TimeSpan[]> special in specialDays)
+            {
+                scheduleInfo.SpecialDaysDateTimingGroups.Add(new DateTimingGroup(new byte[] { 0, 0, (byte)special.Key.Month, (byte)special.Key.Day }.Concat(special.Value.SelectMany(t => new[] { (byte)t.Hours, (byte)t.Minutes })).ToArray()));
             }
             return scheduleInfo;
         }
