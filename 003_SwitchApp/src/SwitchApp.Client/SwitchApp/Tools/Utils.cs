@@ -313,7 +313,7 @@ namespace SwitchApp.Tools
             ObservableCollection<object> result = new ObservableCollection<object>();
             try
             {
-                if (!string.IsNullOrEmpty(strDate) || !string.IsNullOrEmpty(strDate.Trim()))
+                if (!string.IsNullOrEmpty(strDate) && !string.IsNullOrEmpty(strDate.Trim()))
                 {
                     result.Add(strDate.Split(':')[0]);
                     result.Add(strDate.Split(':')[1]);

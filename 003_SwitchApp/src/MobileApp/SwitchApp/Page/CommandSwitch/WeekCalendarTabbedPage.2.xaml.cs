@@ -344,7 +344,9 @@ namespace SwitchApp.Page.CommandSwitch
                     m_mutex.ReleaseMutex();
 
                     await Task.Delay(100);
+                    m_mutex.WaitOne();
                     m_timeCount++;
+                    m_mutex.ReleaseMutex();
                 }
 
                 // Mise a jour du message
@@ -352,6 +354,8 @@ namespace SwitchApp.Page.CommandSwitch
                     UserDialogs.Instance.HideLoading();
                     if (!m_isCommandReturn)
                     {
+                        BluetoothService.GetInstance().SetDeviceWorkTimeOk -= WeekCalendarTabbedPage_SetDeviceWorkTimeOk;
+                        BluetoothService.GetInstance().SetDeviceWorkTimeContinueDelegate -= WeekCalendarTabbedPageSetDeviceWorkTimeContinueDelegate;
                         UserDialogs.Instance.ShowError(LocalizedStrings.LightningPage_ErrorLoading, 2000);
                     }
                     else

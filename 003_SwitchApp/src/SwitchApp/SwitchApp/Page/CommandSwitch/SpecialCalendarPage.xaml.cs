@@ -313,7 +313,9 @@ namespace SwitchApp.Page.CommandSwitch
                     }
                     m_mutex.ReleaseMutex();
                     await Task.Delay(100);
+                    m_mutex.WaitOne();
                     timeCount++;
+                    m_mutex.ReleaseMutex();
                 }
 
                 Device.BeginInvokeOnMainThread(async () =>
@@ -321,6 +323,8 @@ namespace SwitchApp.Page.CommandSwitch
                     UserDialogs.Instance.HideLoading();
                     if (!isCommandReturn)
                     {
+                        BluetoothService.GetInstance().SetDeviceWorkTimeOk -= SpecialCalendarPage_SetDeviceWorkTimeOk;
+                        BluetoothService.GetInstance().SetDeviceWorkTimeContinueDelegate -= SpecialCalendarPageSetDeviceWorkTimeContinueDelegate;
                         UserDialogs.Instance.ShowError(LocalizedStrings.SpecialPage_CommandFailed, 2000);
                     }
                     else
