@@ -274,6 +274,35 @@ namespace SwitchApp.Tests
 			Assert.All(Switches(first), s => Assert.Equal(written, s.Schedules.Select(e => BitConverter.ToString(e))));
 		}
 
+		// The lamps did not answer: validated again once they do, the same special days are sent.
+		[Fact]
+		public void SpecialDaysAreValidatedAgainAfterTheLampsDidNotAnswer()
+		{
+			var (first, second) = Groups(first: true, second: true);
+			GroupDevice group = Switches(first).Contains(SimulatedMesh.Switches[0]) ? second : first;
+			SimulatedSwitch lamp = Switches(group).First();
+			DateTime day = DateTime.Today.AddDays(20);
+			SpecialCalendarPage special = Choose<SpecialCalendarPage>(OpenLighting(AppHost.Bluetooth(), group), 2);
+			Views(special).OfType<SfCalendar>().Single().SendTapped(day);
+			Views(special).OfType<SfRangeSlider>().First().SendRange(-1, 3);
+			int mark = said.Count;
+			try
+			{
+				foreach (SimulatedSwitch s in Switches(group))
+					s.Powered = false;
+				ButtonOf(special, LocalizedStrings.SpecialPage_ValidateButton).SendClicked();
+				AppHost.Wait(() => said.Since(mark, "[error] " + LocalizedStrings.SpecialPage_CommandFailed) > 0, 90, "the failure");
+			}
+			finally
+			{
+				foreach (SimulatedSwitch s in Switches(group))
+					s.Powered = true;
+			}
+
+			Validate(special, LocalizedStrings.SpecialPage_ValidateButton);
+			Assert.Equal(new[] { Entry(day, 23, 0, 3, 0, 0, 0, 0, 0) }, lamp.Schedules.Select(e => BitConverter.ToString(e)));
+		}
+
 		[Fact]
 		public void CalendarPageWritesADateAndWeekRangesFromItsTimePromptsAndReadsTheDateBack()
 		{

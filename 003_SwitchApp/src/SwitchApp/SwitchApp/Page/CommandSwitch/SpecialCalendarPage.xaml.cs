@@ -269,7 +269,7 @@ namespace SwitchApp.Page.CommandSwitch
 
             foreach (var item in newSchedules)
             {
-                programmedSchedules.Add(item.Key, item.Value);
+                programmedSchedules[item.Key] = item.Value;
             }
 
             UserDialogs.Instance.ShowLoading(LocalizedStrings.CalendarPage_SettingSchedule);
