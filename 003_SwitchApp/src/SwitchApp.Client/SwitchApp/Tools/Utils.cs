@@ -201,7 +201,7 @@ namespace SwitchApp.Tools
             }
             else
             {
-                DateTime dateTime = new DateTime(DateTime.Today.Year, dateTimingGroup.getDate_calendar_month(), dateTimingGroup.getDate_calendar_date());
+                DateTime dateTime = GetNextDate(dateTimingGroup.getDate_calendar_month(), dateTimingGroup.getDate_calendar_date());
                 if (dateTime.DayOfYear < DateTime.Today.DayOfYear)
                 {
                     dateTime.AddYears(1);
@@ -209,6 +209,19 @@ namespace SwitchApp.Tools
 
                 return new TimeSpan[] { new TimeSpan(Convert.ToInt32(dateTimingOneStart.Split(':')[0]), Convert.ToInt32(dateTimingOneStart.Split(':')[1]), 0), new TimeSpan(Convert.ToInt32(dateTimingOneEnd.Split(':')[0]), Convert.ToInt32(dateTimingOneEnd.Split(':')[1]), 0), new TimeSpan(Convert.ToInt32(dateTimingTwoStart.Split(':')[0]), Convert.ToInt32(dateTimingTwoStart.Split(':')[1]), 0), new TimeSpan(Convert.ToInt32(dateTimingTwoEnd.Split(':')[0]), Convert.ToInt32(dateTimingTwoEnd.Split(':')[1]), 0) };
             }
+        }
+
+        /// <summary>
+        /// Next date (today or later) of a day kept without its year: February 29 waits for a leap year
+        /// </summary>
+        public static DateTime GetNextDate(int month, int day)
+        {
+            int year = DateTime.Today.Year;
+            while ((month == 2 && day == 29 && !DateTime.IsLeapYear(year)) || new DateTime(year, month, day) < DateTime.Today)
+            {
+                year++;
+            }
+            return new DateTime(year, month, day);
         }
 
         /// <summary>
@@ -300,7 +313,7 @@ namespace SwitchApp.Tools
             ObservableCollection<object> result = new ObservableCollection<object>();
             try
             {
-                if (!string.IsNullOrEmpty(strDate) || !string.IsNullOrEmpty(strDate.Trim()))
+                if (!string.IsNullOrEmpty(strDate) && !string.IsNullOrEmpty(strDate.Trim()))
                 {
                     result.Add(strDate.Split(':')[0]);
                     result.Add(strDate.Split(':')[1]);
@@ -372,12 +385,12 @@ namespace SwitchApp.Tools
             var oldValue = e.OldValue != null ? ((Collection<object>)e.OldValue).ToList() : new List<object>();
             if (e.OldValue != null && e.NewValue != null && oldValue.Count > 0 && newValue.Count > 0)
             {
-                if (oldValue[0] != newValue[0])
+                if (!Equals(oldValue[0], newValue[0]))
                 {
                     result = true;
                 }
 
-                if (oldValue[1] != newValue[1])
+                if (!Equals(oldValue[1], newValue[1]))
                 {
                     result = true;
                 }
@@ -579,7 +592,7 @@ namespace SwitchApp.Tools
                     }
                     else // special days...
                     {
-                        var date = new DateTime(DateTime.Now.Year, Convert.ToInt32(schedule.DateTiming.getDate_calendar_month()), Convert.ToInt32(schedule.DateTiming.getDate_calendar_date()));
+                        var date = GetNextDate(Convert.ToInt32(schedule.DateTiming.getDate_calendar_month()), Convert.ToInt32(schedule.DateTiming.getDate_calendar_date()));
                         var dateTimingOneStart = schedule.DateTiming.getDate_timing_one_start();
                         var dateTimingOneEnd = schedule.DateTiming.getDate_timing_one_end();
                         var dateTimingTwoStart = schedule.DateTiming.getDate_timing_two_start();
@@ -591,6 +604,15 @@ namespace SwitchApp.Tools
                 catch (Exception)
                 {
                 }
+            }
+            // Kept as the switches give them: [id, group, month, date, then hour and minute of each time]
+            foreach (KeyValuePair<int, TimeSpan[]> week in weekDateTimingGroup)
+            {
+                scheduleInfo.WeekDateTimingGroups.Add(new DateTimingGroup(new byte[] { 0, 0, 0, (byte)week.Key }.Concat(week.Value.SelectMany(t => new[] { (byte)t.Hours, (byte)t.Minutes })).ToArray()));
+            }
+            foreach (KeyValuePair<DateTime, TimeSpan[]> special in specialDays)
+            {
+                scheduleInfo.SpecialDaysDateTimingGroups.Add(new DateTimingGroup(new byte[] { 0, 0, (byte)special.Key.Month, (byte)special.Key.Day }.Concat(special.Value.SelectMany(t => new[] { (byte)t.Hours, (byte)t.Minutes })).ToArray()));
             }
             return scheduleInfo;
         }

@@ -307,9 +307,7 @@ namespace SwitchApp.Page.CommandSwitch
             foreach (DateTimingGroup elements in m_scheduleInfo.SpecialDaysDateTimingGroups)
             {
                 TimeSpan[] specialTimeSpans = Utils.GetTimeSpan(elements);
-                dt = new DateTime(DateTime.Today.Year, elements.getDate_calendar_month(), elements.getDate_calendar_date());
-                if (dt.DayOfYear < DateTime.Today.DayOfYear)
-                    dt = dt.AddYears(1);
+                dt = Utils.GetNextDate(elements.getDate_calendar_month(), elements.getDate_calendar_date());
                 if (!specialsDays.ContainsKey(dt.Date))
                 {
                     specialsDays.Add(dt.Date, specialTimeSpans);
@@ -346,7 +344,9 @@ namespace SwitchApp.Page.CommandSwitch
                     m_mutex.ReleaseMutex();
 
                     await Task.Delay(100);
+                    m_mutex.WaitOne();
                     m_timeCount++;
+                    m_mutex.ReleaseMutex();
                 }
 
                 // Mise a jour du message
@@ -354,6 +354,8 @@ namespace SwitchApp.Page.CommandSwitch
                     UserDialogs.Instance.HideLoading();
                     if (!m_isCommandReturn)
                     {
+                        BluetoothService.GetInstance().SetDeviceWorkTimeOk -= WeekCalendarTabbedPage_SetDeviceWorkTimeOk;
+                        BluetoothService.GetInstance().SetDeviceWorkTimeContinueDelegate -= WeekCalendarTabbedPageSetDeviceWorkTimeContinueDelegate;
                         UserDialogs.Instance.ShowError(LocalizedStrings.LightningPage_ErrorLoading, 2000);
                     }
                     else
