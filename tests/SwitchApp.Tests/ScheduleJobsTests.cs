@@ -89,6 +89,26 @@ namespace SwitchApp.Tests
 			Assert.Same(onOff, AppHost.WaitPage<OnOffPage>());
 		}
 
+		// A groups file that does not parse is deleted; the pages go on with the default names.
+		[Fact]
+		public void CalendarAndDailyPagesWorkAfterAnUnreadableGroupsFile()
+		{
+			OnOffPage onOff = AppHost.StartDemo();
+			string groups = Path.Combine(AppHost.Storage, "groups.xml");
+			File.WriteAllText(groups, "<xmlItems><xmlItem name=");
+			CalendarPage calendar = OpenCalendar(onOff, DemoGroup);
+			AppHost.Wait(() => !File.Exists(groups));
+			AppHost.OnMain(() => Assert.Equal("--:-- - --:--", RowText(calendar)));
+
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+			LightingPage lighting = OpenLighting(AppHost.WaitPage<OnOffPage>(), DemoGroup);
+			File.WriteAllText(groups, "<xmlItems><xmlItem name=");
+			DailyCalendarPage daily = Choose<DailyCalendarPage>(lighting, 0);
+			Pick(daily, "St01", "07", "00");
+			AppHost.Wait(() => !File.Exists(groups));
+			AppHost.OnMain(() => Assert.Equal("07:00", Times(daily, "btSt01")));
+		}
+
 		// No page of the app asks for it: NavigablePage.Parameter shows the page as it is, a greeting.
 		[Fact]
 		public void ParameterPageShowsItsGreeting()
@@ -129,6 +149,20 @@ namespace SwitchApp.Tests
 			Click(AppHost.WaitPage<ConfirmPopup>(), "btnOk");
 			Loaded(AppHost.WaitPage<LightingPage>(), mark);
 			Assert.All(Switches(first), s => Assert.Empty(s.Periods));
+		}
+
+		[Fact]
+		public void APeriodFromThe29thOfFebruaryIsReadBack()
+		{
+			var (first, _) = Groups();
+			int leap = Enumerable.Range(DateTime.Today.Year + 1, 4).First(DateTime.IsLeapYear);
+			SetPeriod(OpenPeriod(AppHost.Bluetooth(), first), new DateTime(leap, 2, 29), new DateTime(leap, 10, 31));
+			Loaded(AppHost.WaitPage<LightingPage>(), said.Count);
+
+			int mark = said.Count;
+			PeriodPage period = OpenPeriod(AppHost.Bluetooth(), first);
+			Assert.Equal(0, said.Since(mark, "FATAL EXCEPTION") + said.Since(mark, "[error]"));
+			AppHost.OnMain(() => Assert.Equal((10, 31), (Date(period, "EndDatePicker1").Month, Date(period, "EndDatePicker1").Day)));
 		}
 
 		[Fact]
@@ -215,6 +249,9 @@ namespace SwitchApp.Tests
 
 			calendar.FindByName<SfCalendar>("calendar").SendTapped(day);
 			SetRange(calendar, new TimeSpan(8, 0, 0), new TimeSpan(11, 0, 0));
+			// Another date with its second range alone.
+			calendar.FindByName<SfCalendar>("calendar").SendTapped(day.AddDays(2));
+			SetRange(calendar, new TimeSpan(18, 0, 0), new TimeSpan(19, 0, 0), 1);
 			// Week days, then the weekend (ticked by their labels): each range holds the days ticked for it.
 			foreach (string weekDay in new[] { "svMonday", "svTuesday", "svWednesday", "svThursday", "svFriday" })
 				Tap((View)calendar.FindByName<ShapeView>(weekDay).Content);
@@ -225,30 +262,30 @@ namespace SwitchApp.Tests
 			Click(calendar, "btnValidate");
 			AppHost.WaitPage<OnOffPage>();
 
-			AppHost.Wait(() => Switches(second).Single().Schedules.Count == 3, 30, "the schedules written");
-			string[] written = { Entry(day, 8, 0, 11, 0, 0, 0, 0, 0), "00-1F-05-00-07-00-00-00-00-00", "00-60-09-00-0A-00-00-00-00-00" };
+			AppHost.Wait(() => Switches(second).Single().Schedules.Count == 4, 30, "the schedules written");
+			string[] written = { Entry(day, 8, 0, 11, 0, 0, 0, 0, 0), Entry(day.AddDays(2), 0, 0, 0, 0, 18, 0, 19, 0), "00-1F-05-00-07-00-00-00-00-00", "00-60-09-00-0A-00-00-00-00-00" };
 			Assert.Equal(written.OrderBy(e => e), Switches(second).Single().Schedules.Select(e => BitConverter.ToString(e)).OrderBy(e => e));
 			calendar = OpenCalendar(AppHost.Bluetooth(), g => g.DeviceId == second.DeviceId);
 			calendar.FindByName<SfCalendar>("calendar").SendTapped(day);
 			AppHost.OnMain(() => Assert.Equal("08:00 - 11:00", RowText(calendar)));
 		}
 
-		// The user sets the first range with its two time dialogs.
-		static void SetRange(CalendarPage calendar, TimeSpan begin, TimeSpan end)
+		// The user sets a range (the first by default) with its two time dialogs.
+		static void SetRange(CalendarPage calendar, TimeSpan begin, TimeSpan end, int row = 0)
 		{
 			UserDialogs.Answers.Enqueue(begin);
 			UserDialogs.Answers.Enqueue(end);
-			Tap(Views(FirstRow(calendar)).OfType<ShapeView>().Single());
-			AppHost.Wait(() => RowText(calendar) == begin.ToString(@"hh\:mm") + " - " + end.ToString(@"hh\:mm"), 10, "the times");
+			Tap(Views(Row(calendar, row)).OfType<ShapeView>().Single());
+			AppHost.Wait(() => RowText(calendar, row) == begin.ToString(@"hh\:mm") + " - " + end.ToString(@"hh\:mm"), 10, "the times");
 		}
 
-		static View FirstRow(CalendarPage calendar)
+		static View Row(CalendarPage calendar, int row)
 		{
 			var list = calendar.FindByName<SfListView>("lvSchedules");
-			return list.RowOf(list.ItemsSource.Cast<object>().First());
+			return list.RowOf(list.ItemsSource.Cast<object>().ElementAt(row));
 		}
 
-		static string RowText(CalendarPage calendar) => string.Join(" ", Views(FirstRow(calendar)).OfType<ShapeView>().SelectMany(Views).OfType<Label>().Select(l => l.Text));
+		static string RowText(CalendarPage calendar, int row = 0) => string.Join(" ", Views(Row(calendar, row)).OfType<ShapeView>().SelectMany(Views).OfType<Label>().Select(l => l.Text));
 
 		// The user picks a group of the main page and taps one of its icons (0 calendar, 1 schedule).
 		static void OpenGroup(OnOffPage onOff, Func<GroupDevice, bool> group, int icon)

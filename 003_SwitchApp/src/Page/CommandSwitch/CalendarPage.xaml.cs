@@ -70,7 +70,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception)
                     {
                         fileLanguages.DeleteAsync();
-                        return;
+                        doc = new XElement("xmlItems");
                     }
 
                     var groups = doc.Descendants("xmlItem")
@@ -985,7 +985,17 @@ namespace SwitchApp.Page.CommandSwitch
 
                                 TimeSpan[] timeSpan;
 
-                                if (Schedules[1].Begin != "--:--" && Schedules[1].End != "--:--")
+                                if (Schedules[0].Begin == "--:--")
+                                {
+                                    timeSpan = new[]
+                                    {
+                                        new TimeSpan(0, 0, 0),
+                                        new TimeSpan(0, 0, 0),
+                                        new TimeSpan(Convert.ToInt32(Schedules[1].Begin.Split(':')[0]), Convert.ToInt32(Schedules[1].Begin.Split(':')[1]), 0),
+                                        new TimeSpan(Convert.ToInt32(Schedules[1].End.Split(':')[0]), Convert.ToInt32(Schedules[1].End.Split(':')[1]), 0)
+                                    };
+                                }
+                                else if (Schedules[1].Begin != "--:--" && Schedules[1].End != "--:--")
                                 {
                                     timeSpan = new[]
                                         {

@@ -73,7 +73,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception e)
                     {
                         file.DeleteAsync();
-                        return;
+                        xelement = new System.Xml.Linq.XElement("xmlItems");
                     }
                     var elements = xelement.Descendants("xmlItem");
                     var xmlDict = elements.ToDictionary(

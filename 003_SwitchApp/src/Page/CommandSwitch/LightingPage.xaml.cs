@@ -81,7 +81,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception)
                     {
                         file.DeleteAsync();
-                        return;
+                        xelement = new XElement("xmlItems");
                     }
                     var items = xelement.Descendants("xmlItem")
                         .ToDictionary(x => (string)x.Attribute("name"),

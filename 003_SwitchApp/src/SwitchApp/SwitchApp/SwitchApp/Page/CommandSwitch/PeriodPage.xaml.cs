@@ -70,7 +70,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception ex)
                     {
                         file.DeleteAsync();
-                        return;
+                        root = new XElement("xmlItems");
                     }
 
                     Dictionary<string, string> dict = root.Descendants("xmlItem").ToDictionary(x => (string)x.Attribute("name"), x => (string)x.Attribute("value"));
@@ -228,10 +228,10 @@ namespace SwitchApp.Page.CommandSwitch
 
             
             var now = DateTime.Now;
-            var start = new DateTime(DateTime.Now.Year, period.StartMonth, period.StartDay);
-            var end = new DateTime(DateTime.Now.Year, period.EndMonth, period.EndDay);
+            var start = new DateTime(DateTime.Now.Year, period.StartMonth, Math.Min(period.StartDay, DateTime.DaysInMonth(DateTime.Now.Year, period.StartMonth)));
+            var end = new DateTime(DateTime.Now.Year, period.EndMonth, Math.Min(period.EndDay, DateTime.DaysInMonth(DateTime.Now.Year, period.EndMonth)));
             if (now < start && now < end && start > end)
-                start = new DateTime(DateTime.Now.Year - 1, period.StartMonth, period.StartDay);
+                start = new DateTime(DateTime.Now.Year - 1, period.StartMonth, Math.Min(period.StartDay, DateTime.DaysInMonth(DateTime.Now.Year - 1, period.StartMonth)));
             else if (now < start && now > end)
                 end = end.AddYears(1);
             else if (now > start && now > end && start > end)
