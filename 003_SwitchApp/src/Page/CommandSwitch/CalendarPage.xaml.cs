@@ -127,6 +127,12 @@ namespace SwitchApp.Page.CommandSwitch
             base.OnAppearing();
             NavigationService.GetInstance().SetMenuBackGroundColor(SwitchColor.BackgroundBlack);
 
+            if (Device.OS == TargetPlatform.iOS)
+            {
+                // set a timer to refresh GUI regularly
+                m_refreshTimer = new System.Threading.Timer(StartRefreshTimer, null, 0, 3000);
+            }
+
             if (SessionService.GetInstance().Type != SessionType.Demo)
             {
                 Acr.UserDialogs.UserDialogs.Instance.ShowLoading(LocalizedStrings.CalendarPage_MessageRetrievingData);
@@ -148,12 +154,6 @@ namespace SwitchApp.Page.CommandSwitch
             else
             {
                 styleCalendarCells();
-            }
-
-            if (Device.OS == TargetPlatform.iOS)
-            {
-                // set a timer to refresh GUI regularly
-                m_refreshTimer = new System.Threading.Timer(StartRefreshTimer, null, 0, 3000);
             }
         }
 
@@ -879,15 +879,21 @@ namespace SwitchApp.Page.CommandSwitch
         {
             if (currentProgrammedDateSelected.HasValue)
             {
+                DateTime selectedDate = currentProgrammedDateSelected.Value;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ((cells[currentProgrammedDateSelected.Value].View as StackLayout).Children.First() as ShapeView).BorderColor = SwitchColor.BackgroundBlue;
+                    ((cells[selectedDate].View as StackLayout).Children.First() as ShapeView).BorderColor = SwitchColor.BackgroundBlue;
                 });
             }
         }
 
         private void setDayTextColor(DAYINTVALUE dayvalue, Color color)
         {
+            // A week schedule may cover several days: color each of them
+            foreach (DAYINTVALUE day in Enum.GetValues(typeof(DAYINTVALUE)))
+                if (day != dayvalue && day != DAYINTVALUE.NONE && dayvalue.HasFlag(day))
+                    setDayTextColor(day, color);
+
             switch (dayvalue)
             {
                 case DAYINTVALUE.MONDAY:
@@ -1243,6 +1249,7 @@ namespace SwitchApp.Page.CommandSwitch
             if (currentSelectedDay == dayValue)
             {
                 currentSelectedDay = DAYINTVALUE.NONE;
+                shape.BorderColor = Color.Transparent;
 
                 Schedules[0].Begin = "--:--";
                 Schedules[0].End = "--:--";

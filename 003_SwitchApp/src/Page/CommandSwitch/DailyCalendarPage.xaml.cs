@@ -474,8 +474,10 @@ namespace SwitchApp.Page.CommandSwitch
                     }
                     m_mutex.ReleaseMutex();
                     await Task.Delay(100);
-                    m_timeCount++;
+                    Interlocked.Increment(ref m_timeCount);
                 }
+                BluetoothService.GetInstance().SetDeviceWorkTimeOk -= DailyCalendarPage_SetDeviceWorkTimeOk;
+                BluetoothService.GetInstance().SetDeviceWorkTimeContinueDelegate -= DailyCalendarPageSetDeviceWorkTimeContinueDelegate;
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -340,6 +340,8 @@ namespace SwitchApp.ViewModel
             FridaySwitched = false;
             SaturdaySwitched = false;
             SundaySwitched = false;
+            MondayColor = TuesdayColor = WednesdayColor = ThursdayColor = FridayColor = SaturdayColor = SundayColor = SwitchColor.TextGray;
+            FontMonday = FontTuesday = FontWednesday = FontThursday = FontFriday = FontSaturday = FontSunday = "OpenSans-Light";
             FocusWeekly = true;
         }
 

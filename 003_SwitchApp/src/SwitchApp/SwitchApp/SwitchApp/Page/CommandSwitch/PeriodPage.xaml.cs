@@ -104,6 +104,7 @@ namespace SwitchApp.Page.CommandSwitch
                 {
                     UserDialogs.Instance.ShowSuccess(LocalizedStrings.WeekPage_Success, 2000);
                     NavigationService.GetInstance().NavigateBack();
+                    m_mutex.ReleaseMutex();
                     return;
                 }
 
@@ -177,14 +178,14 @@ namespace SwitchApp.Page.CommandSwitch
                 BluetoothService.GetInstance().DatePeriodGroupFoundEvent += onScheduleReceived;
                 BluetoothService.GetInstance().GetDeviceWorkPeriodOk += onGetPeriodFinished;
                 await Task.Delay(3000);
+                isCommandReturn = false;
+                timeCount = 0;
                 BluetoothService.GetInstance().GetWorkPeriod(currentGroup);
 
                 Task.Run(async () =>
                 {
                     try
                     {
-                        isCommandReturn = false;
-                        timeCount = 0;
                         while (true)
                         {
                             m_mutex.WaitOne();
@@ -196,7 +197,7 @@ namespace SwitchApp.Page.CommandSwitch
 
                             m_mutex.ReleaseMutex();
                             await Task.Delay(100);
-                            timeCount++;
+                            Interlocked.Increment(ref timeCount);
                         }
 
                         Device.BeginInvokeOnMainThread(() =>
