@@ -270,6 +270,22 @@ namespace SwitchApp.Tests
 			AppHost.OnMain(() => Assert.Equal("08:00 - 11:00", RowText(calendar)));
 		}
 
+		// Lamps holding a special day on 29 February (set in a leap year): the calendar reads it in any year.
+		[Fact]
+		public void ASpecialDayOnThe29thOfFebruaryIsRead()
+		{
+			var (_, second) = Groups(second: true);
+			AppHost.Settle();
+			var special = new Dictionary<DateTime, TimeSpan[]> { [new DateTime(2028, 2, 29)] = new[] { new TimeSpan(8, 0, 0), new TimeSpan(9, 0, 0), TimeSpan.Zero, TimeSpan.Zero } };
+			AppHost.OnMain(() => BluetoothService.GetInstance().SetDeviceWorkTimeSpecialDaysMode(second, special));
+			AppHost.Wait(() => Switches(second).Single().Schedules.Count == 1, 30, "the special day");
+			AppHost.Settle();
+			int mark = said.Count;
+			OpenCalendar(AppHost.Bluetooth(), g => g.DeviceId == second.DeviceId);
+
+			Assert.Equal(0, said.Since(mark, "FATAL EXCEPTION"));
+		}
+
 		// The user sets a range (the first by default) with its two time dialogs.
 		static void SetRange(CalendarPage calendar, TimeSpan begin, TimeSpan end, int row = 0)
 		{

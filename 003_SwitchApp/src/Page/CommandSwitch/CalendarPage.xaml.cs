@@ -216,7 +216,7 @@ namespace SwitchApp.Page.CommandSwitch
             else
             {
                 DateTime date = new DateTime(DateTime.Today.Year, e.DateTiming.getDate_calendar_month(),
-                    e.DateTiming.getDate_calendar_date());
+                    Math.Min(e.DateTiming.getDate_calendar_date(), DateTime.DaysInMonth(DateTime.Today.Year, e.DateTiming.getDate_calendar_month())));
 
                 // Set to next year if necessary
                 if (date.DayOfYear < DateTime.Today.DayOfYear) {

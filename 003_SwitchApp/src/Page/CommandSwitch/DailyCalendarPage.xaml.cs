@@ -414,7 +414,7 @@ namespace SwitchApp.Page.CommandSwitch
             foreach (DateTimingGroup dtg in m_scheduleInfo.SpecialDaysDateTimingGroups)
             {
                 TimeSpan[] timeSpanSpecialDays = Utils.GetTimeSpan(dtg);
-                DateTime special = new DateTime(DateTime.Today.Year, dtg.getDate_calendar_month(), dtg.getDate_calendar_date());
+                DateTime special = new DateTime(DateTime.Today.Year, dtg.getDate_calendar_month(), Math.Min(dtg.getDate_calendar_date(), DateTime.DaysInMonth(DateTime.Today.Year, dtg.getDate_calendar_month())));
                 if (special.DayOfYear < DateTime.Today.DayOfYear)
                 {
                     special = special.AddYears(1);
