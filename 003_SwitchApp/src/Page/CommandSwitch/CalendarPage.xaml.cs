@@ -70,7 +70,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception)
                     {
                         fileLanguages.DeleteAsync();
-                        return;
+                        doc = new XElement("xmlItems");
                     }
 
                     var groups = doc.Descendants("xmlItem")
@@ -127,6 +127,12 @@ namespace SwitchApp.Page.CommandSwitch
             base.OnAppearing();
             NavigationService.GetInstance().SetMenuBackGroundColor(SwitchColor.BackgroundBlack);
 
+            if (Device.OS == TargetPlatform.iOS)
+            {
+                // set a timer to refresh GUI regularly
+                m_refreshTimer = new System.Threading.Timer(StartRefreshTimer, null, 0, 3000);
+            }
+
             if (SessionService.GetInstance().Type != SessionType.Demo)
             {
                 Acr.UserDialogs.UserDialogs.Instance.ShowLoading(LocalizedStrings.CalendarPage_MessageRetrievingData);
@@ -148,12 +154,6 @@ namespace SwitchApp.Page.CommandSwitch
             else
             {
                 styleCalendarCells();
-            }
-
-            if (Device.OS == TargetPlatform.iOS)
-            {
-                // set a timer to refresh GUI regularly
-                m_refreshTimer = new System.Threading.Timer(StartRefreshTimer, null, 0, 3000);
             }
         }
 
@@ -216,7 +216,7 @@ namespace SwitchApp.Page.CommandSwitch
             else
             {
                 DateTime date = new DateTime(DateTime.Today.Year, e.DateTiming.getDate_calendar_month(),
-                    e.DateTiming.getDate_calendar_date());
+                    Math.Min(e.DateTiming.getDate_calendar_date(), DateTime.DaysInMonth(DateTime.Today.Year, e.DateTiming.getDate_calendar_month())));
 
                 // Set to next year if necessary
                 if (date.DayOfYear < DateTime.Today.DayOfYear) {
@@ -879,15 +879,21 @@ namespace SwitchApp.Page.CommandSwitch
         {
             if (currentProgrammedDateSelected.HasValue)
             {
+                DateTime selectedDate = currentProgrammedDateSelected.Value;
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ((cells[currentProgrammedDateSelected.Value].View as StackLayout).Children.First() as ShapeView).BorderColor = SwitchColor.BackgroundBlue;
+                    ((cells[selectedDate].View as StackLayout).Children.First() as ShapeView).BorderColor = SwitchColor.BackgroundBlue;
                 });
             }
         }
 
         private void setDayTextColor(DAYINTVALUE dayvalue, Color color)
         {
+            // A week schedule may cover several days: color each of them
+            foreach (DAYINTVALUE day in Enum.GetValues(typeof(DAYINTVALUE)))
+                if (day != dayvalue && day != DAYINTVALUE.NONE && dayvalue.HasFlag(day))
+                    setDayTextColor(day, color);
+
             switch (dayvalue)
             {
                 case DAYINTVALUE.MONDAY:
@@ -985,7 +991,17 @@ namespace SwitchApp.Page.CommandSwitch
 
                                 TimeSpan[] timeSpan;
 
-                                if (Schedules[1].Begin != "--:--" && Schedules[1].End != "--:--")
+                                if (Schedules[0].Begin == "--:--")
+                                {
+                                    timeSpan = new[]
+                                    {
+                                        new TimeSpan(0, 0, 0),
+                                        new TimeSpan(0, 0, 0),
+                                        new TimeSpan(Convert.ToInt32(Schedules[1].Begin.Split(':')[0]), Convert.ToInt32(Schedules[1].Begin.Split(':')[1]), 0),
+                                        new TimeSpan(Convert.ToInt32(Schedules[1].End.Split(':')[0]), Convert.ToInt32(Schedules[1].End.Split(':')[1]), 0)
+                                    };
+                                }
+                                else if (Schedules[1].Begin != "--:--" && Schedules[1].End != "--:--")
                                 {
                                     timeSpan = new[]
                                         {
@@ -1233,6 +1249,7 @@ namespace SwitchApp.Page.CommandSwitch
             if (currentSelectedDay == dayValue)
             {
                 currentSelectedDay = DAYINTVALUE.NONE;
+                shape.BorderColor = Color.Transparent;
 
                 Schedules[0].Begin = "--:--";
                 Schedules[0].End = "--:--";

@@ -73,7 +73,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception e)
                     {
                         file.DeleteAsync();
-                        return;
+                        xelement = new System.Xml.Linq.XElement("xmlItems");
                     }
                     var elements = xelement.Descendants("xmlItem");
                     var xmlDict = elements.ToDictionary(
@@ -414,7 +414,7 @@ namespace SwitchApp.Page.CommandSwitch
             foreach (DateTimingGroup dtg in m_scheduleInfo.SpecialDaysDateTimingGroups)
             {
                 TimeSpan[] timeSpanSpecialDays = Utils.GetTimeSpan(dtg);
-                DateTime special = new DateTime(DateTime.Today.Year, dtg.getDate_calendar_month(), dtg.getDate_calendar_date());
+                DateTime special = new DateTime(DateTime.Today.Year, dtg.getDate_calendar_month(), Math.Min(dtg.getDate_calendar_date(), DateTime.DaysInMonth(DateTime.Today.Year, dtg.getDate_calendar_month())));
                 if (special.DayOfYear < DateTime.Today.DayOfYear)
                 {
                     special = special.AddYears(1);
@@ -474,8 +474,10 @@ namespace SwitchApp.Page.CommandSwitch
                     }
                     m_mutex.ReleaseMutex();
                     await Task.Delay(100);
-                    m_timeCount++;
+                    Interlocked.Increment(ref m_timeCount);
                 }
+                BluetoothService.GetInstance().SetDeviceWorkTimeOk -= DailyCalendarPage_SetDeviceWorkTimeOk;
+                BluetoothService.GetInstance().SetDeviceWorkTimeContinueDelegate -= DailyCalendarPageSetDeviceWorkTimeContinueDelegate;
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {

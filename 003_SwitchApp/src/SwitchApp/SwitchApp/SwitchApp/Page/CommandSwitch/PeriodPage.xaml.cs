@@ -70,7 +70,7 @@ namespace SwitchApp.Page.CommandSwitch
                     catch (Exception ex)
                     {
                         file.DeleteAsync();
-                        return;
+                        root = new XElement("xmlItems");
                     }
 
                     Dictionary<string, string> dict = root.Descendants("xmlItem").ToDictionary(x => (string)x.Attribute("name"), x => (string)x.Attribute("value"));
@@ -104,6 +104,7 @@ namespace SwitchApp.Page.CommandSwitch
                 {
                     UserDialogs.Instance.ShowSuccess(LocalizedStrings.WeekPage_Success, 2000);
                     NavigationService.GetInstance().NavigateBack();
+                    m_mutex.ReleaseMutex();
                     return;
                 }
 
@@ -177,14 +178,14 @@ namespace SwitchApp.Page.CommandSwitch
                 BluetoothService.GetInstance().DatePeriodGroupFoundEvent += onScheduleReceived;
                 BluetoothService.GetInstance().GetDeviceWorkPeriodOk += onGetPeriodFinished;
                 await Task.Delay(3000);
+                isCommandReturn = false;
+                timeCount = 0;
                 BluetoothService.GetInstance().GetWorkPeriod(currentGroup);
 
                 Task.Run(async () =>
                 {
                     try
                     {
-                        isCommandReturn = false;
-                        timeCount = 0;
                         while (true)
                         {
                             m_mutex.WaitOne();
@@ -196,7 +197,7 @@ namespace SwitchApp.Page.CommandSwitch
 
                             m_mutex.ReleaseMutex();
                             await Task.Delay(100);
-                            timeCount++;
+                            Interlocked.Increment(ref timeCount);
                         }
 
                         Device.BeginInvokeOnMainThread(() =>
@@ -228,10 +229,10 @@ namespace SwitchApp.Page.CommandSwitch
 
             
             var now = DateTime.Now;
-            var start = new DateTime(DateTime.Now.Year, period.StartMonth, period.StartDay);
-            var end = new DateTime(DateTime.Now.Year, period.EndMonth, period.EndDay);
+            var start = new DateTime(DateTime.Now.Year, period.StartMonth, Math.Min(period.StartDay, DateTime.DaysInMonth(DateTime.Now.Year, period.StartMonth)));
+            var end = new DateTime(DateTime.Now.Year, period.EndMonth, Math.Min(period.EndDay, DateTime.DaysInMonth(DateTime.Now.Year, period.EndMonth)));
             if (now < start && now < end && start > end)
-                start = new DateTime(DateTime.Now.Year - 1, period.StartMonth, period.StartDay);
+                start = new DateTime(DateTime.Now.Year - 1, period.StartMonth, Math.Min(period.StartDay, DateTime.DaysInMonth(DateTime.Now.Year - 1, period.StartMonth)));
             else if (now < start && now > end)
                 end = end.AddYears(1);
             else if (now > start && now > end && start > end)
