@@ -11,6 +11,7 @@ using SwitchApp.Class;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
 using SwitchApp.Service;
+using SwitchApp.Tools;
 using SwitchApp.Tools.Style;
 using SwitchApp.ViewModel;
 using Syncfusion.SfCalendar.XForms;
@@ -215,13 +216,8 @@ namespace SwitchApp.Page.CommandSwitch
             }
             else
             {
-                DateTime date = new DateTime(DateTime.Today.Year, e.DateTiming.getDate_calendar_month(),
-                    Math.Min(e.DateTiming.getDate_calendar_date(), DateTime.DaysInMonth(DateTime.Today.Year, e.DateTiming.getDate_calendar_month())));
-
                 // Set to next year if necessary
-                if (date.DayOfYear < DateTime.Today.DayOfYear) {
-                    date = date.AddYears(1);
-                }
+                DateTime date = Utils.GetNextDate(e.DateTiming.getDate_calendar_month(), e.DateTiming.getDate_calendar_date());
 
                 if (!programmedSchedules.ContainsKey(date.Date))
                 {

@@ -414,11 +414,7 @@ namespace SwitchApp.Page.CommandSwitch
             foreach (DateTimingGroup dtg in m_scheduleInfo.SpecialDaysDateTimingGroups)
             {
                 TimeSpan[] timeSpanSpecialDays = Utils.GetTimeSpan(dtg);
-                DateTime special = new DateTime(DateTime.Today.Year, dtg.getDate_calendar_month(), Math.Min(dtg.getDate_calendar_date(), DateTime.DaysInMonth(DateTime.Today.Year, dtg.getDate_calendar_month())));
-                if (special.DayOfYear < DateTime.Today.DayOfYear)
-                {
-                    special = special.AddYears(1);
-                }
+                DateTime special = Utils.GetNextDate(dtg.getDate_calendar_month(), dtg.getDate_calendar_date());
                 if (!dico2.ContainsKey(special.Date))
                 {
                     dico2.Add(special.Date, timeSpanSpecialDays);
