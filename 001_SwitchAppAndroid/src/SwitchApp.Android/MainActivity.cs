@@ -273,6 +273,7 @@ namespace SwitchApp.Droid
                     m_service.SetNetworkPassPhrase(_network);
 
                     m_service.ConnectBridge((Android.Bluetooth.BluetoothDevice)_bridge.NativeDevice);
+                    ret = true;
                 }
             }
             catch (Java.Lang.Exception ex)
