@@ -1385,8 +1385,8 @@ namespace SwitchApp.Droid
                 byte[] cmdbyte = new byte[12];
                 cmdbyte[0] = 0;
                 cmdbyte[1] = 0;
-                _currentDateTimingGroup = null;
-                _dateTimingGroups = null;
+                _currentDatePeriodGroup = null;
+                _datePeriodGroups = null;
                 m_deviceId = localdeviceId;
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
                 lastCmdType = 0x28;
@@ -2221,8 +2221,8 @@ namespace SwitchApp.Droid
 
                                 DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x28, groupData);
 
-                                mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_resendData);
-                                mActivity.m_meshHandler.PostDelayed(mActivity.m_resendData, 6000);
+                                mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
+                                mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
                             }
                         }
                         break;
@@ -2273,8 +2273,8 @@ namespace SwitchApp.Droid
 
                                     DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x1c, workTimeData);
 
-                                    mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_resendData);
-                                    mActivity.m_meshHandler.PostDelayed(mActivity.m_resendData, 6000);
+                                    mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
+                                    mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
                                 }
                             }
                             else
