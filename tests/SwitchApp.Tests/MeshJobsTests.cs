@@ -126,6 +126,31 @@ namespace SwitchApp.Tests
 			}
 		}
 
+		// A schedule reset that the lamp missed is sent again whole.
+		[Fact]
+		public void AScheduleResetThatALampMissedReachesItWhenSentAgain()
+		{
+			AppHost.Bluetooth(3);
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
+			var group = new GroupDevice(lamp.DeviceId, "");
+			AppHost.OnMain(() => bluetooth.SetDeviceWorkTimeSchedulerMode(group, new TimeSpan(7, 0, 0), new TimeSpan(9, 0, 0)));
+			AppHost.Wait(() => lamp.Schedules.Count == 1);
+			try
+			{
+				lamp.Powered = false;
+				AppHost.OnMain(() => bluetooth.ResetDeviceWorkTime(group));
+				Thread.Sleep(1500);
+				lamp.Powered = true;
+
+				AppHost.Wait(() => lamp.Schedules.Count == 0, 15, "the schedule reset");
+			}
+			finally
+			{
+				lamp.Powered = true;
+			}
+		}
+
 		// Every lamp of a group answers each step of a command sent to the group: the late answers must not crash the app.
 		[Fact]
 		public void TwoPeriodsWrittenToAllLampsReachThemWithoutCrashingTheApp()
@@ -156,6 +181,56 @@ namespace SwitchApp.Tests
 
 				Assert.Equal(new[] { "1/3-30/6", "1/9-31/10" }, read.Select(p => p.StartDay + "/" + p.StartMonth + "-" + p.EndDay + "/" + p.EndMonth));
 				Assert.False(transcript.Shows("FATAL EXCEPTION"));
+			}
+		}
+
+		// A period reset that the lamp missed is sent again 6 s later: the reset, not the last period written.
+		[Fact]
+		public void APeriodResetThatALampMissedReachesItWhenSentAgain()
+		{
+			AppHost.Bluetooth(3);
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
+			var group = new GroupDevice(lamp.DeviceId, "");
+			AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, new List<DatePeriodGroup> { new DatePeriodGroup { StartDay = 1, StartMonth = 4, EndDay = 30, EndMonth = 9 } }));
+			AppHost.Wait(() => lamp.Periods.Count == 1);
+			try
+			{
+				lamp.Powered = false;
+				AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, null));
+				Thread.Sleep(1500);
+				lamp.Powered = true;
+
+				AppHost.Wait(() => lamp.Periods.Count == 0, 15, "the period reset");
+			}
+			finally
+			{
+				lamp.Powered = true;
+			}
+		}
+
+		// Each period write is sent again up to five times, whatever the writes before it lost.
+		[Fact]
+		public void APeriodIsSentAgainAfterAnEarlierOneWasNeverAnswered()
+		{
+			AppHost.Bluetooth(3);
+			BluetoothService bluetooth = BluetoothService.GetInstance();
+			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
+			var group = new GroupDevice(lamp.DeviceId, "");
+			try
+			{
+				lamp.Powered = false;
+				AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, new List<DatePeriodGroup> { new DatePeriodGroup { StartDay = 1, StartMonth = 3, EndDay = 31, EndMonth = 10 } }));
+				Thread.Sleep(38000);  // five resends, 6 s apart, all lost
+				AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, new List<DatePeriodGroup> { new DatePeriodGroup { StartDay = 2, StartMonth = 5, EndDay = 15, EndMonth = 8 } }));
+				Thread.Sleep(1000);
+				lamp.Powered = true;
+
+				AppHost.Wait(() => lamp.Periods.Any(p => p.SequenceEqual(new byte[] { 5, 2, 8, 15 })), 15, "the period");
+			}
+			finally
+			{
+				lamp.Powered = true;
 			}
 		}
 

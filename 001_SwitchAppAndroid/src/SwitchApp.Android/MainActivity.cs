@@ -1255,8 +1255,8 @@ namespace SwitchApp.Droid
 
                 m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, sendto);
                 _isCmdManaged = false;
-                setWorkTimeStartFailCount = 0;
-                setWorkTimeContinueFailCount = 0;
+                setWorkPeriodStartFailCount = 0;
+                setWorkPeriodContinueFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
             }
@@ -1389,6 +1389,7 @@ namespace SwitchApp.Droid
                 _datePeriodGroups = null;
                 m_deviceId = localdeviceId;
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
+                setWorkPeriodStartFailCount = 0;
                 lastCmdType = 0x28;
 
                 DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, cmdbyte);
