@@ -12,7 +12,7 @@ namespace SwitchApp.Droid
     {
         public CultureInfo GetCurrentCultureInfo()
         {
-            return new CultureInfo(Java.Util.Locale.Default.ToString().Replace("_", "-"));
+            return new CultureInfo(Java.Util.Locale.Default.ToString().Split('#')[0].TrimEnd('_').Replace("_", "-"));
         }
 
         public void SetLocale(CultureInfo ci)
