@@ -677,7 +677,7 @@ namespace SwitchApp.Droid
                                         {
                                             m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                             _currentGroupDevice = null;
-                                            _currentDateTimingGroup = null;
+                                            _currentDatePeriodGroup = null;
                                         }
                                     }
                                 }
@@ -687,7 +687,7 @@ namespace SwitchApp.Droid
                                     {
                                         m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                         _currentGroupDevice = null;
-                                        _currentDateTimingGroup = null;
+                                        _currentDatePeriodGroup = null;
                                     }
                                 }
                             }
@@ -697,7 +697,7 @@ namespace SwitchApp.Droid
                                 {
                                     m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                     _currentGroupDevice = null;
-                                    _currentDateTimingGroup = null;
+                                    _currentDatePeriodGroup = null;
                                 }
                             }
                             else
@@ -706,7 +706,7 @@ namespace SwitchApp.Droid
                                 {
                                     m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, false);
                                     _currentGroupDevice = null;
-                                    _currentDateTimingGroup = null;
+                                    _currentDatePeriodGroup = null;
                                 }
                             }
                         }
@@ -721,7 +721,7 @@ namespace SwitchApp.Droid
                                     {
                                         m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, false);
                                         _currentGroupDevice = null;
-                                        _currentDateTimingGroup = null;
+                                        _currentDatePeriodGroup = null;
                                     }
                                 }
                             }
@@ -1801,8 +1801,10 @@ namespace SwitchApp.Droid
                             mActivity.m_bluetoothService.SetMeshServiceConnected(false);
 
                             Intent intent = new Intent(mActivity, typeof(MeshService));
+                            ServiceConnection previousConnection = mActivity.m_serviceConnection;
                             mActivity.m_serviceConnection = new ServiceConnection(mActivity);
                             mActivity.BindService(intent, mActivity.m_serviceConnection, Bind.AutoCreate);
+                            mActivity.UnbindService(previousConnection);
 
                             if (mActivity.m_bluetoothService.IsSuperAdmin)
                             {
