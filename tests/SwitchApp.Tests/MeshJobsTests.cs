@@ -131,11 +131,13 @@ namespace SwitchApp.Tests
 		public void AScheduleResetThatALampMissedReachesItWhenSentAgain()
 		{
 			AppHost.Bluetooth(3);
+			// No read left running: its next step goes 3 s after an answer.
+			AppHost.Wait(() => DateTime.UtcNow - SimulatedMesh.LastRequest > TimeSpan.FromSeconds(4), 90, "a quiet network");
 			BluetoothService bluetooth = BluetoothService.GetInstance();
 			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
 			var group = new GroupDevice(lamp.DeviceId, "");
 			AppHost.OnMain(() => bluetooth.SetDeviceWorkTimeSchedulerMode(group, new TimeSpan(7, 0, 0), new TimeSpan(9, 0, 0)));
-			AppHost.Wait(() => lamp.Schedules.Count == 1);
+			AppHost.Wait(() => lamp.Schedules.Count == 1 && lamp.Schedules[0][2] == 7);
 			try
 			{
 				lamp.Powered = false;
@@ -189,11 +191,13 @@ namespace SwitchApp.Tests
 		public void APeriodResetThatALampMissedReachesItWhenSentAgain()
 		{
 			AppHost.Bluetooth(3);
+			// No read left running: its next step goes 3 s after an answer.
+			AppHost.Wait(() => DateTime.UtcNow - SimulatedMesh.LastRequest > TimeSpan.FromSeconds(4), 90, "a quiet network");
 			BluetoothService bluetooth = BluetoothService.GetInstance();
 			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
 			var group = new GroupDevice(lamp.DeviceId, "");
 			AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, new List<DatePeriodGroup> { new DatePeriodGroup { StartDay = 1, StartMonth = 4, EndDay = 30, EndMonth = 9 } }));
-			AppHost.Wait(() => lamp.Periods.Count == 1);
+			AppHost.Wait(() => lamp.Periods.Count == 1 && lamp.Periods[0][0] == 4);
 			try
 			{
 				lamp.Powered = false;
@@ -214,6 +218,8 @@ namespace SwitchApp.Tests
 		public void APeriodIsSentAgainAfterAnEarlierOneWasNeverAnswered()
 		{
 			AppHost.Bluetooth(3);
+			// No read left running: its next step goes 3 s after an answer.
+			AppHost.Wait(() => DateTime.UtcNow - SimulatedMesh.LastRequest > TimeSpan.FromSeconds(4), 90, "a quiet network");
 			BluetoothService bluetooth = BluetoothService.GetInstance();
 			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
 			var group = new GroupDevice(lamp.DeviceId, "");
