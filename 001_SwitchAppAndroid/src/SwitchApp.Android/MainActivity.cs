@@ -273,6 +273,7 @@ namespace SwitchApp.Droid
                     m_service.SetNetworkPassPhrase(_network);
 
                     m_service.ConnectBridge((Android.Bluetooth.BluetoothDevice)_bridge.NativeDevice);
+                    ret = true;
                 }
             }
             catch (Java.Lang.Exception ex)
@@ -676,7 +677,7 @@ namespace SwitchApp.Droid
                                         {
                                             m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                             _currentGroupDevice = null;
-                                            _currentDateTimingGroup = null;
+                                            _currentDatePeriodGroup = null;
                                         }
                                     }
                                 }
@@ -686,7 +687,7 @@ namespace SwitchApp.Droid
                                     {
                                         m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                         _currentGroupDevice = null;
-                                        _currentDateTimingGroup = null;
+                                        _currentDatePeriodGroup = null;
                                     }
                                 }
                             }
@@ -696,7 +697,7 @@ namespace SwitchApp.Droid
                                 {
                                     m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, true);
                                     _currentGroupDevice = null;
-                                    _currentDateTimingGroup = null;
+                                    _currentDatePeriodGroup = null;
                                 }
                             }
                             else
@@ -705,7 +706,7 @@ namespace SwitchApp.Droid
                                 {
                                     m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, false);
                                     _currentGroupDevice = null;
-                                    _currentDateTimingGroup = null;
+                                    _currentDatePeriodGroup = null;
                                 }
                             }
                         }
@@ -720,7 +721,7 @@ namespace SwitchApp.Droid
                                     {
                                         m_bluetoothService.SetDeviceWorkPeriodFinished(deviceid, _currentGroupDevice.DeviceId, false);
                                         _currentGroupDevice = null;
-                                        _currentDateTimingGroup = null;
+                                        _currentDatePeriodGroup = null;
                                     }
                                 }
                             }
@@ -1254,8 +1255,8 @@ namespace SwitchApp.Droid
 
                 m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, sendto);
                 _isCmdManaged = false;
-                setWorkTimeStartFailCount = 0;
-                setWorkTimeContinueFailCount = 0;
+                setWorkPeriodStartFailCount = 0;
+                setWorkPeriodContinueFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
             }
@@ -1384,10 +1385,11 @@ namespace SwitchApp.Droid
                 byte[] cmdbyte = new byte[12];
                 cmdbyte[0] = 0;
                 cmdbyte[1] = 0;
-                _currentDateTimingGroup = null;
-                _dateTimingGroups = null;
+                _currentDatePeriodGroup = null;
+                _datePeriodGroups = null;
                 m_deviceId = localdeviceId;
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
+                setWorkPeriodStartFailCount = 0;
                 lastCmdType = 0x28;
 
                 DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, cmdbyte);
@@ -1799,8 +1801,10 @@ namespace SwitchApp.Droid
                             mActivity.m_bluetoothService.SetMeshServiceConnected(false);
 
                             Intent intent = new Intent(mActivity, typeof(MeshService));
+                            ServiceConnection previousConnection = mActivity.m_serviceConnection;
                             mActivity.m_serviceConnection = new ServiceConnection(mActivity);
                             mActivity.BindService(intent, mActivity.m_serviceConnection, Bind.AutoCreate);
+                            mActivity.UnbindService(previousConnection);
 
                             if (mActivity.m_bluetoothService.IsSuperAdmin)
                             {
@@ -2220,8 +2224,8 @@ namespace SwitchApp.Droid
 
                                 DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x28, groupData);
 
-                                mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_resendData);
-                                mActivity.m_meshHandler.PostDelayed(mActivity.m_resendData, 6000);
+                                mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
+                                mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
                             }
                         }
                         break;
@@ -2272,8 +2276,8 @@ namespace SwitchApp.Droid
 
                                     DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x1c, workTimeData);
 
-                                    mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_resendData);
-                                    mActivity.m_meshHandler.PostDelayed(mActivity.m_resendData, 6000);
+                                    mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
+                                    mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
                                 }
                             }
                             else
