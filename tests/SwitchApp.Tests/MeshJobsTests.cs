@@ -59,6 +59,39 @@ namespace SwitchApp.Tests
 				AppHost.ToSelection();
 				AppHost.OnMain(() => BluetoothManager.BluetoothAdapter.StartScan());
 			}
+
+			// A bridge that restarts after its reset drops its link while the app waits: it is associated and released all the same.
+			AppHost.StartBluetooth(3);
+			bridge = SimulatedMesh.Switches[0];
+			try
+			{
+				AppHost.ToSelection();
+				AppHost.Choose(1);
+				AppHost.Scan("12345678-A4;superadmin");
+				SuperAdminPage page = AppHost.WaitPage<SuperAdminPage>();
+				var list = page.FindByName<SfListView>("lvDevice");
+				SingleDeviceItem row = AppHost.Wait(() => list.ItemsSource?.Cast<SingleDeviceItem>().FirstOrDefault(i => i.Device.Name == bridge.Name));
+				AppHost.OnMain(() => list.SendTapped(row));
+				list.RowOf(row).FindByName<Checkbox>("cbDevice").Checked = true;
+				Button reset = page.FindByName<Button>("btnReset");
+				reset.SendClicked();
+				AppHost.Wait(() => bridge.DeviceId == 0, 120);
+				Thread.Sleep(3000);
+				bridge.Powered = false;
+				Thread.Sleep(300);
+				bridge.Powered = true;
+				AppHost.Wait(() => reset.IsEnabled, 300);
+
+				Assert.All(SimulatedMesh.Switches, s => Assert.Equal(0, s.DeviceId));
+				Thread.Sleep(6500);
+			}
+			finally
+			{
+				bridge.Powered = true;
+				AppHost.OnMain(() => SessionService.GetInstance().IsSuperAdmin = bluetooth.IsSuperAdmin = false);
+				AppHost.ToSelection();
+				AppHost.OnMain(() => BluetoothManager.BluetoothAdapter.StartScan());
+			}
 		}
 
 		[Fact]

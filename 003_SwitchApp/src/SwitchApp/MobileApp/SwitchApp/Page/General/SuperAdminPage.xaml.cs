@@ -86,6 +86,8 @@ namespace SwitchApp.Page.General
             BluetoothService.GetInstance().SingleDeviceChanged += ResetChanged;
             BluetoothService.GetInstance().SingleDeviceDiscovered += DiscoveryChanged;
 
+            m_bluetoothDevicesList.Clear();
+            m_bluetoothBridgeList.Clear();
             foreach (BluetoothDevice device in BluetoothService.GetInstance().GetDevices())
             {
                 if (!device.Name.ToUpper().Contains("BLA"))
@@ -271,6 +273,11 @@ namespace SwitchApp.Page.General
                                 nbSend++;
                                 await Task.Delay(1000);
                             }
+                            else
+                            {
+                                counter = 12;
+                                nbSend++;
+                            }
                         }
                         catch (NullReferenceException)
                         {
@@ -286,7 +293,7 @@ namespace SwitchApp.Page.General
                         {
                             await Task.Delay(2000);
                             nbSend++;
-                            deviceToConnect++;
+                            deviceToConnect = (deviceToConnect + 1) % m_bluetoothBridgeList.Count;
                         }
                     }
                     await Task.Delay(1000);
@@ -490,6 +497,8 @@ namespace SwitchApp.Page.General
                     await DisplayAlert("Bluetooth", LocalizedStrings.SuperAdminPage_BluetoothError, "Ok");
                     btnReset.IsEnabled = true;
                     cbAllDevice.IsEnabled = true;
+                    slDevicesList.IsEnabled = true;
+                    UserDialogs.Instance.HideLoading();
                     return true;
                 }
 
@@ -554,10 +563,12 @@ namespace SwitchApp.Page.General
                         {
                             byteValues[i] = (byte)values[i];
                         }
+                        m_discoveryEnded = false;
                         m_waitForDiscovery = true;
                         DeviceInfoProtocol.ResetBridge(byteValues, device_reset.Device);
 
                         BluetoothService.GetInstance().SetDiscoverDevices(true);
+                        m_disconnectionEnded = false;
                         m_waitForDisconnection = true;
 
                         await Task.Delay(10000);
@@ -579,8 +590,8 @@ namespace SwitchApp.Page.General
                         }
 
                         nbSend = 0;
+                        counter = 0;
 
-                        m_disconnectionEnded = false;
                         while (!m_disconnectionEnded && nbSend < 2)
                         {
                             counter = 0;
