@@ -70,6 +70,12 @@ namespace SwitchApp.Tests
 			AppHost.WaitPage<ScanQrCodePage>();
 			Assert.False(File.Exists(ProfileFile));
 
+			File.WriteAllText(ProfileFile, "{\"IsAdmin\":tr");  // cut short
+			AppHost.ToSelection();
+			AppHost.Choose(0);
+			AppHost.WaitPage<ScanQrCodePage>();
+			Assert.False(File.Exists(ProfileFile));
+
 			AppHost.ToSelection();
 			AppHost.Choose(0);
 			AppHost.WaitPage<ScanQrCodePage>();

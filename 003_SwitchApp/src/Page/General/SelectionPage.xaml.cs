@@ -144,7 +144,14 @@ namespace SwitchApp.Page.General
                         IFile storageFile = await rootFolder.GetFileAsync(Constants.ProfileFileName);
                         string jsonObject = await storageFile.ReadAllTextAsync();
 
-                        Profile profile = JsonConvert.DeserializeObject<Profile>(jsonObject);
+                        Profile profile = null;
+                        try
+                        {
+                            profile = JsonConvert.DeserializeObject<Profile>(jsonObject);
+                        }
+                        catch (JsonException)
+                        {
+                        }
 
                         if (profile != null)
                         {
