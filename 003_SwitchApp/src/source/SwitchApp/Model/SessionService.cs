@@ -73,7 +73,7 @@ namespace SwitchApp.Service
 
             Random random = new Random();
             //Devices
-            for (int i = 0; i < random.Next(10)+5; i++)
+            for (int i = 0, count = random.Next(10)+5; i < count; i++)
             {
                 BluetoothDevice device = new BluetoothDevice(
                 random.Next(10, 99).ToString() + random.Next(10, 99).ToString() + random.Next(10, 99).ToString() + random.Next(10, 99).ToString() + random.Next(10, 99).ToString() + random.Next(10, 99).ToString(),
@@ -86,7 +86,7 @@ namespace SwitchApp.Service
             }
 
             //Creation des groupes
-            for (int i = 0; i < random.Next(4) + 4; i++)
+            for (int i = 0, count = random.Next(4) + 4; i < count; i++)
             {
                 GroupDevice currentTestObject = new GroupDevice(storageIndex + 1, String.Format(LocalizedStrings.General_GroupNameTemplate, i + 1));
                 currentTestObject.PowerState = i % 2 == 0 ? Device.PowerMode.On : Device.PowerMode.Off;
@@ -96,7 +96,7 @@ namespace SwitchApp.Service
 
             }
             //Creations demoIlluminations
-            for (int i = 0; i < random.Next(30) + 20; i++)
+            for (int i = 0, count = random.Next(30) + 20; i < count; i++)
             {
 
                 SingleDevice currentTestObject = new SingleDevice(byteCode, "Illu. " + (i + 1));
@@ -112,9 +112,9 @@ namespace SwitchApp.Service
 
             foreach (GroupDevice gd in demoGroups)
             {
-                for (int j = 0; j <= random.Next(1, 4); j++)
+                for (int j = 0, count = random.Next(1, 4); j <= count; j++)
                 {
-                    gd.AddDevice(demoIlluminations.ElementAt(random.Next(0, demoIlluminations.Count - 1)));
+                    gd.AddDevice(demoIlluminations.ElementAt(random.Next(0, demoIlluminations.Count)));
                 }
             }
         }

@@ -196,16 +196,17 @@ namespace SwitchApp.Page.General
                                         await Task.Delay(500);
                                     } while (associationPercent < 100 && delaySpan <= 30000);
                                     associationPercent = 0;
-                                    //Mettre a jour cpt
-                                    lblAssociated.Text = (++nbAssociatedDevices).ToString();
                                     //Gestion de l'échec/succès d'association
                                     if (delaySpan >= 30000)
                                     {
                                         UserDialogs.Instance.ShowError(LocalizedStrings.General_TryAgainLater, 2000);
                                         await Task.Delay(1000);
+                                        loading = false;
                                         NavigationService.GetInstance().NavigateTo(NavigationService.NavigablePage.Main);
                                         return;
                                     }
+                                    //Mettre a jour cpt
+                                    lblAssociated.Text = (++nbAssociatedDevices).ToString();
                                 }
                                 catch (Exception)
                                 {

@@ -68,7 +68,7 @@ namespace SwitchApp.Page.General
                     string resultChecksum = string.Empty;
                     if (resultQRCode.Contains(";"))
                     {
-                        resultChecksum = resultQRCode.Substring(9, (resultQRCode.IndexOf(";") - 9));
+                        resultChecksum = resultQRCode.Substring(9, Math.Max(0, resultQRCode.IndexOf(";") - 9));
                     }
                     else
                     {
@@ -111,7 +111,10 @@ namespace SwitchApp.Page.General
                     SessionService.GetInstance().Type = SessionService.SessionType.Regular;
                     SessionService.GetInstance().ScanInitMode = true;
                     if (zxingView != null)
+                    {
                         zxingView.IsTorchOn = false;
+                        zxingView.IsScanning = false;
+                    }
                     //Passer à la première page après la page de scan
                     Device.BeginInvokeOnMainThread(async () =>
                     {
@@ -145,6 +148,9 @@ namespace SwitchApp.Page.General
                         }
                         catch (Exception)
                         {
+                            UserDialogs.Instance.ShowError(LocalizedStrings.General_TryAgainLater, 2000);
+                            if (zxingView != null)
+                                zxingView.IsScanning = true;
                         }
                     });
                 }
