@@ -75,8 +75,7 @@ namespace SwitchApp.Tests
 				list.RowOf(row).FindByName<Checkbox>("cbDevice").Checked = true;
 				Button reset = page.FindByName<Button>("btnReset");
 				reset.SendClicked();
-				AppHost.Wait(() => bridge.DeviceId == 0, 120);
-				Thread.Sleep(3000);
+				AppHost.Wait(() => bridge.DeviceId == 0 && bluetooth.GetSingleDeviceByName(bridge.Name) != null, 120);  // reset, found again
 				bridge.Powered = false;
 				Thread.Sleep(300);
 				bridge.Powered = true;
