@@ -917,7 +917,8 @@ namespace SwitchApp.Droid
                                     {
                                         m_meshHandler.PostDelayed(m_reSendGetWorkTime, 1000);
                                     }
-                                    m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
+                                    if (_currentGroupDevice != null)
+                                        m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
                                 }
                             }
                             else
@@ -926,7 +927,8 @@ namespace SwitchApp.Droid
                                 {
                                     m_meshHandler.PostDelayed(m_reSendGetWorkTime, 1000);
                                 }
-                                m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
+                                if (_currentGroupDevice != null)
+                                    m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
                             }
                         }
                         break;
@@ -957,7 +959,8 @@ namespace SwitchApp.Droid
                                     {
                                         m_meshHandler.PostDelayed(m_reSendGetWorkPeriod, 1000);
                                     }
-                                    m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
+                                    if (_currentGroupDevice != null)
+                                        m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
                                 }
                             }
                             else
@@ -966,7 +969,8 @@ namespace SwitchApp.Droid
                                 {
                                     m_meshHandler.PostDelayed(m_reSendGetWorkPeriod, 1000);
                                 }
-                                m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
+                                if (_currentGroupDevice != null)
+                                    m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
                             }
                         }
                         break;

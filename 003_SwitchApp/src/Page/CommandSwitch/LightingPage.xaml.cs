@@ -151,7 +151,7 @@ namespace SwitchApp.Page.CommandSwitch
                             }
                             m_mutex.ReleaseMutex();
                             await Task.Delay(100);
-                            m_timeCount++;
+                            System.Threading.Interlocked.Increment(ref m_timeCount);
                         }
 
                         Device.BeginInvokeOnMainThread(() =>

@@ -344,9 +344,7 @@ namespace SwitchApp.Page.CommandSwitch
                     m_mutex.ReleaseMutex();
 
                     await Task.Delay(100);
-                    m_mutex.WaitOne();
-                    m_timeCount++;
-                    m_mutex.ReleaseMutex();
+                    Interlocked.Increment(ref m_timeCount);
                 }
 
                 // Mise a jour du message

@@ -313,9 +313,7 @@ namespace SwitchApp.Page.CommandSwitch
                     }
                     m_mutex.ReleaseMutex();
                     await Task.Delay(100);
-                    m_mutex.WaitOne();
-                    timeCount++;
-                    m_mutex.ReleaseMutex();
+                    Interlocked.Increment(ref timeCount);
                 }
 
                 Device.BeginInvokeOnMainThread(async () =>
