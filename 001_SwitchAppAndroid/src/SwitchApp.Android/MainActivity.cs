@@ -917,8 +917,7 @@ namespace SwitchApp.Droid
                                     {
                                         m_meshHandler.PostDelayed(m_reSendGetWorkTime, 1000);
                                     }
-                                    if (_currentGroupDevice != null)
-                                        m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
+                                    m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
                                 }
                             }
                             else
@@ -927,8 +926,7 @@ namespace SwitchApp.Droid
                                 {
                                     m_meshHandler.PostDelayed(m_reSendGetWorkTime, 1000);
                                 }
-                                if (_currentGroupDevice != null)
-                                    m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
+                                m_bluetoothService.GetDeviceWorkTimeFinished(_currentGroupDevice.DeviceId, true);
                             }
                         }
                         break;
@@ -959,8 +957,7 @@ namespace SwitchApp.Droid
                                     {
                                         m_meshHandler.PostDelayed(m_reSendGetWorkPeriod, 1000);
                                     }
-                                    if (_currentGroupDevice != null)
-                                        m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
+                                    m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
                                 }
                             }
                             else
@@ -969,8 +966,7 @@ namespace SwitchApp.Droid
                                 {
                                     m_meshHandler.PostDelayed(m_reSendGetWorkPeriod, 1000);
                                 }
-                                if (_currentGroupDevice != null)
-                                    m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
+                                m_bluetoothService.GetDeviceWorkPeriodFinished(_currentGroupDevice.DeviceId, true);
                             }
                         }
                         break;
@@ -1159,6 +1155,8 @@ namespace SwitchApp.Droid
                 sendto[0] = (byte)mWorkTimeSeq;
 
                 await Task.Delay(3000);
+                if (lastCmdType != 0x20 && lastCmdType != 0x22)
+                    return;
                 lastCmdType = 0x22;
                 DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x22, sendto);
                 _isCmdManaged = false;
@@ -1179,6 +1177,8 @@ namespace SwitchApp.Droid
                 sendto[0] = (byte)mWorkPeriodSeq;
 
                 await Task.Delay(3000);
+                if (lastCmdType != 0x2c && lastCmdType != 0x2e)
+                    return;
                 lastCmdType = 0x2e;
                 DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x2e, sendto);
                 _isCmdManaged = false;
