@@ -175,8 +175,10 @@ namespace SwitchApp.Tests
 			Assert.All(Switches(second), s => Assert.Empty(s.Periods));
 
 			// Corrected from the mode page: the same page validated again sends that period once, then the mode page reads.
+			mark = said.Count;
 			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
 			Assert.Same(period, AppHost.WaitPage<PeriodPage>());
+			Loaded(period, mark);
 			mark = said.Count;
 			SetPeriod(period, start, end);
 			Loaded(AppHost.WaitPage<LightingPage>(), mark);
