@@ -35,16 +35,7 @@ namespace SwitchApp.Tests
 			AppHost.Wait(() => bluetooth.GetDevices().Any(d => d.Name == bridge.Name && d.Name.StartsWith("SALON")));
 			try
 			{
-				AppHost.ToSelection();
-				AppHost.Choose(1);
-				AppHost.Scan("12345678-A4;superadmin");
-				SuperAdminPage page = AppHost.WaitPage<SuperAdminPage>();
-				var list = page.FindByName<SfListView>("lvDevice");
-				SingleDeviceItem row = AppHost.Wait(() => list.ItemsSource?.Cast<SingleDeviceItem>().FirstOrDefault(i => i.Device.Name == bridge.Name));
-				AppHost.OnMain(() => list.SendTapped(row));
-				list.RowOf(row).FindByName<Checkbox>("cbDevice").Checked = true;
-				Button reset = page.FindByName<Button>("btnReset");
-				reset.SendClicked();
+				Button reset = ResetBridge(bridge.Name);
 				AppHost.Wait(() => reset.IsEnabled, 300);
 
 				// Reset over GATT, associated again, renamed LAMP_ + the end of its MAC, then released with the others.
@@ -65,16 +56,7 @@ namespace SwitchApp.Tests
 			bridge = SimulatedMesh.Switches[0];
 			try
 			{
-				AppHost.ToSelection();
-				AppHost.Choose(1);
-				AppHost.Scan("12345678-A4;superadmin");
-				SuperAdminPage page = AppHost.WaitPage<SuperAdminPage>();
-				var list = page.FindByName<SfListView>("lvDevice");
-				SingleDeviceItem row = AppHost.Wait(() => list.ItemsSource?.Cast<SingleDeviceItem>().FirstOrDefault(i => i.Device.Name == bridge.Name));
-				AppHost.OnMain(() => list.SendTapped(row));
-				list.RowOf(row).FindByName<Checkbox>("cbDevice").Checked = true;
-				Button reset = page.FindByName<Button>("btnReset");
-				reset.SendClicked();
+				Button reset = ResetBridge(bridge.Name);
 				AppHost.Wait(() => bridge.DeviceId == 0 && bluetooth.GetSingleDeviceByName(bridge.Name) != null, 120);  // reset, found again
 				bridge.Powered = false;
 				Thread.Sleep(300);
@@ -158,33 +140,6 @@ namespace SwitchApp.Tests
 			}
 		}
 
-		// A schedule reset that the lamp missed is sent again whole.
-		[Fact]
-		public void AScheduleResetThatALampMissedReachesItWhenSentAgain()
-		{
-			AppHost.Bluetooth(3);
-			// No read left running: its next step goes 3 s after an answer.
-			AppHost.Wait(() => DateTime.UtcNow - SimulatedMesh.LastRequest > TimeSpan.FromSeconds(4), 90, "a quiet network");
-			BluetoothService bluetooth = BluetoothService.GetInstance();
-			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
-			var group = new GroupDevice(lamp.DeviceId, "");
-			AppHost.OnMain(() => bluetooth.SetDeviceWorkTimeSchedulerMode(group, new TimeSpan(7, 0, 0), new TimeSpan(9, 0, 0)));
-			AppHost.Wait(() => lamp.Schedules.Count == 1 && lamp.Schedules[0][2] == 7);
-			try
-			{
-				lamp.Powered = false;
-				AppHost.OnMain(() => bluetooth.ResetDeviceWorkTime(group));
-				Thread.Sleep(1500);
-				lamp.Powered = true;
-
-				AppHost.Wait(() => lamp.Schedules.Count == 0, 15, "the schedule reset");
-			}
-			finally
-			{
-				lamp.Powered = true;
-			}
-		}
-
 		// Every lamp of a group answers each step of a command sent to the group: the late answers must not crash the app.
 		[Fact]
 		public void TwoPeriodsWrittenToAllLampsReachThemWithoutCrashingTheApp()
@@ -218,9 +173,9 @@ namespace SwitchApp.Tests
 			}
 		}
 
-		// A period reset that the lamp missed is sent again 6 s later: the reset, not the last period written.
+		// A period reset, then a schedule reset, that the lamp missed are sent again 6 s later: the whole reset, not the last data written.
 		[Fact]
-		public void APeriodResetThatALampMissedReachesItWhenSentAgain()
+		public void APeriodResetAndAScheduleResetThatALampMissedReachItWhenSentAgain()
 		{
 			AppHost.Bluetooth(3);
 			// No read left running: its next step goes 3 s after an answer.
@@ -230,6 +185,8 @@ namespace SwitchApp.Tests
 			var group = new GroupDevice(lamp.DeviceId, "");
 			AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, new List<DatePeriodGroup> { new DatePeriodGroup { StartDay = 1, StartMonth = 4, EndDay = 30, EndMonth = 9 } }));
 			AppHost.Wait(() => lamp.Periods.Count == 1 && lamp.Periods[0][0] == 4);
+			AppHost.OnMain(() => bluetooth.SetDeviceWorkTimeSchedulerMode(group, new TimeSpan(7, 0, 0), new TimeSpan(9, 0, 0)));
+			AppHost.Wait(() => lamp.Schedules.Count == 1 && lamp.Schedules[0][2] == 7);
 			try
 			{
 				lamp.Powered = false;
@@ -238,6 +195,13 @@ namespace SwitchApp.Tests
 				lamp.Powered = true;
 
 				AppHost.Wait(() => lamp.Periods.Count == 0, 15, "the period reset");
+
+				lamp.Powered = false;
+				AppHost.OnMain(() => bluetooth.ResetDeviceWorkTime(group));
+				Thread.Sleep(1500);
+				lamp.Powered = true;
+
+				AppHost.Wait(() => lamp.Schedules.Count == 0, 15, "the schedule reset");
 			}
 			finally
 			{
@@ -270,6 +234,22 @@ namespace SwitchApp.Tests
 			{
 				lamp.Powered = true;
 			}
+		}
+
+		// The super-admin ticks the bridge of that name and resets it.
+		static Button ResetBridge(string name)
+		{
+			AppHost.ToSelection();
+			AppHost.Choose(1);
+			AppHost.Scan("12345678-A4;superadmin");
+			SuperAdminPage page = AppHost.WaitPage<SuperAdminPage>();
+			var list = page.FindByName<SfListView>("lvDevice");
+			SingleDeviceItem row = AppHost.Wait(() => list.ItemsSource?.Cast<SingleDeviceItem>().FirstOrDefault(i => i.Device.Name == name));
+			AppHost.OnMain(() => list.SendTapped(row));
+			list.RowOf(row).FindByName<Checkbox>("cbDevice").Checked = true;
+			Button reset = page.FindByName<Button>("btnReset");
+			reset.SendClicked();
+			return reset;
 		}
 
 		// What the console shows while the transcript is open.
