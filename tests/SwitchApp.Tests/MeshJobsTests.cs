@@ -173,45 +173,10 @@ namespace SwitchApp.Tests
 			}
 		}
 
-		// A period reset, then a schedule reset, that the lamp missed are sent again 6 s later: the whole reset, not the last data written.
+		// Writes and resets that the lamp missed are sent again 6 s later: a period write up to five times, whatever the writes
+		// before it lost; a period or schedule reset whole, not the last data written.
 		[Fact]
-		public void APeriodResetAndAScheduleResetThatALampMissedReachItWhenSentAgain()
-		{
-			AppHost.Bluetooth(3);
-			// No read left running: its next step goes 3 s after an answer.
-			AppHost.Wait(() => DateTime.UtcNow - SimulatedMesh.LastRequest > TimeSpan.FromSeconds(4), 90, "a quiet network");
-			BluetoothService bluetooth = BluetoothService.GetInstance();
-			SimulatedSwitch lamp = SimulatedMesh.Switches[2];
-			var group = new GroupDevice(lamp.DeviceId, "");
-			AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, new List<DatePeriodGroup> { new DatePeriodGroup { StartDay = 1, StartMonth = 4, EndDay = 30, EndMonth = 9 } }));
-			AppHost.Wait(() => lamp.Periods.Count == 1 && lamp.Periods[0][0] == 4);
-			AppHost.OnMain(() => bluetooth.SetDeviceWorkTimeSchedulerMode(group, new TimeSpan(7, 0, 0), new TimeSpan(9, 0, 0)));
-			AppHost.Wait(() => lamp.Schedules.Count == 1 && lamp.Schedules[0][2] == 7);
-			try
-			{
-				lamp.Powered = false;
-				AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, null));
-				Thread.Sleep(1500);
-				lamp.Powered = true;
-
-				AppHost.Wait(() => lamp.Periods.Count == 0, 15, "the period reset");
-
-				lamp.Powered = false;
-				AppHost.OnMain(() => bluetooth.ResetDeviceWorkTime(group));
-				Thread.Sleep(1500);
-				lamp.Powered = true;
-
-				AppHost.Wait(() => lamp.Schedules.Count == 0, 15, "the schedule reset");
-			}
-			finally
-			{
-				lamp.Powered = true;
-			}
-		}
-
-		// Each period write is sent again up to five times, whatever the writes before it lost.
-		[Fact]
-		public void APeriodIsSentAgainAfterAnEarlierOneWasNeverAnswered()
+		public void PeriodsAndResetsThatALampMissedReachItWhenSentAgain()
 		{
 			AppHost.Bluetooth(3);
 			// No read left running: its next step goes 3 s after an answer.
@@ -227,8 +192,21 @@ namespace SwitchApp.Tests
 				AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, new List<DatePeriodGroup> { new DatePeriodGroup { StartDay = 2, StartMonth = 5, EndDay = 15, EndMonth = 8 } }));
 				Thread.Sleep(1000);
 				lamp.Powered = true;
+				AppHost.Wait(() => lamp.Periods.Count == 1 && lamp.Periods[0].SequenceEqual(new byte[] { 5, 2, 8, 15 }), 15, "the period");
+				AppHost.OnMain(() => bluetooth.SetDeviceWorkTimeSchedulerMode(group, new TimeSpan(7, 0, 0), new TimeSpan(9, 0, 0)));
+				AppHost.Wait(() => lamp.Schedules.Count == 1 && lamp.Schedules[0][2] == 7);
 
-				AppHost.Wait(() => lamp.Periods.Any(p => p.SequenceEqual(new byte[] { 5, 2, 8, 15 })), 15, "the period");
+				lamp.Powered = false;
+				AppHost.OnMain(() => bluetooth.SetDeviceWorkPeriod(group, null));
+				Thread.Sleep(1500);
+				lamp.Powered = true;
+				AppHost.Wait(() => lamp.Periods.Count == 0, 15, "the period reset");
+
+				lamp.Powered = false;
+				AppHost.OnMain(() => bluetooth.ResetDeviceWorkTime(group));
+				Thread.Sleep(1500);
+				lamp.Powered = true;
+				AppHost.Wait(() => lamp.Schedules.Count == 0, 15, "the schedule reset");
 			}
 			finally
 			{

@@ -80,22 +80,6 @@ namespace SwitchApp.Tests
 			Assert.Same(lighting, AppHost.WaitPage<LightingPage>());
 		}
 
-		// A groups file that does not read is dropped and the page is built whole: its time pickers answer.
-		[Fact]
-		public void DemoSpecialDaysPageIsWholeOverAnUnreadableGroupsFile()
-		{
-			LightingPage lighting = OpenLighting(AppHost.StartDemo(), DemoGroup);
-			string groups = Path.Combine(AppHost.Storage, "groups.xml");
-			File.WriteAllText(groups, "<xmlItems><xmlItem name=");
-			SpecialCalendarPage special = Choose<SpecialCalendarPage>(lighting, 2);
-			SfPicker start = Views(special).OfType<SfPicker>().First();
-			Pick(start, "08", "00");
-
-			AppHost.Wait(() => LabelOf(start).Text == "08:00", 10, "the time");
-			AppHost.Wait(() => !File.Exists(groups), 10, "the file dropped");
-			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
-		}
-
 		// A period is deleted before any date is chosen, and beside a half-set one; the calendar answers again after the help page.
 		[Fact]
 		public void DemoSpecialDaysPeriodsAreDeletedAndTheCalendarAnswersAfterHelp()
@@ -131,9 +115,9 @@ namespace SwitchApp.Tests
 			Assert.Same(onOff, AppHost.WaitPage<OnOffPage>());
 		}
 
-		// A groups file that does not parse is deleted; the pages go on with the default names.
+		// A groups file that does not parse is deleted; the pages go on with the default names and their time pickers answer.
 		[Fact]
-		public void CalendarAndDailyPagesWorkAfterAnUnreadableGroupsFile()
+		public void CalendarDailyAndSpecialDaysPagesWorkAfterAnUnreadableGroupsFile()
 		{
 			OnOffPage onOff = AppHost.StartDemo();
 			string groups = Path.Combine(AppHost.Storage, "groups.xml");
@@ -149,6 +133,15 @@ namespace SwitchApp.Tests
 			Pick(daily, "St01", "07", "00");
 			AppHost.Wait(() => !File.Exists(groups));
 			AppHost.OnMain(() => Assert.Equal("07:00", Times(daily, "btSt01")));
+
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
+			File.WriteAllText(groups, "<xmlItems><xmlItem name=");
+			SpecialCalendarPage special = Choose<SpecialCalendarPage>(AppHost.WaitPage<LightingPage>(), 2);
+			SfPicker start = Views(special).OfType<SfPicker>().First();
+			Pick(start, "08", "00");
+			AppHost.Wait(() => !File.Exists(groups));
+			AppHost.OnMain(() => Assert.Equal("08:00", LabelOf(start).Text));
+			AppHost.OnMain(() => NavigationService.GetInstance().NavigateBack());
 		}
 
 		// No page of the app asks for it: NavigablePage.Parameter shows the page as it is, a greeting.
