@@ -8,7 +8,6 @@ using Syncfusion.SfRangeSlider.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-// ReSharper disable once CheckNamespace
 namespace SwitchApp.Page.CommandSwitch
 {
     public partial class WeekCalendarTabbedPage : ContentPage
