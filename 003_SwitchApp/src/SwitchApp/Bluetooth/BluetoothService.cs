@@ -807,7 +807,7 @@ namespace SwitchApp.Bluetooth
 			Device devicePower = new GroupDevice(device.DeviceId, device.Name);
 			devicePower.PowerState = device.PowerState;
 
-			if (device.DeviceId == 10) //Group "All" has no id, its id is 0
+			if (device.DeviceId == _allDevicesGroup) //Group "All" has no id, its id is 0
 			{
 				devicePower.DeviceId = 0;
 			}
@@ -817,7 +817,7 @@ namespace SwitchApp.Bluetooth
 
 				device.PowerState = device.PowerState != Device.PowerMode.OFF ? Device.PowerMode.OFF : Device.PowerMode.ON;
 
-				if (device.DeviceId == 10)
+				if (device.DeviceId == _allDevicesGroup)
 				{
 					//  Change all SingleDevices
 					foreach (SingleDevice s in _singleDevices.FindAll(s => s.IsAssociated))

@@ -17,7 +17,7 @@ namespace SwitchApp.Tools
 
         public static OnOffGroupItem GetAllGroupsGroupItem()
         {
-            return new OnOffGroupItem(new GroupDevice(10, LocalizedStrings.OnOffPage_AllGroups), 0, null, false, false, true, false)
+            return new OnOffGroupItem(new GroupDevice(DeviceId.OFF_COMMAND_GROUP, LocalizedStrings.OnOffPage_AllGroups), 0, null, false, false, true, false)
             {
                 IsSwitchedOn = BluetoothService.GetInstance().IsAllGroupPowered(),
                 UnderlyingDevice =
