@@ -1,6 +1,7 @@
 using Acr.UserDialogs;
 using PCLStorage;
 using SwitchApp.Bluetooth.Events;
+using SwitchApp.Constant;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
 using System;
@@ -1222,7 +1223,7 @@ namespace SwitchApp.Bluetooth
 			try
 			{
 				DateTimingGroup scheduler = new DateTimingGroup();
-				scheduler.setDate_calendar_date(127);
+				scheduler.setDate_calendar_date((int)Constants.DateValue.Daily);
 				scheduler.setDate_timing_one_start((startDate.Hours).ToString() + ":" + (startDate.Minutes).ToString());
 				scheduler.setDate_timing_one_end((endDate.Hours).ToString() + ":" + (endDate.Minutes).ToString());
 				scheduler.setDate_timing_two_start("00:00");
