@@ -126,17 +126,17 @@ namespace SwitchApp.Bluetooth
 
 		public bool IsAllGroupPowered()
 		{
-			bool b = false;
+			bool isPowered = false;
 			foreach (SingleDevice device in _singleDevices)
 			{
 				if(device.GetPowered())
 				{
-					b = true;
+					isPowered = true;
 					break;
 				}	
 			}
 
-			return b;
+			return isPowered;
 		}
 
 		public List<int> GetGroupIndexList()
@@ -1473,7 +1473,7 @@ namespace SwitchApp.Bluetooth
 				if (datas != null)
 				{
 					int idWorkPeriod = 0;
-					List<DatePeriodGroup> datas2 = new List<DatePeriodGroup>();
+					List<DatePeriodGroup> workPeriods = new List<DatePeriodGroup>();
 					DatePeriodGroup workPeriod;
 					foreach (DatePeriodGroup data in datas)
 					{
@@ -1485,13 +1485,13 @@ namespace SwitchApp.Bluetooth
 						workPeriod.EndMonth = data.EndMonth;
 
 						workPeriod.setDate_timing_Group_id(group.DeviceId);
-						datas2.Add(workPeriod);
+						workPeriods.Add(workPeriod);
 						idWorkPeriod++;
 					}
 
-					if (datas2.Count > 0)
+					if (workPeriods.Count > 0)
 					{
-						BluetoothManager.BluetoothAdapter.SetDeviceWorkPeriod(datas2);
+						BluetoothManager.BluetoothAdapter.SetDeviceWorkPeriod(workPeriods);
 					}
 					else
 					{
