@@ -573,9 +573,7 @@ namespace SwitchApp.Bluetooth
 
 		public bool StopBluetooth()
 		{
-			bool masterExit = BluetoothManager.BluetoothAdapter.DeinitAdapter();
-			
-			return masterExit;
+			return BluetoothManager.BluetoothAdapter.DeinitAdapter();
 		}
 
 		public bool ConnectDevice(BluetoothDevice device)
