@@ -666,9 +666,8 @@ namespace SwitchApp.Tools
             picker.SelectionBackgroundColor = Color.White;
             picker.HeaderBackgroundColor = Color.White;
             picker.FooterHeight = 70;
-            CustomTimePicker timePicker = picker;
-            var grid1 = new Grid();
-            grid1.Children.Add(
+            var headerGrid = new Grid();
+            headerGrid.Children.Add(
 
                 new Label
                 {
@@ -678,7 +677,7 @@ namespace SwitchApp.Tools
                     FontSize = 12.0,
                     FontAttributes = FontAttributes.Bold
                 });
-            timePicker.HeaderView = grid1;
+            picker.HeaderView = headerGrid;
         }
     }
 }
