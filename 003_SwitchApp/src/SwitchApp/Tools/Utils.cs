@@ -253,10 +253,10 @@ namespace SwitchApp.Tools
             { minuteChoiceEnd = 30; }
 
             return new Tuple<int, int, int, int>(
-                Convert.ToInt32(hourChoiceStart),
-                Convert.ToInt32(minuteChoiceStart),
-                Convert.ToInt32(hourChoiceEnd),
-                Convert.ToInt32(minuteChoiceEnd));
+                hourChoiceStart,
+                minuteChoiceStart,
+                hourChoiceEnd,
+                minuteChoiceEnd);
         }
 
         public static Tuple<string, string, string, string> IntervalDefinitionTimeSpanToStr(double startValue, double endValue)
@@ -505,14 +505,14 @@ namespace SwitchApp.Tools
                         switch (schedule.DateTiming.getDate_calendar_date())
                         {
                             case (int)DateValue.Saturday_Sunday:
-                                valueStart = Convert.ToDouble(range.Item1);
-                                valueEnd = Convert.ToDouble(range.Item2);
+                                valueStart = range.Item1;
+                                valueEnd = range.Item2;
                                 weekEndRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                 weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.Saturday_Sunday, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), schedule.DateTiming.getDate_timing_one_end())));
                                 break;
                             case (int)DateValue.From_Saturday_To_Sunday:
-                                valueStart = Convert.ToDouble(range.Item1);
-                                valueEnd = Convert.ToDouble(range.Item2);
+                                valueStart = range.Item1;
+                                valueEnd = range.Item2;
                                 weekEndRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                 weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.From_Saturday_To_Sunday, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), schedule.DateTiming.getDate_timing_one_end())));
                                 break;
@@ -529,22 +529,22 @@ namespace SwitchApp.Tools
 
                                 if (scheduleNextPlusOne.DateTiming.getDate_calendar_date() == (int)DateValue.Saturday && scheduleNextPlusTwo.DateTiming.getDate_calendar_date() == (int)DateValue.Sunday)
                                 {
-                                    valueStart = Convert.ToDouble(range.Item1);
-                                    valueEnd = Convert.ToDouble(GetSliderValueFromDateTiming(scheduleNextPlusTwo.DateTiming).Item2);
+                                    valueStart = range.Item1;
+                                    valueEnd = GetSliderValueFromDateTiming(scheduleNextPlusTwo.DateTiming).Item2;
                                     weekEndRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                     weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.Friday, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), scheduleNextPlusTwo.DateTiming.getDate_timing_one_end())));
                                     i = i + 2; // to skip the next 
                                 }
                                 break;
                             case (int)DateValue.From_Monday_To_Friday:
-                                valueStart = Convert.ToDouble(range.Item1);
-                                valueEnd = Convert.ToDouble(range.Item2);
+                                valueStart = range.Item1;
+                                valueEnd = range.Item2;
                                 weekRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                 weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.From_Monday_To_Friday, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), schedule.DateTiming.getDate_timing_one_end())));
                                 break;
                             case (int)DateValue.Monday_From_Tuesday_To_Friday:
-                                valueStart = Convert.ToDouble(range.Item1);
-                                valueEnd = Convert.ToDouble(range.Item2);
+                                valueStart = range.Item1;
+                                valueEnd = range.Item2;
                                 weekRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                 weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.Monday_From_Tuesday_To_Friday, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), schedule.DateTiming.getDate_timing_one_end())));
                                 break;
@@ -561,29 +561,29 @@ namespace SwitchApp.Tools
 
                                 if (scheduleNextPlusOne.DateTiming.getDate_calendar_date() == (int)DateValue.From_Monday_To_Thursday && scheduleNextPlusTwo.DateTiming.getDate_calendar_date() == (int)DateValue.Friday)
                                 {
-                                    valueStart = Convert.ToDouble(range.Item1);
-                                    valueEnd = Convert.ToDouble(GetSliderValueFromDateTiming(scheduleNextPlusTwo.DateTiming).Item2);
+                                    valueStart = range.Item1;
+                                    valueEnd = GetSliderValueFromDateTiming(scheduleNextPlusTwo.DateTiming).Item2;
                                     weekRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                     weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.Sunday, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), scheduleNextPlusTwo.DateTiming.getDate_timing_one_end())));
                                     i = i + 2; // to skip the next 
                                 }
                                 break;
                             case (int)DateValue.Daily:
-                                valueStart = Convert.ToDouble(range.Item1);
-                                valueEnd = Convert.ToDouble(range.Item2);
-                                valueEndOne = Convert.ToDouble(range.Item3);
-                                valueEnd = Convert.ToDouble(range.Item4);
+                                valueStart = range.Item1;
+                                valueEnd = range.Item2;
+                                valueEndOne = range.Item3;
+                                valueEnd = range.Item4;
                                 if (valueStart < 0 && valueEnd > 0)
                                 {
-                                    valueStart = Convert.ToDouble(range.Item1);
-                                    valueEnd = Convert.ToDouble(range.Item4);
+                                    valueStart = range.Item1;
+                                    valueEnd = range.Item4;
                                     weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.Daily, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), schedule.DateTiming.getDate_timing_two_end())));
                                     dailyRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                 }
                                 else
                                 {
-                                    valueStart = Convert.ToDouble(range.Item1);
-                                    valueEnd = Convert.ToDouble(range.Item2);
+                                    valueStart = range.Item1;
+                                    valueEnd = range.Item2;
                                     weekDateTimingGroup.Add(new KeyValuePair<int, TimeSpan[]>((int)DateValue.Daily, IntervalDefinition(valueStart, valueEnd, schedule.DateTiming.getDate_timing_one_start(), schedule.DateTiming.getDate_timing_one_end())));
                                     dailyRange.Add(new Tuple<double, double>(valueStart, valueEnd));
                                 }
@@ -592,7 +592,7 @@ namespace SwitchApp.Tools
                     }
                     else // special days...
                     {
-                        var date = GetNextDate(Convert.ToInt32(schedule.DateTiming.getDate_calendar_month()), Convert.ToInt32(schedule.DateTiming.getDate_calendar_date()));
+                        var date = GetNextDate(schedule.DateTiming.getDate_calendar_month(), schedule.DateTiming.getDate_calendar_date());
                         var dateTimingOneStart = schedule.DateTiming.getDate_timing_one_start();
                         var dateTimingOneEnd = schedule.DateTiming.getDate_timing_one_end();
                         var dateTimingTwoStart = schedule.DateTiming.getDate_timing_two_start();
