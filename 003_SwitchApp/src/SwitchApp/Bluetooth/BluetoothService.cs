@@ -1,6 +1,7 @@
 using Acr.UserDialogs;
 using PCLStorage;
 using SwitchApp.Bluetooth.Events;
+using SwitchApp.Constant;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
 using System;
@@ -125,17 +126,17 @@ namespace SwitchApp.Bluetooth
 
 		public bool IsAllGroupPowered()
 		{
-			bool b = false;
+			bool isPowered = false;
 			foreach (SingleDevice device in _singleDevices)
 			{
 				if(device.GetPowered())
 				{
-					b = true;
+					isPowered = true;
 					break;
 				}	
 			}
 
-			return b;
+			return isPowered;
 		}
 
 		public List<int> GetGroupIndexList()
@@ -572,9 +573,7 @@ namespace SwitchApp.Bluetooth
 
 		public bool StopBluetooth()
 		{
-			bool masterExit = BluetoothManager.BluetoothAdapter.DeinitAdapter();
-			
-			return masterExit;
+			return BluetoothManager.BluetoothAdapter.DeinitAdapter();
 		}
 
 		public bool ConnectDevice(BluetoothDevice device)
@@ -807,7 +806,7 @@ namespace SwitchApp.Bluetooth
 			Device devicePower = new GroupDevice(device.DeviceId, device.Name);
 			devicePower.PowerState = device.PowerState;
 
-			if (device.DeviceId == 10) //Group "All" has no id, its id is 0
+			if (device.DeviceId == _allDevicesGroup) //Group "All" has no id, its id is 0
 			{
 				devicePower.DeviceId = 0;
 			}
@@ -817,7 +816,7 @@ namespace SwitchApp.Bluetooth
 
 				device.PowerState = device.PowerState != Device.PowerMode.OFF ? Device.PowerMode.OFF : Device.PowerMode.ON;
 
-				if (device.DeviceId == 10)
+				if (device.DeviceId == _allDevicesGroup)
 				{
 					//  Change all SingleDevices
 					foreach (SingleDevice s in _singleDevices.FindAll(s => s.IsAssociated))
@@ -1222,7 +1221,7 @@ namespace SwitchApp.Bluetooth
 			try
 			{
 				DateTimingGroup scheduler = new DateTimingGroup();
-				scheduler.setDate_calendar_date(127);
+				scheduler.setDate_calendar_date((int)Constants.DateValue.Daily);
 				scheduler.setDate_timing_one_start((startDate.Hours).ToString() + ":" + (startDate.Minutes).ToString());
 				scheduler.setDate_timing_one_end((endDate.Hours).ToString() + ":" + (endDate.Minutes).ToString());
 				scheduler.setDate_timing_two_start("00:00");
@@ -1472,7 +1471,7 @@ namespace SwitchApp.Bluetooth
 				if (datas != null)
 				{
 					int idWorkPeriod = 0;
-					List<DatePeriodGroup> datas2 = new List<DatePeriodGroup>();
+					List<DatePeriodGroup> workPeriods = new List<DatePeriodGroup>();
 					DatePeriodGroup workPeriod;
 					foreach (DatePeriodGroup data in datas)
 					{
@@ -1484,13 +1483,13 @@ namespace SwitchApp.Bluetooth
 						workPeriod.EndMonth = data.EndMonth;
 
 						workPeriod.setDate_timing_Group_id(group.DeviceId);
-						datas2.Add(workPeriod);
+						workPeriods.Add(workPeriod);
 						idWorkPeriod++;
 					}
 
-					if (datas2.Count > 0)
+					if (workPeriods.Count > 0)
 					{
-						BluetoothManager.BluetoothAdapter.SetDeviceWorkPeriod(datas2);
+						BluetoothManager.BluetoothAdapter.SetDeviceWorkPeriod(workPeriods);
 					}
 					else
 					{
