@@ -356,7 +356,7 @@ namespace SwitchApp.Page.CommandSwitch
             {
                 try
                 {
-                    if (m_scheduleInfo.WeekDateTimingGroups[0].getDate_calendar_date() == 0x7f)
+                    if (m_scheduleInfo.WeekDateTimingGroups[0].getDate_calendar_date() == (int)Constants.DateValue.Daily)
                     {
                         Tuple<double, double, double, double> sliderValues = Utils.GetSliderValueFromDateTiming(m_scheduleInfo.WeekDateTimingGroups[0]);
                         TimeSpan[] timeSpan = Utils.GetTimeSpan(m_scheduleInfo.WeekDateTimingGroups[0]);
@@ -409,7 +409,7 @@ namespace SwitchApp.Page.CommandSwitch
             TimeSpan[] timeSpan = Utils.IntervalDefinition(btSt01.Text, btEn01.Text, btSt02.Text, btEn02.Text);
             if (timeSpan != null)
             {
-                dico1.Add(0x7f, timeSpan);
+                dico1.Add((int)Constants.DateValue.Daily, timeSpan);
             }
             foreach (DateTimingGroup dtg in m_scheduleInfo.SpecialDaysDateTimingGroups)
             {

@@ -1,5 +1,6 @@
 using SwitchApp.Bluetooth;
 using SwitchApp.Class;
+using SwitchApp.Constant;
 using SwitchApp.Localization;
 using System;
 using System.Collections.ObjectModel;
@@ -31,7 +32,7 @@ namespace SwitchApp.Page.CommandSwitch {
         public void SetCalendarModeConfigured(ScheduleInfo scheduleInfo) {
 
             if (scheduleInfo.WeekDateTimingGroups.Count > 0) {
-                if (scheduleInfo.WeekDateTimingGroups[0].getDate_calendar_date() == 127) {
+                if (scheduleInfo.WeekDateTimingGroups[0].getDate_calendar_date() == (int)Constants.DateValue.Daily) {
                     UserChoice[0].MyColor = Color.LightBlue;
                     UserChoice[1].MyColor = Color.Transparent;
                 }

@@ -70,12 +70,12 @@ namespace SwitchApp.Page.CommandSwitch
 
                         TimeSpan[] timeSpan = Utils.GetTimeSpan(elements);
                         // On commence par les jours non speciaux
-                        if (elements.getDate_calendar_date() == 31)
+                        if (elements.getDate_calendar_date() == (int)Constants.DateValue.From_Monday_To_Friday)
                         {
                             DisplayTimeSpan(timeSpan, btSt01, btEn01, btSt02, btEn02, rangeSliderValues, rangeSlider1, rangeSlider2);
                         }
                         // On s'occupe du weekend
-                        else if (elements.getDate_calendar_date() == 96)
+                        else if (elements.getDate_calendar_date() == (int)Constants.DateValue.Saturday_Sunday)
                         {
                             DisplayTimeSpan(timeSpan, btSt03, btEn03, btSt04, btEn04, rangeSliderValues,rangeSlider3, rangeSlider4);
                         }
@@ -294,12 +294,12 @@ namespace SwitchApp.Page.CommandSwitch
             deviceDay = new Dictionary<int, TimeSpan[]>();
             if (week59 != null)
             {
-                deviceDay.Add(31, week59);
+                deviceDay.Add((int)Constants.DateValue.From_Monday_To_Friday, week59);
             }
             TimeSpan[] weekEnd = Utils.IntervalDefinition(btSt03.Text, btEn03.Text, btSt04.Text, btEn04.Text);
             if (weekEnd != null)
             {
-                deviceDay.Add(96, weekEnd);
+                deviceDay.Add((int)Constants.DateValue.Saturday_Sunday, weekEnd);
             }
 
 
