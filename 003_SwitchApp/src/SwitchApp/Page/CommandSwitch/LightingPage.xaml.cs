@@ -9,6 +9,7 @@ using Rg.Plugins.Popup.Extensions;
 using SwitchApp.Bluetooth;
 using SwitchApp.Bluetooth.Events;
 using SwitchApp.Class;
+using SwitchApp.Constant;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
 using SwitchApp.Page.General;
@@ -36,7 +37,7 @@ namespace SwitchApp.Page.CommandSwitch
         private bool loading;
         private bool m_isCommandReturn = false;
         private int m_timeCount = 0;
-        private int m_maxSendNumber = 300;
+        private int m_maxSendNumber = Constants.MaxSendNumber;
         private System.Threading.Mutex m_mutex = new System.Threading.Mutex();
         private LightPageViewModel m_lightPageViewModel;
 

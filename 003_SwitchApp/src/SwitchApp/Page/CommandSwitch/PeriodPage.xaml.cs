@@ -4,6 +4,7 @@ using PCLStorage;
 using Rg.Plugins.Popup.Extensions;
 using SwitchApp.Bluetooth;
 using SwitchApp.Bluetooth.Events;
+using SwitchApp.Constant;
 using SwitchApp.Devices;
 using SwitchApp.Localization;
 using SwitchApp.Page.General;
@@ -36,7 +37,7 @@ namespace SwitchApp.Page.CommandSwitch
         private List<DatePeriodGroup> dataPeriods = new List<DatePeriodGroup>();
 
         private Mutex m_mutex = new Mutex();
-        private int _maxSendNumber = 300;
+        private int _maxSendNumber = Constants.MaxSendNumber;
         
         public PeriodPage(GroupDevice group)
         {
