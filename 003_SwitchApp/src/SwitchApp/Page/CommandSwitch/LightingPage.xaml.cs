@@ -197,17 +197,17 @@ namespace SwitchApp.Page.CommandSwitch
             switch (m_scheduleInfo.CalendarModeSelected)
             {
                 case CalendarMode.Daily:
-                    var itemDaily = (ItemsListView.ItemsSource as IList<LightningType>).Where(i => i.Id == 0).FirstOrDefault();
+                    var itemDaily = (ItemsListView.ItemsSource as IList<LightningType>).Where(i => i.Id == (int)ListViewMode.Daily).FirstOrDefault();
                     itemDaily.MyColor = Color.Transparent;
                     ItemsListView.SelectedItem = itemDaily;
                     break;
                 case CalendarMode.WeekWeekend:
-                    var itemWeekWeekend = (ItemsListView.ItemsSource as IList<LightningType>).Where(i => i.Id == 1).FirstOrDefault();
+                    var itemWeekWeekend = (ItemsListView.ItemsSource as IList<LightningType>).Where(i => i.Id == (int)ListViewMode.WeekWeekend).FirstOrDefault();
                     itemWeekWeekend.MyColor = Color.Transparent;
                     ItemsListView.SelectedItem = itemWeekWeekend;
                     break;
                 case CalendarMode.SpecialDays:
-                    var itemSpecialDays = (ItemsListView.ItemsSource as IList<LightningType>).Where(i => i.Id == 2).FirstOrDefault();
+                    var itemSpecialDays = (ItemsListView.ItemsSource as IList<LightningType>).Where(i => i.Id == (int)ListViewMode.SpecialDays).FirstOrDefault();
                     itemSpecialDays.MyColor = Color.Transparent;
                     ItemsListView.SelectedItem = itemSpecialDays;
                     break;
@@ -251,7 +251,7 @@ namespace SwitchApp.Page.CommandSwitch
             {
                 switch ((ItemsListView.SelectedItem as LightningType).Id)
                 {
-                    case 0: // 1 Day
+                    case (int)ListViewMode.Daily: // 1 Day
                         if (m_scheduleInfo.CalendarModeSelected == CalendarMode.Daily || m_scheduleInfo.CalendarModeSelected == CalendarMode.None)
                         {
                             NavigationService.GetInstance().NavigateWithinMainPage(NavigationService.NavigablePage.DailyCal, currentGroup, m_scheduleInfo);
@@ -263,7 +263,7 @@ namespace SwitchApp.Page.CommandSwitch
                             pageQuestion.onHiding += PageQuestion_onHiding;
                         }
                         break;
-                    case 1: // Week/Weekend
+                    case (int)ListViewMode.WeekWeekend: // Week/Weekend
                         if (m_scheduleInfo.CalendarModeSelected == CalendarMode.WeekWeekend || m_scheduleInfo.CalendarModeSelected == CalendarMode.None)
                         {
                             NavigationService.GetInstance().NavigateWithinMainPage(NavigationService.NavigablePage.WeekCal, currentGroup, m_scheduleInfo);
@@ -275,7 +275,7 @@ namespace SwitchApp.Page.CommandSwitch
                             pageQuestion.onHiding += PageQuestion_onHiding;
                         }
                         break;
-                    case 2: //Special Days
+                    case (int)ListViewMode.SpecialDays: //Special Days
                         NavigationService.GetInstance().NavigateWithinMainPage(NavigationService.NavigablePage.SpecialCal, currentGroup, m_scheduleInfo);
                         break;
                 }

@@ -22,9 +22,9 @@ namespace SwitchApp.Page.CommandSwitch {
 
         public LightPageViewModel() {
             UserChoice = new ObservableCollection<LightningType>();
-            this.UserChoice.Add(new LightningType { Type = LocalizedStrings.LightningPage_Daily_Label, Id = 0, ImageName = "switch_bt_horaires_black.png" });
-            this.UserChoice.Add(new LightningType { Type = LocalizedStrings.LightningPage_Week_Label, Id = 1, ImageName = "switch_bt_calendrier_black.png" });
-            this.UserChoice.Add(new LightningType { Type = LocalizedStrings.LightningPage_Special_Label, Id = 2, ImageName = "switch_bt_calendrierspe_black.png" });
+            this.UserChoice.Add(new LightningType { Type = LocalizedStrings.LightningPage_Daily_Label, Id = (int)ListViewMode.Daily, ImageName = "switch_bt_horaires_black.png" });
+            this.UserChoice.Add(new LightningType { Type = LocalizedStrings.LightningPage_Week_Label, Id = (int)ListViewMode.WeekWeekend, ImageName = "switch_bt_calendrier_black.png" });
+            this.UserChoice.Add(new LightningType { Type = LocalizedStrings.LightningPage_Special_Label, Id = (int)ListViewMode.SpecialDays, ImageName = "switch_bt_calendrierspe_black.png" });
 
             this.RaisePropertyChanged("UserChoice");
         }
