@@ -1257,7 +1257,7 @@ namespace SwitchApp.Page.CommandSwitch
 
             currentSelectedDay = dayValue;
 
-            var timeSpan = (TimeSpan[])null;
+            TimeSpan[] timeSpan = null;
             int keyToRemove = 0;
 
             foreach (var keyValuePair in programmedWeekSchedules)

@@ -24,7 +24,7 @@ namespace SwitchApp.Page.CommandSwitch
 
 		private static string Translate(string key)
 		{
-			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+			return (string)new TranslateExtension { Text = key }.ProvideValue(null);
 		}
 
 		private void InitializeComponent()

@@ -144,7 +144,7 @@ namespace SwitchApp.Page.ManageGroup
 
         void btnDeleteTapped(object sender, EventArgs e)
         {
-            TapGestureRecognizer tap = (TapGestureRecognizer)((sender as Image).GestureRecognizers[0] as TapGestureRecognizer);
+            TapGestureRecognizer tap = (sender as Image).GestureRecognizers[0] as TapGestureRecognizer;
 			GroupItem groupItem = (GroupItem)tap.CommandParameter;
 
             UserDialogs.Instance.Confirm(new ConfirmConfig()
