@@ -524,7 +524,7 @@ namespace SwitchApp.Page.CommandSwitch
             if (endValue % 1 != 0)
                 minuteEnd = 30;
 
-            return new Tuple<int, int, int, int>(Convert.ToInt32(hourStart), minuteStart, Convert.ToInt32(hourEnd), minuteEnd);
+            return new Tuple<int, int, int, int>(hourStart, minuteStart, hourEnd, minuteEnd);
         }
 
         void onItemTapped(Object sender, EventArgs e)

@@ -356,7 +356,7 @@ namespace SwitchApp.Page.CommandSwitch
                 endValueM = 30;
             }
 
-            return new Tuple<int, int, int, int>(Convert.ToInt32(startValueH), Convert.ToInt32(startValueM), Convert.ToInt32(endValueH), Convert.ToInt32(endValueM));
+            return new Tuple<int, int, int, int>(startValueH, startValueM, endValueH, endValueM);
         }
 
         string GetPickerValues(Collection<object> newValue)

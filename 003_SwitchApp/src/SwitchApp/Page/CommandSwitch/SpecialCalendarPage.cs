@@ -339,26 +339,26 @@ namespace SwitchApp.Page.CommandSwitch
 
             if (hourStart > 16)
             {
-                start = 24 - hourStart - ((minStart == 30) ? Convert.ToDouble(0.5) : 0);
+                start = 24 - hourStart - ((minStart == 30) ? 0.5 : 0);
                 start *= -1;
             }
             else
             {
-                start = hourStart + ((minStart == 30) ? Convert.ToDouble(0.5) : 0);
+                start = hourStart + ((minStart == 30) ? 0.5 : 0);
             }
 
             if (hourEnd > 16)
             {
-                end = 24 - hourEnd - ((minEnd == 30) ? Convert.ToDouble(0.5) : 0);
+                end = 24 - hourEnd - ((minEnd == 30) ? 0.5 : 0);
                 end *= -1;
             }
             else
             {
-                end = hourEnd + ((minEnd == 30) ? Convert.ToDouble(0.5) : 0);
+                end = hourEnd + ((minEnd == 30) ? 0.5 : 0);
             }
 
-            rangeSlider.RangeStart = Convert.ToDouble(start);
-            rangeSlider.RangeEnd= Convert.ToDouble(end);
+            rangeSlider.RangeStart = start;
+            rangeSlider.RangeEnd= end;
         }
         #endregion
     }

@@ -207,7 +207,7 @@ namespace SwitchApp.Page.CommandSwitch
                 endM = 30;
             }
             
-            return new Tuple<int, int, int, int>(Convert.ToInt32(startH), Convert.ToInt32(startM), Convert.ToInt32(endH), Convert.ToInt32(endM));
+            return new Tuple<int, int, int, int>(startH, startM, endH, endM);
         }
 
 
