@@ -215,11 +215,11 @@ namespace SwitchApp.Page.CommandSwitch
                                 {
                                     if (cell.Date.Day == currentProgrammedDateSelected.Value.Day)
                                     {
-                                        var test = ((StackLayout)cell.View).Children.First() as ShapeView;
-                                        if (test != null)
+                                        var shape = ((StackLayout)cell.View).Children.First() as ShapeView;
+                                        if (shape != null)
                                         {
-                                            test.Color = Color.Transparent;
-                                            test.BorderColor = SwitchColor.BackgroundBlue;
+                                            shape.Color = Color.Transparent;
+                                            shape.BorderColor = SwitchColor.BackgroundBlue;
                                         }
 
                                         continue;
