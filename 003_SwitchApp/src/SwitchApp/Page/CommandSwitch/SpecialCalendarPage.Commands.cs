@@ -187,7 +187,7 @@ namespace SwitchApp.Page.CommandSwitch
                 programmedSchedules.Clear();
 
                 // New default data
-                Dictionary<int, TimeSpan[]> newSchedules = new Dictionary<int, TimeSpan[]>();
+                Dictionary<int, TimeSpan[]> weekSchedules = new Dictionary<int, TimeSpan[]>();
 
                 foreach (DateTimingGroup group in m_scheduleInfo.WeekDateTimingGroups)
                 {
@@ -196,8 +196,8 @@ namespace SwitchApp.Page.CommandSwitch
                     string twoStart = group.getDate_timing_two_start();
                     string twoEnd = group.getDate_timing_two_end();
 
-                    if (!newSchedules.ContainsKey(group.getDate_calendar_date()))
-                        newSchedules.Add(group.getDate_calendar_date(),
+                    if (!weekSchedules.ContainsKey(group.getDate_calendar_date()))
+                        weekSchedules.Add(group.getDate_calendar_date(),
                             new TimeSpan[] {
                                     new System.TimeSpan(Convert.ToInt32(onStart.Split(':')[0]), Convert.ToInt32(onStart.Split(':')[1]), 0),
                                     new System.TimeSpan(Convert.ToInt32(onEnd.Split(':')[0]), Convert.ToInt32(onEnd.Split(':')[1]), 0),
@@ -211,7 +211,7 @@ namespace SwitchApp.Page.CommandSwitch
                 // Send schedules and get command status
                 BluetoothService.GetInstance().SetDeviceWorkTimeOk += SpecialCalendarPage_SetDeviceWorkTimeOk;
                 BluetoothService.GetInstance().SetDeviceWorkTimeContinueDelegate += SpecialCalendarPageSetDeviceWorkTimeContinueDelegate;
-                BluetoothService.GetInstance().SetDeviceWorkTimeAllModes(currentGroup, programmedSchedules, newSchedules);
+                BluetoothService.GetInstance().SetDeviceWorkTimeAllModes(currentGroup, programmedSchedules, weekSchedules);
 
                 isCommandReturn = false;
                 timeCount = 0;
