@@ -288,13 +288,13 @@ namespace SwitchApp.Page.CommandSwitch
             Dictionary<DateTime, TimeSpan[]> specialsDays;
             DateTime dt = new DateTime();
 
-            TimeSpan[] week59 = Utils.IntervalDefinition(btSt01.Text, btEn01.Text, btSt02.Text, btEn02.Text);
+            TimeSpan[] weekDays = Utils.IntervalDefinition(btSt01.Text, btEn01.Text, btSt02.Text, btEn02.Text);
             specialsDays = new Dictionary<DateTime, TimeSpan[]>();
 
             deviceDay = new Dictionary<int, TimeSpan[]>();
-            if (week59 != null)
+            if (weekDays != null)
             {
-                deviceDay.Add((int)Constants.DateValue.From_Monday_To_Friday, week59);
+                deviceDay.Add((int)Constants.DateValue.From_Monday_To_Friday, weekDays);
             }
             TimeSpan[] weekEnd = Utils.IntervalDefinition(btSt03.Text, btEn03.Text, btSt04.Text, btEn04.Text);
             if (weekEnd != null)
