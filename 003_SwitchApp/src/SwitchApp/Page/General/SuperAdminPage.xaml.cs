@@ -688,9 +688,9 @@ namespace SwitchApp.Page.General
             }
         }
 
-        void onAllCheckChecked(bool obj)
+        void onAllCheckChecked(bool isChecked)
         {
-            if (!obj)
+            if (!isChecked)
             {
                 lvDevice.SelectedItems.Clear();
                 m_allCheckedStatus = false;
@@ -703,7 +703,7 @@ namespace SwitchApp.Page.General
 
             foreach (SingleDeviceItem device in m_bluetoothDevicesList)
             {
-                device.IsChecked = obj;
+                device.IsChecked = isChecked;
             }
         }
 
