@@ -178,7 +178,7 @@ namespace SwitchApp.Page.ManageGroup
 							}
 							
 							UserDialogs.Instance.ShowSuccess(LocalizedStrings.GroupPage_RemoveSuccess, 2000);
-                            PCLStorageSample();
+                            SaveGroupNames();
                         }
                     }
                 }
@@ -192,7 +192,7 @@ namespace SwitchApp.Page.ManageGroup
                 this.currentGroupItem.Name = this.tbGroupName.Text;
                 this.tbGroupName.IsVisible = false;
                 CurrentState = State.AddState;
-                await PCLStorageSample();
+                await SaveGroupNames();
                 return;
             }
             bool isDemo = SessionService.GetInstance().Type == SessionService.SessionType.Demo;
@@ -234,7 +234,7 @@ namespace SwitchApp.Page.ManageGroup
             base.OnDisappearing();
         }
 
-        public async Task PCLStorageSample()
+        public async Task SaveGroupNames()
         {
             IFile file = await FileSystem.Current.LocalStorage.CreateFileAsync("groups.xml", CreationCollisionOption.ReplaceExisting);
             XmlSerializer ser = new XmlSerializer(typeof(xmlItem[]), new XmlRootAttribute() { ElementName = "items" });
@@ -251,7 +251,7 @@ namespace SwitchApp.Page.ManageGroup
 
         async void ts()
         {
-            await PCLStorageSample();
+            await SaveGroupNames();
         }
 
         public class xmlItem
