@@ -818,8 +818,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DateTimingGroup groupDevice = new DateTimingGroup(packet);
-                                        m_bluetoothService.DateTimingGroupFound(groupDevice);
+                                        DateTimingGroup dateTimingGroup = new DateTimingGroup(packet);
+                                        m_bluetoothService.DateTimingGroupFound(dateTimingGroup);
                                         _isCmdManaged = true;
                                         mWorkTimeSeq++;
                                         GetDeviceWorkTimeContinue();
@@ -860,8 +860,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DatePeriodGroup groupDevice = new DatePeriodGroup(packet);
-                                        m_bluetoothService.DatePeriodGroupFound(groupDevice);
+                                        DatePeriodGroup datePeriodGroup = new DatePeriodGroup(packet);
+                                        m_bluetoothService.DatePeriodGroupFound(datePeriodGroup);
                                         _isCmdManaged = true;
                                         mWorkPeriodSeq++;
                                         GetDeviceWorkPeriodContinue();
@@ -904,8 +904,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DateTimingGroup groupDevice = new DateTimingGroup(packet);
-                                        m_bluetoothService.DateTimingGroupFound(groupDevice);
+                                        DateTimingGroup dateTimingGroup = new DateTimingGroup(packet);
+                                        m_bluetoothService.DateTimingGroupFound(dateTimingGroup);
                                         _isCmdManaged = true;
                                         mWorkTimeSeq++;
                                         GetDeviceWorkTimeContinue();
@@ -944,8 +944,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DatePeriodGroup groupDevice = new DatePeriodGroup(packet);
-                                        m_bluetoothService.DatePeriodGroupFound(groupDevice);
+                                        DatePeriodGroup datePeriodGroup = new DatePeriodGroup(packet);
+                                        m_bluetoothService.DatePeriodGroupFound(datePeriodGroup);
                                         _isCmdManaged = true;
                                         mWorkPeriodSeq++;
                                         GetDeviceWorkPeriodContinue();
@@ -1028,15 +1028,15 @@ namespace SwitchApp.Droid
             }
 
         }
-        public byte[] intTobytes(int nm)
+        public byte[] intTobytes(int number)
         {
             byte[] result = new byte[2];
 
             for (int i = 0; i < result.Length; i++)
             {
                 int offset = (result.Length - 1 - i) * 8;
-                int num1 = (int)((uint)((int)nm >> offset) & 0xff);
-                result[i] = (byte)(num1 & 0xff);
+                int octet = (int)((uint)((int)number >> offset) & 0xff);
+                result[i] = (byte)(octet & 0xff);
             }
 
 
@@ -1850,7 +1850,7 @@ namespace SwitchApp.Droid
                         {
                             lock (locker)
                             {
-                                ParcelUuid parcelUuid1 = (ParcelUuid)msg.Data.GetParcelable("UUID");
+                                ParcelUuid parcelUuid = (ParcelUuid)msg.Data.GetParcelable("UUID");
                                 int deviceUuidHash = msg.Data.GetInt("UUIDHASH31");
                                 int deviceId = msg.Data.GetInt("DEVICEID");
                                 string shortName = msg.Data.GetString("SHORTNAME");
@@ -2205,9 +2205,9 @@ namespace SwitchApp.Droid
                                         sendtobyte[1] = 0;
                                     }
 
-                                    DatePeriodGroup tempDateTimingGroup = mActivity._datePeriodGroups.Find(d => d.getDate_timing_id() == mActivity.setWorkPeriodDataPos);
-                                    mActivity.m_deviceId = tempDateTimingGroup.getDate_timing_Group_id();
-                                    groupData = tempDateTimingGroup.GetByteDateTimingGroup();
+                                    DatePeriodGroup tempDatePeriodGroup = mActivity._datePeriodGroups.Find(d => d.getDate_timing_id() == mActivity.setWorkPeriodDataPos);
+                                    mActivity.m_deviceId = tempDatePeriodGroup.getDate_timing_Group_id();
+                                    groupData = tempDatePeriodGroup.GetByteDateTimingGroup();
                                     Array.Copy(groupData, 0, sendtobyte, 2, 4);
 
                                     mActivity.lastCmdType = 0x28;
