@@ -449,7 +449,7 @@ namespace SwitchApp.Droid
 
                 mName = Encoding.ASCII.GetBytes(device.Name);
 
-                DeviceInfoProtocol.StartSendCmdData(device.DeviceId, (byte)0x26, mName);
+                DeviceInfoProtocol.StartSendCmdData(device.DeviceId, 0x26, mName);
 
                 setNameFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -573,14 +573,14 @@ namespace SwitchApp.Droid
                             else
                             {
 
-                                resp[0] = (byte)7;
-                                resp[1] = (byte)0xdf;
-                                resp[2] = (byte)1;
-                                resp[3] = (byte)1;
-                                resp[4] = (byte)0;
-                                resp[5] = (byte)0;
-                                resp[6] = (byte)0;
-                                resp[7] = (byte)0;
+                                resp[0] = 7;
+                                resp[1] = 0xdf;
+                                resp[2] = 1;
+                                resp[3] = 1;
+                                resp[4] = 0;
+                                resp[5] = 0;
+                                resp[6] = 0;
+                                resp[7] = 0;
 
 
                             }
@@ -1024,7 +1024,7 @@ namespace SwitchApp.Droid
             {
                 m_deviceId = deviceId;
                 lastCmdType = 0x18;
-                DeviceInfoProtocol.StartSendCmdData(deviceId, (byte)0x18, null);
+                DeviceInfoProtocol.StartSendCmdData(deviceId, 0x18, null);
             }
 
         }
@@ -1035,7 +1035,7 @@ namespace SwitchApp.Droid
             for (int i = 0; i < result.Length; i++)
             {
                 int offset = (result.Length - 1 - i) * 8;
-                int octet = (int)((uint)((int)number >> offset) & 0xff);
+                int octet = (int)((uint)(number >> offset) & 0xff);
                 result[i] = (byte)(octet & 0xff);
             }
 
@@ -1070,9 +1070,9 @@ namespace SwitchApp.Droid
                 byte.TryParse(dtNow.Second.ToString(), out cmdbyte[7]);
             }
 
-            lastCmdType = (byte)0x16;
+            lastCmdType = 0x16;
 
-            DeviceInfoProtocol.StartSendCmdData(deviceId, (byte)0x16, cmdbyte);
+            DeviceInfoProtocol.StartSendCmdData(deviceId, 0x16, cmdbyte);
 
             this.m_meshHandler.RemoveCallbacks(m_sendNextPacket);
             this.m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1083,7 +1083,7 @@ namespace SwitchApp.Droid
 
             lastCmdType = 0x26;
 
-            DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x26, mName);
+            DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x26, mName);
 
             this.m_meshHandler.RemoveCallbacks(m_sendNextPacket);
             this.m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1107,7 +1107,7 @@ namespace SwitchApp.Droid
 
             lastCmdType = 0x20;
 
-            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x20, sendto);
+            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x20, sendto);
             _isCmdManaged = false;
             getWorkTimeStartFailCount = 0;
             m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1135,7 +1135,7 @@ namespace SwitchApp.Droid
 
             lastCmdType = 0x2c;
 
-            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x2c, sendto);
+            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x2c, sendto);
             _isCmdManaged = false;
             getWorkPeriodStartFailCount = 0;
             m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1158,7 +1158,7 @@ namespace SwitchApp.Droid
                 if (lastCmdType != 0x20 && lastCmdType != 0x22)
                     return;
                 lastCmdType = 0x22;
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x22, sendto);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x22, sendto);
                 _isCmdManaged = false;
                 setWorkTimeContinueFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1180,7 +1180,7 @@ namespace SwitchApp.Droid
                 if (lastCmdType != 0x2c && lastCmdType != 0x2e)
                     return;
                 lastCmdType = 0x2e;
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x2e, sendto);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x2e, sendto);
                 _isCmdManaged = false;
                 setWorkPeriodContinueFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1217,7 +1217,7 @@ namespace SwitchApp.Droid
 
                 lastCmdType = 0x1c;
 
-                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1c, sendto);
+                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1c, sendto);
                 _isCmdManaged = false;
                 setWorkTimeStartFailCount = 0;
                 setWorkTimeContinueFailCount = 0;
@@ -1257,7 +1257,7 @@ namespace SwitchApp.Droid
 
                 lastCmdType = 0x28;
 
-                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, sendto);
+                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x28, sendto);
                 _isCmdManaged = false;
                 setWorkPeriodStartFailCount = 0;
                 setWorkPeriodContinueFailCount = 0;
@@ -1297,7 +1297,7 @@ namespace SwitchApp.Droid
                     await Task.Delay(3000);
                     lastCmdType = 0x1e;
 
-                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1e, sendto);
+                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1e, sendto);
                     _isCmdManaged = false;
                     m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                     m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1335,7 +1335,7 @@ namespace SwitchApp.Droid
                     await Task.Delay(3000);
                     lastCmdType = 0x2a;
 
-                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x2a, sendto);
+                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x2a, sendto);
                     _isCmdManaged = false;
                     m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                     m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1361,7 +1361,7 @@ namespace SwitchApp.Droid
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
                 lastCmdType = 0x1c;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1c, cmdbyte);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1c, cmdbyte);
 
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1373,7 +1373,7 @@ namespace SwitchApp.Droid
                 packet[1] = 0;
                 lastCmdType = 0x1c;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1c, packet);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1c, packet);
 
                 m_meshHandler.RemoveCallbacks(this.m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1396,7 +1396,7 @@ namespace SwitchApp.Droid
                 setWorkPeriodStartFailCount = 0;
                 lastCmdType = 0x28;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, cmdbyte);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x28, cmdbyte);
 
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1408,7 +1408,7 @@ namespace SwitchApp.Droid
                 packet[1] = 0;
                 lastCmdType = 0x28;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, packet);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x28, packet);
 
                 m_meshHandler.RemoveCallbacks(this.m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1424,7 +1424,7 @@ namespace SwitchApp.Droid
             this.m_service.SetContinuousLeScanEnabled(true);
             lastCmdType = 0x12;
 
-            DeviceInfoProtocol.StartSendCmdData(0, (byte)0x12, null);
+            DeviceInfoProtocol.StartSendCmdData(0, 0x12, null);
 
             m_meshHandler.PostDelayed(m_resendData, 6000);
         }
@@ -2055,7 +2055,7 @@ namespace SwitchApp.Droid
                             int deviceid = msg.Data.GetInt("DEVICEID");
                             sbyte state = msg.Data.GetByte("POWERSTATE");
                             msg.Data.GetByte("LEVEL");
-                            mActivity.m_bluetoothService.SetDeviceLightPowerState(deviceid, (int)state);
+                            mActivity.m_bluetoothService.SetDeviceLightPowerState(deviceid, state);
                         }
                         break;
                     case MESSAGE_BRIDGE_ENABLED:
@@ -2141,7 +2141,7 @@ namespace SwitchApp.Droid
                         mActivity.m_service.SetContinuousLeScanEnabled(true);
                         mActivity.lastCmdType = 0x12;
 
-                        DeviceInfoProtocol.StartSendCmdData(0, (byte)0x12, null);
+                        DeviceInfoProtocol.StartSendCmdData(0, 0x12, null);
                         break;
                     case 0x14:
                         mActivity.getLedMacFailCount += 1;
@@ -2149,7 +2149,7 @@ namespace SwitchApp.Droid
                         {
                             mActivity.m_service.SetContinuousLeScanEnabled(true);
                             mActivity.lastCmdType = 0x14;
-                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x14, null);
+                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x14, null);
                             mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                             mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
                         }
@@ -2212,7 +2212,7 @@ namespace SwitchApp.Droid
 
                                     mActivity.lastCmdType = 0x28;
 
-                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x28, sendtobyte);
+                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x28, sendtobyte);
 
                                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                     mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2221,12 +2221,12 @@ namespace SwitchApp.Droid
                             else
                             {
                                 groupData = new byte[12];
-                                groupData[0] = (byte)0;
-                                groupData[1] = (byte)0;
+                                groupData[0] = 0;
+                                groupData[1] = 0;
 
                                 mActivity.lastCmdType = 0x28;
 
-                                DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x28, groupData);
+                                DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x28, groupData);
 
                                 mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                 mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2264,7 +2264,7 @@ namespace SwitchApp.Droid
 
                                         mActivity.lastCmdType = 0x1c;
 
-                                        DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x1c, workTimeBytes);
+                                        DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x1c, workTimeBytes);
 
                                         mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                         mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2273,12 +2273,12 @@ namespace SwitchApp.Droid
                                 else
                                 {
                                     workTimeData = new byte[20];
-                                    workTimeData[0] = (byte)0;
-                                    workTimeData[1] = (byte)0;
+                                    workTimeData[0] = 0;
+                                    workTimeData[1] = 0;
 
                                     mActivity.lastCmdType = 0x1c;
 
-                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x1c, workTimeData);
+                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x1c, workTimeData);
 
                                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                     mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2337,7 +2337,7 @@ namespace SwitchApp.Droid
                             sendto[0] = (byte)mActivity.mWorkTimeSeq;
                             mActivity.lastCmdType = 0x20;
 
-                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x20, sendto);
+                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x20, sendto);
 
                             mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                             mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2368,7 +2368,7 @@ namespace SwitchApp.Droid
                             sendto[0] = (byte)mActivity.mWorkPeriodSeq;
                             mActivity.lastCmdType = 0x2c;
 
-                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x2c, sendto);
+                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x2c, sendto);
 
                             mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                             mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2435,7 +2435,7 @@ namespace SwitchApp.Droid
 
                     mActivity.lastCmdType = 0x20;
 
-                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x20, sendto);
+                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x20, sendto);
 
                     mActivity.getWorkTimeStartFailCount = 0;
                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
@@ -2471,7 +2471,7 @@ namespace SwitchApp.Droid
 
                     mActivity.lastCmdType = 0x2c;
 
-                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x2c, sendto);
+                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x2c, sendto);
 
                     mActivity.getWorkPeriodStartFailCount = 0;
                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
