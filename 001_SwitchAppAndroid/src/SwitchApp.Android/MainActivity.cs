@@ -1351,13 +1351,12 @@ namespace SwitchApp.Droid
         {
             Task.Factory.StartNew(async () =>
             {
-                int localdeviceId = deviceId;
                 byte[] cmdbyte = new byte[12];
                 cmdbyte[0] = 0;
                 cmdbyte[1] = 0;
                 _currentDateTimingGroup = null;
                 _dateTimingGroups = null;
-                m_deviceId = localdeviceId;
+                m_deviceId = deviceId;
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
                 lastCmdType = 0x1c;
 
@@ -1385,13 +1384,12 @@ namespace SwitchApp.Droid
         {
             Task.Factory.StartNew(async () =>
             {
-                int localdeviceId = deviceId;
                 byte[] cmdbyte = new byte[12];
                 cmdbyte[0] = 0;
                 cmdbyte[1] = 0;
                 _currentDatePeriodGroup = null;
                 _datePeriodGroups = null;
-                m_deviceId = localdeviceId;
+                m_deviceId = deviceId;
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
                 setWorkPeriodStartFailCount = 0;
                 lastCmdType = 0x28;
@@ -2132,9 +2130,7 @@ namespace SwitchApp.Droid
 
             public void Run()
             {
-                byte lastCmdType = mActivity.lastCmdType;
-
-                switch (lastCmdType)
+                switch (mActivity.lastCmdType)
                 {
                     case 0x12:
                         mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_resendData);
