@@ -11,6 +11,7 @@ using Android.Util;
 using Com.Csr.Mesh;
 using Android.Bluetooth;
 using SwitchApp.CSR;
+using SwitchApp.Class;
 using SwitchApp.Bluetooth;
 using SwitchApp.Devices;
 using System.Text;
@@ -418,8 +419,8 @@ namespace SwitchApp.Droid
             {
                 if (device.BelongToGroup(groupDevice.DeviceId)) {
                     int index = device.RemoveGroup(groupDevice.DeviceId);
-                    GroupModelApi.SetModelGroupId(device.DeviceId, 19, index, 0, 0x0a);
-                    GroupModelApi.SetModelGroupId(device.DeviceId, DataModelApi.ModelNumber, index, 0, 0x0a);
+                    GroupModelApi.SetModelGroupId(device.DeviceId, 19, index, 0, DeviceId.OFF_COMMAND_GROUP);
+                    GroupModelApi.SetModelGroupId(device.DeviceId, DataModelApi.ModelNumber, index, 0, DeviceId.OFF_COMMAND_GROUP);
                     return true;
                 }
 
@@ -1892,8 +1893,8 @@ namespace SwitchApp.Droid
 
                                 mActivity.m_bluetoothService.RemoveIdFromDeviceIndexList(deviceId);
 
-                                GroupModelApi.SetModelGroupId(deviceId, 19, 0, 0, 0x0a);
-                                GroupModelApi.SetModelGroupId(deviceId, DataModelApi.ModelNumber, 0, 0, 0x0a);
+                                GroupModelApi.SetModelGroupId(deviceId, 19, 0, 0, DeviceId.OFF_COMMAND_GROUP);
+                                GroupModelApi.SetModelGroupId(deviceId, DataModelApi.ModelNumber, 0, 0, DeviceId.OFF_COMMAND_GROUP);
 
                                 FirmwareModelApi.GetVersionInfo(deviceId);
 
