@@ -266,7 +266,7 @@ namespace SwitchApp.Droid
                     _network = network;
                     m_numConnectAttempts = 0;
                     m_numConnectAttempts += 1;
-                    m_service.TTL = 255;
+                    m_service.TTL = MeshService.MaxTtl;
                     m_service.SetDeviceDiscoveryFilterEnabled(true);
                     m_service.SetMeshListeningMode(true, true);
                     m_service.SetHandler(m_meshHandler);
@@ -288,7 +288,7 @@ namespace SwitchApp.Droid
         private void Connect()
         {
             m_numConnectAttempts += 1;
-            m_service.TTL = 255;
+            m_service.TTL = MeshService.MaxTtl;
             m_service.SetDeviceDiscoveryFilterEnabled(true);
             m_service.SetMeshListeningMode(true, true);
             m_service.SetHandler(m_meshHandler);
