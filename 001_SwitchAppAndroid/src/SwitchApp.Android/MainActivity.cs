@@ -11,6 +11,7 @@ using Android.Util;
 using Com.Csr.Mesh;
 using Android.Bluetooth;
 using SwitchApp.CSR;
+using SwitchApp.Class;
 using SwitchApp.Bluetooth;
 using SwitchApp.Devices;
 using System.Text;
@@ -265,7 +266,7 @@ namespace SwitchApp.Droid
                     _network = network;
                     m_numConnectAttempts = 0;
                     m_numConnectAttempts += 1;
-                    m_service.TTL = 255;
+                    m_service.TTL = MeshService.MaxTtl;
                     m_service.SetDeviceDiscoveryFilterEnabled(true);
                     m_service.SetMeshListeningMode(true, true);
                     m_service.SetHandler(m_meshHandler);
@@ -287,7 +288,7 @@ namespace SwitchApp.Droid
         private void Connect()
         {
             m_numConnectAttempts += 1;
-            m_service.TTL = 255;
+            m_service.TTL = MeshService.MaxTtl;
             m_service.SetDeviceDiscoveryFilterEnabled(true);
             m_service.SetMeshListeningMode(true, true);
             m_service.SetHandler(m_meshHandler);
@@ -418,8 +419,8 @@ namespace SwitchApp.Droid
             {
                 if (device.BelongToGroup(groupDevice.DeviceId)) {
                     int index = device.RemoveGroup(groupDevice.DeviceId);
-                    GroupModelApi.SetModelGroupId(device.DeviceId, 19, index, 0, 0x0a);
-                    GroupModelApi.SetModelGroupId(device.DeviceId, DataModelApi.ModelNumber, index, 0, 0x0a);
+                    GroupModelApi.SetModelGroupId(device.DeviceId, 19, index, 0, DeviceId.OFF_COMMAND_GROUP);
+                    GroupModelApi.SetModelGroupId(device.DeviceId, DataModelApi.ModelNumber, index, 0, DeviceId.OFF_COMMAND_GROUP);
                     return true;
                 }
 
@@ -449,7 +450,7 @@ namespace SwitchApp.Droid
 
                 mName = Encoding.ASCII.GetBytes(device.Name);
 
-                DeviceInfoProtocol.StartSendCmdData(device.DeviceId, (byte)0x26, mName);
+                DeviceInfoProtocol.StartSendCmdData(device.DeviceId, 0x26, mName);
 
                 setNameFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -573,14 +574,14 @@ namespace SwitchApp.Droid
                             else
                             {
 
-                                resp[0] = (byte)7;
-                                resp[1] = (byte)0xdf;
-                                resp[2] = (byte)1;
-                                resp[3] = (byte)1;
-                                resp[4] = (byte)0;
-                                resp[5] = (byte)0;
-                                resp[6] = (byte)0;
-                                resp[7] = (byte)0;
+                                resp[0] = 7;
+                                resp[1] = 0xdf;
+                                resp[2] = 1;
+                                resp[3] = 1;
+                                resp[4] = 0;
+                                resp[5] = 0;
+                                resp[6] = 0;
+                                resp[7] = 0;
 
 
                             }
@@ -818,8 +819,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DateTimingGroup groupDevice = new DateTimingGroup(packet);
-                                        m_bluetoothService.DateTimingGroupFound(groupDevice);
+                                        DateTimingGroup dateTimingGroup = new DateTimingGroup(packet);
+                                        m_bluetoothService.DateTimingGroupFound(dateTimingGroup);
                                         _isCmdManaged = true;
                                         mWorkTimeSeq++;
                                         GetDeviceWorkTimeContinue();
@@ -860,8 +861,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DatePeriodGroup groupDevice = new DatePeriodGroup(packet);
-                                        m_bluetoothService.DatePeriodGroupFound(groupDevice);
+                                        DatePeriodGroup datePeriodGroup = new DatePeriodGroup(packet);
+                                        m_bluetoothService.DatePeriodGroupFound(datePeriodGroup);
                                         _isCmdManaged = true;
                                         mWorkPeriodSeq++;
                                         GetDeviceWorkPeriodContinue();
@@ -904,8 +905,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DateTimingGroup groupDevice = new DateTimingGroup(packet);
-                                        m_bluetoothService.DateTimingGroupFound(groupDevice);
+                                        DateTimingGroup dateTimingGroup = new DateTimingGroup(packet);
+                                        m_bluetoothService.DateTimingGroupFound(dateTimingGroup);
                                         _isCmdManaged = true;
                                         mWorkTimeSeq++;
                                         GetDeviceWorkTimeContinue();
@@ -944,8 +945,8 @@ namespace SwitchApp.Droid
                                 {
                                     if (!_isCmdManaged)
                                     {
-                                        DatePeriodGroup groupDevice = new DatePeriodGroup(packet);
-                                        m_bluetoothService.DatePeriodGroupFound(groupDevice);
+                                        DatePeriodGroup datePeriodGroup = new DatePeriodGroup(packet);
+                                        m_bluetoothService.DatePeriodGroupFound(datePeriodGroup);
                                         _isCmdManaged = true;
                                         mWorkPeriodSeq++;
                                         GetDeviceWorkPeriodContinue();
@@ -1024,19 +1025,19 @@ namespace SwitchApp.Droid
             {
                 m_deviceId = deviceId;
                 lastCmdType = 0x18;
-                DeviceInfoProtocol.StartSendCmdData(deviceId, (byte)0x18, null);
+                DeviceInfoProtocol.StartSendCmdData(deviceId, 0x18, null);
             }
 
         }
-        public byte[] intTobytes(int nm)
+        public byte[] intTobytes(int number)
         {
             byte[] result = new byte[2];
 
             for (int i = 0; i < result.Length; i++)
             {
                 int offset = (result.Length - 1 - i) * 8;
-                int num1 = (int)((uint)((int)nm >> offset) & 0xff);
-                result[i] = (byte)(num1 & 0xff);
+                int octet = (int)((uint)(number >> offset) & 0xff);
+                result[i] = (byte)(octet & 0xff);
             }
 
 
@@ -1070,9 +1071,9 @@ namespace SwitchApp.Droid
                 byte.TryParse(dtNow.Second.ToString(), out cmdbyte[7]);
             }
 
-            lastCmdType = (byte)0x16;
+            lastCmdType = 0x16;
 
-            DeviceInfoProtocol.StartSendCmdData(deviceId, (byte)0x16, cmdbyte);
+            DeviceInfoProtocol.StartSendCmdData(deviceId, 0x16, cmdbyte);
 
             this.m_meshHandler.RemoveCallbacks(m_sendNextPacket);
             this.m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1083,7 +1084,7 @@ namespace SwitchApp.Droid
 
             lastCmdType = 0x26;
 
-            DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x26, mName);
+            DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x26, mName);
 
             this.m_meshHandler.RemoveCallbacks(m_sendNextPacket);
             this.m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1107,7 +1108,7 @@ namespace SwitchApp.Droid
 
             lastCmdType = 0x20;
 
-            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x20, sendto);
+            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x20, sendto);
             _isCmdManaged = false;
             getWorkTimeStartFailCount = 0;
             m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1135,7 +1136,7 @@ namespace SwitchApp.Droid
 
             lastCmdType = 0x2c;
 
-            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x2c, sendto);
+            m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x2c, sendto);
             _isCmdManaged = false;
             getWorkPeriodStartFailCount = 0;
             m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1158,7 +1159,7 @@ namespace SwitchApp.Droid
                 if (lastCmdType != 0x20 && lastCmdType != 0x22)
                     return;
                 lastCmdType = 0x22;
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x22, sendto);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x22, sendto);
                 _isCmdManaged = false;
                 setWorkTimeContinueFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1180,7 +1181,7 @@ namespace SwitchApp.Droid
                 if (lastCmdType != 0x2c && lastCmdType != 0x2e)
                     return;
                 lastCmdType = 0x2e;
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x2e, sendto);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x2e, sendto);
                 _isCmdManaged = false;
                 setWorkPeriodContinueFailCount = 0;
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
@@ -1217,7 +1218,7 @@ namespace SwitchApp.Droid
 
                 lastCmdType = 0x1c;
 
-                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1c, sendto);
+                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1c, sendto);
                 _isCmdManaged = false;
                 setWorkTimeStartFailCount = 0;
                 setWorkTimeContinueFailCount = 0;
@@ -1257,7 +1258,7 @@ namespace SwitchApp.Droid
 
                 lastCmdType = 0x28;
 
-                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, sendto);
+                m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x28, sendto);
                 _isCmdManaged = false;
                 setWorkPeriodStartFailCount = 0;
                 setWorkPeriodContinueFailCount = 0;
@@ -1297,7 +1298,7 @@ namespace SwitchApp.Droid
                     await Task.Delay(3000);
                     lastCmdType = 0x1e;
 
-                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1e, sendto);
+                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1e, sendto);
                     _isCmdManaged = false;
                     m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                     m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1335,7 +1336,7 @@ namespace SwitchApp.Droid
                     await Task.Delay(3000);
                     lastCmdType = 0x2a;
 
-                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x2a, sendto);
+                    m_transactionId = DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x2a, sendto);
                     _isCmdManaged = false;
                     m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                     m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1351,17 +1352,16 @@ namespace SwitchApp.Droid
         {
             Task.Factory.StartNew(async () =>
             {
-                int localdeviceId = deviceId;
                 byte[] cmdbyte = new byte[12];
                 cmdbyte[0] = 0;
                 cmdbyte[1] = 0;
                 _currentDateTimingGroup = null;
                 _dateTimingGroups = null;
-                m_deviceId = localdeviceId;
+                m_deviceId = deviceId;
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
                 lastCmdType = 0x1c;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1c, cmdbyte);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1c, cmdbyte);
 
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1373,7 +1373,7 @@ namespace SwitchApp.Droid
                 packet[1] = 0;
                 lastCmdType = 0x1c;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x1c, packet);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x1c, packet);
 
                 m_meshHandler.RemoveCallbacks(this.m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1385,18 +1385,17 @@ namespace SwitchApp.Droid
         {
             Task.Factory.StartNew(async () =>
             {
-                int localdeviceId = deviceId;
                 byte[] cmdbyte = new byte[12];
                 cmdbyte[0] = 0;
                 cmdbyte[1] = 0;
                 _currentDatePeriodGroup = null;
                 _datePeriodGroups = null;
-                m_deviceId = localdeviceId;
+                m_deviceId = deviceId;
                 _currentGroupDevice = new GroupDevice(m_deviceId, "");
                 setWorkPeriodStartFailCount = 0;
                 lastCmdType = 0x28;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, cmdbyte);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x28, cmdbyte);
 
                 m_meshHandler.RemoveCallbacks(m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1408,7 +1407,7 @@ namespace SwitchApp.Droid
                 packet[1] = 0;
                 lastCmdType = 0x28;
 
-                DeviceInfoProtocol.StartSendCmdData(m_deviceId, (byte)0x28, packet);
+                DeviceInfoProtocol.StartSendCmdData(m_deviceId, 0x28, packet);
 
                 m_meshHandler.RemoveCallbacks(this.m_sendNextPacket);
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
@@ -1424,7 +1423,7 @@ namespace SwitchApp.Droid
             this.m_service.SetContinuousLeScanEnabled(true);
             lastCmdType = 0x12;
 
-            DeviceInfoProtocol.StartSendCmdData(0, (byte)0x12, null);
+            DeviceInfoProtocol.StartSendCmdData(0, 0x12, null);
 
             m_meshHandler.PostDelayed(m_resendData, 6000);
         }
@@ -1850,7 +1849,7 @@ namespace SwitchApp.Droid
                         {
                             lock (locker)
                             {
-                                ParcelUuid parcelUuid1 = (ParcelUuid)msg.Data.GetParcelable("UUID");
+                                ParcelUuid parcelUuid = (ParcelUuid)msg.Data.GetParcelable("UUID");
                                 int deviceUuidHash = msg.Data.GetInt("UUIDHASH31");
                                 int deviceId = msg.Data.GetInt("DEVICEID");
                                 string shortName = msg.Data.GetString("SHORTNAME");
@@ -1894,8 +1893,8 @@ namespace SwitchApp.Droid
 
                                 mActivity.m_bluetoothService.RemoveIdFromDeviceIndexList(deviceId);
 
-                                GroupModelApi.SetModelGroupId(deviceId, 19, 0, 0, 0x0a);
-                                GroupModelApi.SetModelGroupId(deviceId, DataModelApi.ModelNumber, 0, 0, 0x0a);
+                                GroupModelApi.SetModelGroupId(deviceId, 19, 0, 0, DeviceId.OFF_COMMAND_GROUP);
+                                GroupModelApi.SetModelGroupId(deviceId, DataModelApi.ModelNumber, 0, 0, DeviceId.OFF_COMMAND_GROUP);
 
                                 FirmwareModelApi.GetVersionInfo(deviceId);
 
@@ -2055,7 +2054,7 @@ namespace SwitchApp.Droid
                             int deviceid = msg.Data.GetInt("DEVICEID");
                             sbyte state = msg.Data.GetByte("POWERSTATE");
                             msg.Data.GetByte("LEVEL");
-                            mActivity.m_bluetoothService.SetDeviceLightPowerState(deviceid, (int)state);
+                            mActivity.m_bluetoothService.SetDeviceLightPowerState(deviceid, state);
                         }
                         break;
                     case MESSAGE_BRIDGE_ENABLED:
@@ -2132,16 +2131,14 @@ namespace SwitchApp.Droid
 
             public void Run()
             {
-                byte lastCmdType = mActivity.lastCmdType;
-
-                switch (lastCmdType)
+                switch (mActivity.lastCmdType)
                 {
                     case 0x12:
                         mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_resendData);
                         mActivity.m_service.SetContinuousLeScanEnabled(true);
                         mActivity.lastCmdType = 0x12;
 
-                        DeviceInfoProtocol.StartSendCmdData(0, (byte)0x12, null);
+                        DeviceInfoProtocol.StartSendCmdData(0, 0x12, null);
                         break;
                     case 0x14:
                         mActivity.getLedMacFailCount += 1;
@@ -2149,7 +2146,7 @@ namespace SwitchApp.Droid
                         {
                             mActivity.m_service.SetContinuousLeScanEnabled(true);
                             mActivity.lastCmdType = 0x14;
-                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x14, null);
+                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x14, null);
                             mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                             mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
                         }
@@ -2205,14 +2202,14 @@ namespace SwitchApp.Droid
                                         sendtobyte[1] = 0;
                                     }
 
-                                    DatePeriodGroup tempDateTimingGroup = mActivity._datePeriodGroups.Find(d => d.getDate_timing_id() == mActivity.setWorkPeriodDataPos);
-                                    mActivity.m_deviceId = tempDateTimingGroup.getDate_timing_Group_id();
-                                    groupData = tempDateTimingGroup.GetByteDateTimingGroup();
+                                    DatePeriodGroup tempDatePeriodGroup = mActivity._datePeriodGroups.Find(d => d.getDate_timing_id() == mActivity.setWorkPeriodDataPos);
+                                    mActivity.m_deviceId = tempDatePeriodGroup.getDate_timing_Group_id();
+                                    groupData = tempDatePeriodGroup.GetByteDateTimingGroup();
                                     Array.Copy(groupData, 0, sendtobyte, 2, 4);
 
                                     mActivity.lastCmdType = 0x28;
 
-                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x28, sendtobyte);
+                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x28, sendtobyte);
 
                                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                     mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2221,12 +2218,12 @@ namespace SwitchApp.Droid
                             else
                             {
                                 groupData = new byte[12];
-                                groupData[0] = (byte)0;
-                                groupData[1] = (byte)0;
+                                groupData[0] = 0;
+                                groupData[1] = 0;
 
                                 mActivity.lastCmdType = 0x28;
 
-                                DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x28, groupData);
+                                DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x28, groupData);
 
                                 mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                 mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2264,7 +2261,7 @@ namespace SwitchApp.Droid
 
                                         mActivity.lastCmdType = 0x1c;
 
-                                        DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x1c, workTimeBytes);
+                                        DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x1c, workTimeBytes);
 
                                         mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                         mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2273,12 +2270,12 @@ namespace SwitchApp.Droid
                                 else
                                 {
                                     workTimeData = new byte[20];
-                                    workTimeData[0] = (byte)0;
-                                    workTimeData[1] = (byte)0;
+                                    workTimeData[0] = 0;
+                                    workTimeData[1] = 0;
 
                                     mActivity.lastCmdType = 0x1c;
 
-                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x1c, workTimeData);
+                                    DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x1c, workTimeData);
 
                                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                                     mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2337,7 +2334,7 @@ namespace SwitchApp.Droid
                             sendto[0] = (byte)mActivity.mWorkTimeSeq;
                             mActivity.lastCmdType = 0x20;
 
-                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x20, sendto);
+                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x20, sendto);
 
                             mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                             mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2368,7 +2365,7 @@ namespace SwitchApp.Droid
                             sendto[0] = (byte)mActivity.mWorkPeriodSeq;
                             mActivity.lastCmdType = 0x2c;
 
-                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x2c, sendto);
+                            DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x2c, sendto);
 
                             mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
                             mActivity.m_meshHandler.PostDelayed(mActivity.m_sendNextPacket, 10);
@@ -2435,7 +2432,7 @@ namespace SwitchApp.Droid
 
                     mActivity.lastCmdType = 0x20;
 
-                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x20, sendto);
+                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x20, sendto);
 
                     mActivity.getWorkTimeStartFailCount = 0;
                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
@@ -2471,7 +2468,7 @@ namespace SwitchApp.Droid
 
                     mActivity.lastCmdType = 0x2c;
 
-                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, (byte)0x2c, sendto);
+                    mActivity.m_transactionId = DeviceInfoProtocol.StartSendCmdData(mActivity.m_deviceId, 0x2c, sendto);
 
                     mActivity.getWorkPeriodStartFailCount = 0;
                     mActivity.m_meshHandler.RemoveCallbacks(mActivity.m_sendNextPacket);
