@@ -1367,6 +1367,8 @@ namespace SwitchApp.Droid
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
 
                 await Task.Delay(1000);
+                if (lastCmdType != 0x1c)
+                    return;
 
                 byte[] packet = new byte[2];
                 packet[0] = 0;
@@ -1401,6 +1403,8 @@ namespace SwitchApp.Droid
                 m_meshHandler.PostDelayed(m_sendNextPacket, 10);
 
                 await Task.Delay(1000);
+                if (lastCmdType != 0x28)
+                    return;
 
                 byte[] packet = new byte[2];
                 packet[0] = 0;
